@@ -1,0 +1,298 @@
+using System;
+using System.IO;
+using System.IO.Ports;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using RFID.Service.Module;
+
+namespace RFID.Service.Interface.NET
+{
+	public class INET : IDisposable
+	{
+		private Thread ClientSocketThread = null;
+		private bool IsNetReceiveEnd = false;
+		private Socket ClientSocket = null;
+		private string NetReceive = null;
+		private StringBuilder NetSubPacket = new StringBuilder();
+		private Module.CommandType CommandType = Module.CommandType.Normal;
+		private readonly string NetIP = null;
+		private readonly string NetPort = null;
+
+		public INET(string _ip, string _port)
+		{
+			try
+			{
+				// Always true in the constructor; the socket is made only once.
+				if (ClientSocket == null)
+				{
+					ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+					ClientSocket.Connect(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_ip), Int32.Parse(_port)));
+					if (ClientSocket.Connected)
+					{
+						NetIP = _ip;
+						NetPort = _port;
+						ClientSocketThread = new Thread(new ThreadStart(DoNetReceiveWork))
+						{
+							IsBackground = true
+						};
+						ClientSocketThread.Start();
+					}
+				}
+			}
+			catch (Exception Ex)
+			{
+				// Only the message is kept; the original exception type and stack are lost.
+				throw new Exception(Ex.Message);
+			}
+		}
+
+		public string IP()
+		{
+			return NetIP;
+		}
+
+		public string Port()
+		{
+			return NetPort;
+		}
+
+		public bool IsConnected()
+		{
+			// Poll returning readable with nothing available means the peer closed the connection.
+			return !(ClientSocket.Poll(1000, SelectMode.SelectRead) && (ClientSocket.Available == 0));
+		}
+
+		public void Send(byte[] sb, Module.CommandType t)
+		{
+			if (!IsConnected())
+				throw new Exception("SocketException: Destination socket is not connected.");
+			try
+			{
+				CommandType = t;
+				if (sb != null)
+				{
+					// Cleared before sending so Receive cannot pick up an older reply.
+					NetReceive = "";
+					ClientSocket.Send(sb);
+				}
+				else
+				{
+					NetTCPDataReceive(true, ReadStatus.WaitFail, "data is null");
+				}
+			}
+			catch (SocketException Ex)
+			{
+				NetTCPDataReceive(true, ReadStatus.WaitFail, Ex.Message);				
+			}
+		}
+
+		public byte[] Receive()
+		{
+			// 256 polls of about 4 ms each, roughly one second, before giving up with null.
+			int timeout = 256;
+			bool isOut = false;
+			byte[] data = null;
+			do
+			{
+				timeout--;
+				if (timeout == 0)
+					isOut = true;
+				if (NetReceive?.Length > 0)
+				{
+					if (CommandType == Module.CommandType.AA)
+						data = Format.HexStringToBytes(NetReceive);
+					else
+						data = Format.StringToBytes(NetReceive);
+					timeout = 0;
+				}
+				Thread.Sleep(4);
+			} while (timeout > 0);
+			NetReceive = string.Empty;
+			CommandType = Module.CommandType.Normal;
+			// Null on timeout even if data arrived on the last poll, since isOut is set first.
+			return isOut ? null : data;
+		}
+
+		public byte[] Receive(int timeOutX1)
+		{
+			int timeout = timeOutX1;
+			bool isOut = false;
+			byte[] data = null;
+			// Values below zero or above 3000 become 3000 polls of about 1 ms, near three seconds.
+			if (timeout < 0 || timeout > 3000)
+				timeout = 3000;
+			do
+			{
+				timeout--;
+				if (timeout == 0)
+					isOut = true;
+				if (NetReceive?.Length > 0)
+				{
+					if (CommandType == Module.CommandType.AA)
+						data = Format.HexStringToBytes(NetReceive);
+					else
+						data = Format.StringToBytes(NetReceive);
+					timeout = 0;
+				}
+				Thread.Sleep(1);
+			} while (timeout > 0);
+			NetReceive = string.Empty;
+			CommandType = Module.CommandType.Normal;
+			return isOut ? null : data;
+		}
+
+		public void Close()
+		{
+			IsNetReceiveEnd = true;
+			// Join waits for the loop to see the flag, up to about 2 ms plus any running Receive.
+			if (ClientSocketThread != null)
+				ClientSocketThread.Join();
+			if (ClientSocket.Connected)
+			{
+				ClientSocket.Shutdown(SocketShutdown.Both);
+				ClientSocket.Disconnect(false);
+				ClientSocket.Close();
+			}
+		}
+
+		private void DoNetReceiveWork()
+		{
+			int length = 0;
+			byte[] data = new byte[1024];
+			while (!IsNetReceiveEnd)
+			{
+				try
+				{
+					if (ClientSocket.Available > 0)
+					{
+						if (CommandType == Module.CommandType.Normal)
+						{
+							length = ClientSocket.Receive(data);
+							DoCombine(data, length);
+						}
+						else if (CommandType == Module.CommandType.AA)
+						{
+							// In AA mode the wait lets the whole reply arrive, as one Receive call
+							// is the whole packet.
+							Thread.Sleep(64);
+							length = ClientSocket.Receive(data);
+							// The whole 1024-byte buffer is converted, not just the received
+							// length.
+							NetReceive = Format.BytesToHexString(data);
+						}
+					}
+				}
+				catch (SocketException Ex)
+				{
+					// Any socket error ends the receive loop for good; a new INET is needed.
+					IsNetReceiveEnd = true;
+					NetTCPDataReceive(true, ReadStatus.WaitFail, Ex.Message);					
+				}
+				Thread.Sleep(2);
+			}
+		}
+
+		private void DoCombine(byte[] data, int size)
+		{
+			int iEnd;
+			// Bytes are read as ASCII, so values above 127 do not survive.
+			string sReceive = System.Text.Encoding.ASCII.GetString(data, 0, size);
+			do
+			{
+				iEnd = sReceive.IndexOf(ReaderService.COMMAND_END);
+				if (iEnd != -1)
+				{
+					// iEnd + 2 keeps the end marker, which is taken as two characters.
+					NetSubPacket = NetSubPacket.Append(sReceive, 0, iEnd + 2);
+					NetReceive = NetSubPacket.ToString();
+					// Handlers run on the receive thread, not the caller's.
+					NetTCPDataReceive(false, ReadStatus.Success, NetReceive);
+					NetSubPacket.Remove(0, NetSubPacket.Length);
+
+					// The rest after the marker is searched again, so several packets in one read
+					// each raise an event.
+					sReceive = sReceive.Substring((iEnd + 2), sReceive.Length - iEnd - 2);
+				}
+				else
+				{
+					NetSubPacket = NetSubPacket.Append(sReceive);
+					// Catches a marker split across two reads, once the pieces are joined.
+					if (NetSubPacket.ToString().IndexOf(ReaderService.COMMAND_END) != -1)
+					{
+						NetReceive = NetSubPacket.ToString();
+						NetTCPDataReceive(false, ReadStatus.Success, NetReceive);
+						NetSubPacket.Remove(0, NetSubPacket.Length);
+					}
+				}
+			} while (iEnd != -1);
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				IsNetReceiveEnd = true;
+				if (ClientSocketThread != null)
+					ClientSocketThread.Join();
+				if (ClientSocket.Connected)
+				{
+					ClientSocket.Shutdown(SocketShutdown.Both);
+					ClientSocket.Disconnect(false);
+					ClientSocket.Close();
+				}
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			System.GC.SuppressFinalize(this);
+		}
+
+		public class DataReceiveArgument : EventArgs
+		{
+			private readonly bool isError;
+			private readonly ReadStatus status;
+			private readonly string data;
+			public DataReceiveArgument(bool b, ReadStatus rs, string s)
+			{
+				isError = b;
+				status = rs;
+				data = s;
+			}
+
+			public int Length
+			{
+				get { return data.Length; }
+			}
+
+			public bool IsError
+			{
+				get { return isError; }
+			}
+
+			public ReadStatus Status
+			{
+				get { return status; }
+			}
+
+			public string Data
+			{
+				get { return data; }
+			}
+		}
+
+		public event NetTCPDataHandler NetTCPDataReceiveEvent;
+		public delegate void NetTCPDataHandler(object sender, DataReceiveArgument e);
+
+		private void NetTCPDataReceive(bool b, ReadStatus status, string s)
+		{
+			if (NetTCPDataReceiveEvent != null)
+			{
+				var e = new DataReceiveArgument(b, status, s);
+				NetTCPDataReceiveEvent(this, e);
+			}
+		}
+	}
+}

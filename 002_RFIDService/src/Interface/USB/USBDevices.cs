@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace RFID.Service.Interface.USB
+{
+	class USBDevices : IDisposable
+	{
+		private readonly System.IntPtr _hDevice = System.IntPtr.Zero;
+
+		private static readonly System.IntPtr _machineHandle = System.IntPtr.Zero;
+		private static readonly System.IntPtr _rootDeviceHandle = System.IntPtr.Zero;
+
+		public class DeviceInfo
+		{
+			public string Path { get; set; }
+			public string Description { get; set; }
+			public string Manufacturer { get; set; }
+			public string ProductName { get; set; }
+			public System.Guid DGuid { get; set; }
+		}
+
+		#region Dispose
+		public void Dispose()
+		{
+			System.GC.SuppressFinalize(this);
+		}
+		#endregion
+
+		public static IEnumerable<IUSB> Enumerate(System.Guid guid)
+		{
+			// Only the path and guid come from enumeration; DGuid and Description stay at their
+			// defaults here.
+			return EnumerateDevices(guid).Select(x => new IUSB(x.Path, x.DGuid, x.Description));
+		}
+
+		private static IEnumerable<DeviceInfo> EnumerateDevices(System.Guid guid)
+		{
+			var gDeviceList = new List<DeviceInfo>();
+			var DG = guid;
+			// DIGCF_DEVICEINTERFACE | DIGCF_PRESENT
+			System.IntPtr hDevInfo = NativeMethods.SetupDiGetClassDevs(ref DG, null, System.IntPtr.Zero, 18);
+			NativeMethods.SP_DEVICE_INTERFACE_DATA spDid = new NativeMethods.SP_DEVICE_INTERFACE_DATA();
+			spDid.cbSize = System.Runtime.InteropServices.Marshal.SizeOf(spDid);
+
+			int iM = 0;
+			// Enumeration stops when the index passes the last interface, so iM must grow by one
+			// each pass.
+			while (NativeMethods.SetupDiEnumDeviceInterfaces(hDevInfo, System.IntPtr.Zero, ref DG, iM, ref spDid))
+			{
+				int nRequiredSize = 0;
+				NativeMethods.SP_DEVICE_INTERFACE_DETAIL_DATA spDidd = new NativeMethods.SP_DEVICE_INTERFACE_DETAIL_DATA();
+				// The fixed header size the API expects differs by process bitness: 4 plus one
+				// character on 32-bit, 8 on 64-bit; the wrong value makes the detail call fail.
+				spDidd.cbSize = System.IntPtr.Size == 4 ? (4 + System.Runtime.InteropServices.Marshal.SystemDefaultCharSize) : 8;
+
+				// First call passes no buffer and only fills nRequiredSize; its failure is
+				// expected.
+				NativeMethods.SetupDiGetDeviceInterfaceDetailBuffer(hDevInfo, ref spDid, System.IntPtr.Zero, 0, ref nRequiredSize, System.IntPtr.Zero);
+
+				// A failed detail call still adds an entry, with a null path.
+				string strDP = NativeMethods.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref spDid, ref spDidd, nRequiredSize, ref nRequiredSize, System.IntPtr.Zero) ? spDidd.DevicePath : null;
+
+				gDeviceList.Add(new DeviceInfo { Path = strDP });
+				iM++;
+			}
+
+			var r = NativeMethods.SetupDiDestroyDeviceInfoList(hDevInfo);
+			return gDeviceList;
+		}
+
+		private static string GetDeviceProperty(System.IntPtr deviceInfoSet, ref NativeMethods.SP_DEVINFO_DATA devinfoData, int property)
+		{
+			int propertyDataType = 0;
+			int requiredSize = 0;
+			// Property values longer than 256 bytes are cut off; the unused tail stays zero.
+			byte[] propertyValueBuffer = new byte[256];
+			NativeMethods.SetupDiGetDeviceRegistryProperty(deviceInfoSet, ref devinfoData, property, ref propertyDataType, propertyValueBuffer, propertyValueBuffer.Length, ref requiredSize);
+
+			// Any byte above 127 is taken as Big5 text; otherwise the buffer is read as UTF-8.
+			bool bG = false;
+			foreach (byte b in propertyValueBuffer)
+			{
+				if (b > 127)
+				{
+					bG = true;
+					break;
+				}
+			}
+			string sValue;
+			if (bG)
+				sValue = propertyValueBuffer.ToBig5String();
+			else
+				sValue = propertyValueBuffer.ToUTF8String();
+
+			return sValue;
+		}
+	}
+}
