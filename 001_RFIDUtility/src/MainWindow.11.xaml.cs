@@ -249,10 +249,10 @@ namespace RFID.Utility
             // when the selection is left unchanged. Its SelectionChanged also bubbles up to the
             // page tab control's SelectionChanged handler.
             memBankCombo.SelectionChanged += this.OnB01ComboBoxMemBankSelectChanged;
-            this.B01GroupPreSetSelectBitAddress = this.HexTextBox();
-            this.B01GroupPreSetSelectBitLength = this.HexTextBox();
-            this.B01GroupPreSetSelectBitData = this.HexTextBox();
-            this.B01GroupPreSetAccessPassword = this.HexTextBox();
+            this.B01GroupPreSetSelectBitAddress = this.HexTextBox(nameof(this.B01GroupPreSetSelectBitAddress));
+            this.B01GroupPreSetSelectBitLength = this.HexTextBox(nameof(this.B01GroupPreSetSelectBitLength));
+            this.B01GroupPreSetSelectBitData = this.HexTextBox(nameof(this.B01GroupPreSetSelectBitData));
+            this.B01GroupPreSetAccessPassword = this.HexTextBox(nameof(this.B01GroupPreSetAccessPassword));
             this.B01GroupPreSet = new GroupBox
             {
                 Content = Stack(memBankCombo, this.B01GroupPreSetSelectBitAddress, this.B01GroupPreSetSelectBitLength,
@@ -266,7 +266,7 @@ namespace RFID.Utility
             this.B01GroupEPCButtonTID = new Button();
             this.B01GroupEPCButtonTID.Click += this.OnB01GroupEPCButtonReadTIDClick;
             this.B01GroupEPCTextBoxTID = new TextBox();
-            this.B01GroupEPCTextBoxTIDLength = this.HexTextBox();
+            this.B01GroupEPCTextBoxTIDLength = this.HexTextBox(nameof(this.B01GroupEPCTextBoxTIDLength));
             this.B01GroupEPC = new GroupBox
             {
                 Content = Stack(this.B01GroupEPCButtonReadEPC, this.B01GroupEPCTextBoxEPC, this.B01GroupEPCButtonTID,
@@ -276,11 +276,11 @@ namespace RFID.Utility
             // Read / write.
             this.B01GroupRWComboBoxMemBank = new ComboBox();
             this.B01GroupRWComboBoxMemBank.DropDownClosed += this.OnB01GroupRWMemBankDownClosed;
-            this.B01GroupRWTextBoxAddress = this.HexTextBox();
-            this.B01GroupRWTextBoxLength = this.HexTextBox();
+            this.B01GroupRWTextBoxAddress = this.HexTextBox(nameof(this.B01GroupRWTextBoxAddress));
+            this.B01GroupRWTextBoxLength = this.HexTextBox(nameof(this.B01GroupRWTextBoxLength));
             var writeButton = new Button();
             writeButton.Click += this.OnB01GroupRWButtonWriteClick;
-            this.B01GroupRWTextBoxWrite = this.HexTextBox();
+            this.B01GroupRWTextBoxWrite = this.HexTextBox(nameof(this.B01GroupRWTextBoxWrite));
             var readButton = new Button();
             readButton.Click += this.OnB01GroupRWButtonReadClick;
             this.B01GroupReadWrite = new GroupBox
@@ -300,8 +300,8 @@ namespace RFID.Utility
                 this.B01ComboBoxLockEPC, this.B01ComboBoxLockTID, this.B01ComboBoxLockUser));
             var lockButton = new Button();
             lockButton.Click += this.OnB01GroupLockButtonClick;
-            this.B01GroupLockTextBoxMask = this.HexTextBox();
-            this.B01GroupLockTextBoxAction = this.HexTextBox();
+            this.B01GroupLockTextBoxMask = this.HexTextBox(nameof(this.B01GroupLockTextBoxMask));
+            this.B01GroupLockTextBoxAction = this.HexTextBox(nameof(this.B01GroupLockTextBoxAction));
             this.B01GroupLock = new GroupBox
             {
                 Content = Stack(this.B01GridLockMemoryBlock, lockButton, this.B01GroupLockTextBoxMask, this.B01GroupLockTextBoxAction)
@@ -310,7 +310,7 @@ namespace RFID.Utility
             // Kill.
             this.B01ButtonKill = new Button();
             this.B01ButtonKill.Click += this.OnB01ButtonKillClick;
-            this.B01TextBoxKillPassword = this.HexTextBox();
+            this.B01TextBoxKillPassword = this.HexTextBox(nameof(this.B01TextBoxKillPassword));
             this.B01GroupKill = new GroupBox { Content = Stack(this.B01ButtonKill, this.B01TextBoxKillPassword) };
 
             // GPIO.
@@ -412,11 +412,11 @@ namespace RFID.Utility
 
             // Preset.
             this.B02GroupPreSetSelectCheckBox = new CheckBox();
-            this.B02GroupPreSetSelectBitAddress = this.HexTextBox();
-            this.B02GroupPreSetSelectBitLength = this.HexTextBox();
-            this.B02GroupPreSetSelectBitData = this.HexTextBox();
+            this.B02GroupPreSetSelectBitAddress = this.HexTextBox(nameof(this.B02GroupPreSetSelectBitAddress));
+            this.B02GroupPreSetSelectBitLength = this.HexTextBox(nameof(this.B02GroupPreSetSelectBitLength));
+            this.B02GroupPreSetSelectBitData = this.HexTextBox(nameof(this.B02GroupPreSetSelectBitData));
             this.B02GroupPreSetAccessCheckBox = new CheckBox();
-            this.B02GroupPreSetAccessPassword = this.HexTextBox();
+            this.B02GroupPreSetAccessPassword = this.HexTextBox(nameof(this.B02GroupPreSetAccessPassword));
             this.B02GroupPreSet = new GroupBox
             {
                 Content = Stack(this.B02GroupPreSetSelectCheckBox, this.B02GroupPreSetSelectBitAddress, this.B02GroupPreSetSelectBitLength,
@@ -428,8 +428,8 @@ namespace RFID.Utility
             // Like the other read-control combos, this one responds only when its drop-down
             // closes.
             readMemBankCombo.DropDownClosed += this.OnB02GroupPreSetReadMemBankDownClosed;
-            this.B02GroupPreSetReadAddress = this.HexTextBox();
-            this.B02GroupPreSetReadLength = this.HexTextBox();
+            this.B02GroupPreSetReadAddress = this.HexTextBox(nameof(this.B02GroupPreSetReadAddress));
+            this.B02GroupPreSetReadLength = this.HexTextBox(nameof(this.B02GroupPreSetReadLength));
             this.B02GroupPreSetURepeat = new CheckBox();
             this.B02GroupUButton = new Button();
             this.B02GroupUButton.Click += this.OnB02GroupUButtonClick;
@@ -495,7 +495,7 @@ namespace RFID.Utility
             this.B03GroupLEDFlash.Inlines.Add(ledFlashLink);
             this.B03GroupB03GroupLEDFlashPop = new System.Windows.Controls.Primitives.Popup();
 
-            this.B03GroupTagWindowTime = this.HexTextBox();
+            this.B03GroupTagWindowTime = this.HexTextBox(nameof(this.B03GroupTagWindowTime));
 
             var battAlarmLink = new Underline();
             battAlarmLink.MouseMove += this.OnB03GroupLowBattAlarmandTempMouseMove;
@@ -571,14 +571,14 @@ namespace RFID.Utility
             this.B04CheckBoxASW8.Unchecked += this.OnB04CheckBoxAntenna08UnChecked;
 
             // Run counts use decimal boxes, while read address and length use hex boxes.
-            this.B04Antenna1RunTimes = this.DecTextBox();
-            this.B04Antenna2RunTimes = this.DecTextBox();
-            this.B04Antenna3RunTimes = this.DecTextBox();
-            this.B04Antenna4RunTimes = this.DecTextBox();
-            this.B04Antenna5RunTimes = this.DecTextBox();
-            this.B04Antenna6RunTimes = this.DecTextBox();
-            this.B04Antenna7RunTimes = this.DecTextBox();
-            this.B04Antenna8RunTimes = this.DecTextBox();
+            this.B04Antenna1RunTimes = this.DecTextBox(nameof(this.B04Antenna1RunTimes));
+            this.B04Antenna2RunTimes = this.DecTextBox(nameof(this.B04Antenna2RunTimes));
+            this.B04Antenna3RunTimes = this.DecTextBox(nameof(this.B04Antenna3RunTimes));
+            this.B04Antenna4RunTimes = this.DecTextBox(nameof(this.B04Antenna4RunTimes));
+            this.B04Antenna5RunTimes = this.DecTextBox(nameof(this.B04Antenna5RunTimes));
+            this.B04Antenna6RunTimes = this.DecTextBox(nameof(this.B04Antenna6RunTimes));
+            this.B04Antenna7RunTimes = this.DecTextBox(nameof(this.B04Antenna7RunTimes));
+            this.B04Antenna8RunTimes = this.DecTextBox(nameof(this.B04Antenna8RunTimes));
             // Stack returns a StackPanel, so the panel can be kept in the field directly.
             // MouseMove on the panel fires while the pointer is over any of the eight run-count
             // boxes. That lets one pair of handlers drive the single shared popup for the whole
@@ -590,7 +590,7 @@ namespace RFID.Utility
             this.B04AntennaGroupRunTimes.MouseLeave += this.B04AntennaGroupRunTimesMouseLeave;
             this.B04AntennaGroupRunTimesPop = new System.Windows.Controls.Primitives.Popup();
 
-            this.B04AntennaLoopTimes = this.DecTextBox();
+            this.B04AntennaLoopTimes = this.DecTextBox(nameof(this.B04AntennaLoopTimes));
             this.B04AntennaLoopTimes.MouseMove += this.B04AntennaLoopTimesMouseMove;
             this.B04AntennaLoopTimes.MouseLeave += this.B04AntennaLoopTimesMouseLeave;
             this.B04AntennaLoopTimesPop = new System.Windows.Controls.Primitives.Popup();
@@ -607,8 +607,8 @@ namespace RFID.Utility
             var readMemBankCombo = new ComboBox();
             // The page 4 read combo responds only to DropDownClosed, like the page 2 one.
             readMemBankCombo.DropDownClosed += this.OnB04GroupPreSetReadMemBankDownClosed;
-            this.B04GroupPreSetReadAddress = this.HexTextBox();
-            this.B04GroupPreSetReadLength = this.HexTextBox();
+            this.B04GroupPreSetReadAddress = this.HexTextBox(nameof(this.B04GroupPreSetReadAddress));
+            this.B04GroupPreSetReadLength = this.HexTextBox(nameof(this.B04GroupPreSetReadLength));
             this.B04GroupReadCtrl = new GroupBox
             {
                 Content = Stack(readMemBankCombo, this.B04GroupPreSetReadAddress, this.B04GroupPreSetReadLength)
@@ -653,9 +653,10 @@ namespace RFID.Utility
         /// <summary>
         /// Creates a text box that accepts hexadecimal input.
         /// </summary>
-        private TextBox HexTextBox()
+        private TextBox HexTextBox(string name)
         {
-            var textBox = new TextBox();
+            // The validation handlers switch on the box's Name and key ValidationState by it.
+            var textBox = new TextBox { Name = name };
             // PreviewKeyDown runs before the key changes the text, so this is the point where a
             // keystroke can be rejected. KeyUp runs after the text has changed, so it only sees
             // the result.
@@ -669,9 +670,10 @@ namespace RFID.Utility
         /// <summary>
         /// Creates a text box that accepts decimal input.
         /// </summary>
-        private TextBox DecTextBox()
+        private TextBox DecTextBox(string name)
         {
-            var textBox = new TextBox();
+            // The validation handlers switch on the box's Name and key ValidationState by it.
+            var textBox = new TextBox { Name = name };
             // Same event wiring as HexTextBox, but with the Dec key handlers. LostFocus and
             // GotFocus are shared with the hex boxes.
             textBox.PreviewKeyDown += this.TextBoxPreviewKeyDownDecValidation;
