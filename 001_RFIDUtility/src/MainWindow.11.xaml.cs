@@ -8,6 +8,7 @@ using System.Threading;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Interop;
 using System.Windows.Documents;
 using System.Windows.Threading;
@@ -693,6 +694,26 @@ namespace RFID.Utility
             var comboBox = new ComboBox();
             comboBox.DropDownClosed += this.OnB01GroupLockComboBoxDownClosed;
             return comboBox;
+        }
+
+        /// <summary>
+        /// Binds a property of the element to the view-model member named by path (the window's
+        /// DataContext), two-way and updated on every change.
+        /// </summary>
+        private static T Bind<T>(T element, DependencyProperty property, string path) where T : DependencyObject
+        {
+            BindingOperations.SetBinding(element, property,
+                new Binding(path) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            return element;
+        }
+
+        /// <summary>
+        /// Shows the resource string named by key, and follows CulturesHelper.ChangeCulture.
+        /// </summary>
+        private static T Caption<T>(T element, DependencyProperty property, string key) where T : DependencyObject
+        {
+            BindingOperations.SetBinding(element, property, new Binding(key) { Source = CulturesHelper.ResourceProvider });
+            return element;
         }
 
         /// <summary>
