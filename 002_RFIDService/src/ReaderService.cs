@@ -940,9 +940,10 @@ namespace RFID.Service
         }
 
         /// <summary>
-        /// Identifies which connection interface is in use.
+        /// Identifies which connection interface is in use; the program also names each one by an
+        /// alias (none: NONE/IDLE, serial: RS232/UART/_COM, network: LAN/ETHERNET).
         /// </summary>
-        public enum ConnectType { DEFAULT, COM, USB, NET }
+        public enum ConnectType { DEFAULT, COM, USB, NET, NONE = DEFAULT, IDLE = DEFAULT, RS232 = COM, UART = COM, _COM = COM, LAN = NET, ETHERNET = NET }
     }
 }
 
@@ -1170,6 +1171,7 @@ namespace RFID.Service.Interface.USB
             // underneath it.
             System.Threading.SpinWait.SpinUntil(() => false, 100);
             NativeMethods.CloseHandle(Handle);
+            IsOpen = false;
         }
 
         /// <summary>
@@ -1177,7 +1179,7 @@ namespace RFID.Service.Interface.USB
         /// </summary>
         /// <param name="data">byte array資料</param>
         /// <param name="t"></param>
-        public void Send(byte[] data, Module.CommandType t)
+        public void Send(byte[] data, Module.CommandType t = Module.CommandType.Normal)
         {
             // Restarts the receive thread if a write or read error stopped it; without this,
             // replies to this send would never be collected.
@@ -1193,7 +1195,7 @@ namespace RFID.Service.Interface.USB
             {
                 HidSendReport.ReportId = ReportId;
                 // Set per send so the receive thread decides whether to assemble text lines
-                // (Normal) or report AA frames as deprecated.
+                // (Normal, ActualCommand) or report AA frames as deprecated.
                 CommandType = t;
                 // Cleared before each chunk so Receive only sees a reply that arrives after this
                 // send.
@@ -1452,7 +1454,8 @@ namespace RFID.Service.Interface.USB
                     // A zero-byte read produces no event and the loop simply reads again.
                     if (t.Result != 0)
                     {
-                        if (CommandType == Module.CommandType.Normal)
+                        // A typed command (ActualCommand) is answered with text lines, as Normal.
+                        if (CommandType == Module.CommandType.Normal || CommandType == Module.CommandType.ActualCommand)
                         {
                             if (USBDataReceiveEvent != null)
                                 DoCombine(buffer, 1, buffer.Length - 1);

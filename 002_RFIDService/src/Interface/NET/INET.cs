@@ -63,7 +63,7 @@ namespace RFID.Service.Interface.NET
 			return !(ClientSocket.Poll(1000, SelectMode.SelectRead) && (ClientSocket.Available == 0));
 		}
 
-		public void Send(byte[] sb, Module.CommandType t)
+		public void Send(byte[] sb, Module.CommandType t = Module.CommandType.Normal)
 		{
 			if (!IsConnected())
 				throw new Exception("SocketException: Destination socket is not connected.");
@@ -146,7 +146,9 @@ namespace RFID.Service.Interface.NET
 		{
 			IsNetReceiveEnd = true;
 			// Join waits for the loop to see the flag, up to about 2 ms plus any running Receive.
-			if (ClientSocketThread != null)
+			// From a handler on the receive thread there is nothing to wait for: the loop ends
+			// once the handler returns.
+			if (ClientSocketThread != null && ClientSocketThread != Thread.CurrentThread)
 				ClientSocketThread.Join();
 			if (ClientSocket.Connected)
 			{
@@ -166,7 +168,8 @@ namespace RFID.Service.Interface.NET
 				{
 					if (ClientSocket.Available > 0)
 					{
-						if (CommandType == Module.CommandType.Normal)
+						// A typed command (ActualCommand) is answered with text lines, as Normal.
+						if (CommandType == Module.CommandType.Normal || CommandType == Module.CommandType.ActualCommand)
 						{
 							length = ClientSocket.Receive(data);
 							DoCombine(data, length);
@@ -182,6 +185,9 @@ namespace RFID.Service.Interface.NET
 							NetReceive = Format.BytesToHexString(data);
 						}
 					}
+					// Readable with nothing to read means the peer closed the connection.
+					else if (!IsConnected())
+						throw new SocketException((int)SocketError.ConnectionReset);
 				}
 				catch (SocketException Ex)
 				{
@@ -233,7 +239,7 @@ namespace RFID.Service.Interface.NET
 			if (disposing)
 			{
 				IsNetReceiveEnd = true;
-				if (ClientSocketThread != null)
+				if (ClientSocketThread != null && ClientSocketThread != Thread.CurrentThread)
 					ClientSocketThread.Join();
 				if (ClientSocket.Connected)
 				{

@@ -31,7 +31,8 @@ namespace RFID.Service.Interface.USB
 		{
 			// Only the path and guid come from enumeration; DGuid and Description stay at their
 			// defaults here.
-			return EnumerateDevices(guid).Select(x => new IUSB(x.Path, x.DGuid, x.Description));
+			// Entries whose detail call failed have no path and can't be opened, so they are left out.
+			return EnumerateDevices(guid).Where(x => x.Path != null).Select(x => new IUSB(x.Path, x.DGuid, x.Description));
 		}
 
 		private static IEnumerable<DeviceInfo> EnumerateDevices(System.Guid guid)
@@ -58,7 +59,7 @@ namespace RFID.Service.Interface.USB
 				// expected.
 				NativeMethods.SetupDiGetDeviceInterfaceDetailBuffer(hDevInfo, ref spDid, System.IntPtr.Zero, 0, ref nRequiredSize, System.IntPtr.Zero);
 
-				// A failed detail call still adds an entry, with a null path.
+				// A failed detail call still adds an entry, with a null path (Enumerate skips it).
 				string strDP = NativeMethods.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref spDid, ref spDidd, nRequiredSize, ref nRequiredSize, System.IntPtr.Zero) ? spDidd.DevicePath : null;
 
 				gDeviceList.Add(new DeviceInfo { Path = strDP });
