@@ -21,15 +21,9 @@ using System.Windows.Markup;
 using RFID.Service;
 using RFID.Service.Module;
 using RFID.Utility.VM;
-using RFID.Utility.IClass;
 
 using log4net;
-using CommandGroup = RFID.Service.Module.ReaderModel.CommandGroup;
 using CommandType = RFID.Service.Module.CommandType;
-using BankType = RFID.Service.Module.BankType;
-using SessionType = RFID.Service.Module.SessionType;
-using TargetType = RFID.Service.Module.TargetType;
-using SelectedState = RFID.Service.Module.SelectedState;
 using CheckBox = System.Windows.Controls.CheckBox;
 using TextBox = System.Windows.Controls.TextBox;
 using ComboBox = System.Windows.Controls.ComboBox;
@@ -165,9 +159,9 @@ namespace RFID.Utility
 
         private void OnB04CheckBoxRawLogChecked(object sender, RoutedEventArgs e)
         {
-            // Configure once per log kind. Both loggers are fetched by the MainWindow type, so
-            // they refer to the same named log4net logger. Where output goes depends on whichever
-            // config file was loaded last.
+            // Configure once per log kind. The raw logger is named by the MainWindow type and the
+            // summary logger "FragmentSummaryLogger"; each config file sets up only its own
+            // logger, and the second file merges into the first, so each log keeps its own file.
             if (RawLogger == null)
             {
                 RawLogger = LogManager.GetLogger(typeof(MainWindow));
@@ -178,7 +172,7 @@ namespace RFID.Utility
         {
             if(FragmentSummaryLogger == null)
             {
-                FragmentSummaryLogger = LogManager.GetLogger(typeof(MainWindow));
+                FragmentSummaryLogger = LogManager.GetLogger("FragmentSummaryLogger");
                 log4net.Config.XmlConfigurator.Configure(new FileInfo("./log4netFragmentSummary.config"));
             }
         }

@@ -17,7 +17,7 @@ namespace RFID.Utility
     using System.Windows.Input;
     using System.Windows.Threading;
     
-    public partial class MainWindow : System.Windows.Window, System.IDisposable, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    public partial class MainWindow : System.Windows.Window, System.IDisposable
     {
         #region privated methods
         /// <summary>
@@ -105,7 +105,7 @@ namespace RFID.Utility
                           // dialog closes, so a dropped link does not lose the user's edits.
                           if (_EditCommandDialog != null && _EditCommandDialog.IsActive)
                           {
-                              B02Item02Commands = _EditCommandDialog.GetSequences();
+                              B02Item02ListBox.ItemsSource = B02Item02Commands = _EditCommandDialog.GetSequences();
                               B02Item02ListBox.Items.Refresh(); // 更新
                               _EditCommandDialog.Close();
                           }

@@ -8,12 +8,10 @@ using log4net.Appender;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
-using RFID.Utility.IClass;
 using RFID.Utility.ViewModel;
 using RFID.Utility.Properties;
 using Reader = RFID.Service.ReaderService;
 using RFID.Service;
-using RFID.Service.Interface;
 using RFID.Service.Interface.COM;
 using RFID.Service.Interface.NET;
 using RFID.Service.Interface.USB;
@@ -571,6 +569,7 @@ namespace RFID.Utility
                             break;
                         case Reader.ConnectType.NET:
                             _ConnectType = Reader.ConnectType.NET;
+                            ReaderService = _ConnectDialog.GetService();
                             _INet = _ConnectDialog.GetINET();
                             _NetTCPDataHandler = DoReceiveDataWork;
                             _INet.NetTCPDataReceiveEvent += _NetTCPDataHandler;
@@ -583,6 +582,7 @@ namespace RFID.Utility
                             break;
                         case Reader.ConnectType.USB:
                             _ConnectType = Reader.ConnectType.USB;
+                            ReaderService = _ConnectDialog.GetService();
                             _IUSB = _ConnectDialog.GetIUSB();
                             _USBDataHandler = DoReceiveDataWork;
                             _IUSB.USBDataReceiveEvent += _USBDataHandler;
@@ -646,10 +646,10 @@ namespace RFID.Utility
             switch (_ConnectType)
             {
                 // With no connection type chosen yet, the serial link is the one checked and
-                // closed.
+                // closed, if one was ever opened.
                 case Reader.ConnectType.NONE:
                 case Reader.ConnectType.COM:
-                    if (_ICOM.IsOpen())
+                    if (_ICOM != null && _ICOM.IsOpen())
                         _ICOM.Close();
                     break;
                 case Reader.ConnectType.USB:

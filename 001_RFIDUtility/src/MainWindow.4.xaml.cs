@@ -1,8 +1,6 @@
 using log4net;
 using Microsoft.Win32;
 using RFID.Service;
-using RFID.Table;
-using RFID.TableAdapters;
 using System;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
@@ -322,6 +320,7 @@ namespace RFID.Utility
                 }
                 catch (Exception Up)
                 {
+                    IsReceiveDataWork = false;
                     MessageShow(Up.Message, true);
                     return false;
                 }
@@ -410,8 +409,7 @@ namespace RFID.Utility
 
         /// <summary>
         /// This sends Select (T) and polls for up to 512 × 4 ms, which is about 2048 ms, until the
-        /// receive handler clears IsReceiveDataWork. A timeout returns false but leaves the flag
-        /// set.
+        /// receive handler clears IsReceiveDataWork. A timeout clears the flag and returns false.
         /// </summary>
         private bool DoB01SelectWork(CommandStates cs)
         {
@@ -430,6 +428,7 @@ namespace RFID.Utility
 
                     if (Retry >= 512)
                     {
+                        IsReceiveDataWork = false;
                         success = false;
                         break;
                     }
@@ -526,8 +525,6 @@ namespace RFID.Utility
         {
             int Retry = 0;
 
-            // This variant does not clear IsReceiveDataWork on a Select timeout or a Q timeout. A
-            // stuck flag makes later DoB01SendWork calls return false.
             if (!DoB01SelectWork(CommandStates.SELECT))
             {
                 MessageShow((Culture.IetfLanguageTag == "en-US") ? "Select(T) command timeout(2048ms) or parameter error." : "Select(T)指令超時(2048ms)或參數錯誤。", true);
@@ -543,6 +540,7 @@ namespace RFID.Utility
 
                     if (Retry >= 512)
                     {
+                        IsReceiveDataWork = false;
                         MessageShow((Culture.IetfLanguageTag == "en-US") ? "Q command timeout(2048ms)." : "Q指令超時(2048ms)", true);
                         break;
                     }
@@ -665,6 +663,7 @@ namespace RFID.Utility
 
                     if (Retry >= 512)
                     {
+                        IsReceiveDataWork = false;
                         MessageShow((Culture.IetfLanguageTag == "en-US") ? "TID command timeout(2048ms)." : "TID指令超時(2048ms)", true);
                         break;
                     }
@@ -681,8 +680,7 @@ namespace RFID.Utility
         {
             int Retry = 0;
 
-            // The TID flow with only Select runs no password step. A Select timeout leaves the
-            // flag as DoB01SelectWork left it.
+            // The TID flow with only Select runs no password step.
             if (!DoB01SelectWork(CommandStates.SELECT))
             {
                 MessageShow((Culture.IetfLanguageTag == "en-US") ? "Select(T) command timeout(2048ms) or parameter error." : "Select(T)指令超時(2048ms)或參數錯誤。", true);
@@ -698,6 +696,7 @@ namespace RFID.Utility
 
                     if (Retry >= 512)
                     {
+                        IsReceiveDataWork = false;
                         MessageShow((Culture.IetfLanguageTag == "en-US") ? "TID command timeout(2048ms)." : "TID指令超時(2048ms)", true);
                         break;
                     }
@@ -739,6 +738,7 @@ namespace RFID.Utility
 
                     if (Retry >= 512)
                     {
+                        IsReceiveDataWork = false;
                         MessageShow((Culture.IetfLanguageTag == "en-US") ? "TID command timeout(2048ms)." : "TID指令超時(2048ms)", true);
                         break;
                     }
@@ -763,7 +763,7 @@ namespace RFID.Utility
                     if (Retry >= 512)
                     {
                         IsReceiveDataWork = false;
-                        MessageShow((Culture.IetfLanguageTag == "en-US") ? "Q command timeout(2048ms)." : "Q指令超時(2048ms)", true);
+                        MessageShow((Culture.IetfLanguageTag == "en-US") ? "TID command timeout(2048ms)." : "TID指令超時(2048ms)", true);
                         break;
                     }
                 }
@@ -798,8 +798,6 @@ namespace RFID.Utility
                 // validated on the UI thread before the worker starts.
                 if (this.VM.B01GroupPreSetSelectCheckBoxIsChecked)
                 {
-                    // If the Select check fails, IsRunning is not reset here, so the button stays
-                    // locked.
                     if (DoB01SelectInfoCheck())
                     {
                         if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
@@ -827,6 +825,7 @@ namespace RFID.Utility
                             SettingThread.Start();
                         }
                     }
+                    else IsRunning = false;
                 }
                 else
                 {
@@ -899,6 +898,7 @@ namespace RFID.Utility
                             
                         }
                     }
+                    else IsRunning = false;
                 }
                 else
                 {

@@ -277,6 +277,12 @@ namespace RFID.Utility
                     B01GroupRWTextBoxLength.Text = "2";
                     break;
             }
+            // The presets are valid values; the cleared fields of index 4 must be entered before
+            // a read or write is accepted (as OnB04GroupPreSetReadMemBankDownClosed does).
+            if ((sender as ComboBox).SelectedIndex == 4)
+                this.ValidationState["B01GroupRWTextBoxAddress"] = this.ValidationState["B01GroupRWTextBoxLength"] = ValidationStates.DEFAULF;
+            else
+                this.ValidationState["B01GroupRWTextBoxAddress"] = this.ValidationState["B01GroupRWTextBoxLength"] = ValidationStates.OK;
         }
         // OnClick Write
         private void OnB01GroupRWButtonWriteClick(object sender, RoutedEventArgs e)
@@ -388,6 +394,7 @@ namespace RFID.Utility
                             this.SettingThread.Start();
                         }
                     }
+                    else this.IsRunning = false;
                 }
                 else
                 {
@@ -482,6 +489,7 @@ namespace RFID.Utility
                             this.SettingThread.Start();
                         }
                     }
+                    else this.IsRunning = false;
                 }
                 else
                 {
@@ -789,6 +797,7 @@ namespace RFID.Utility
                             this.SettingThread.Start();
                         }
                     }
+                    else this.IsRunning = false;
                 }
                 else
                 {

@@ -3,10 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Collections.Generic;
 using System.IO.Ports;
-using System.Management;
 using System.Windows.Controls;
 using System.Threading;
-using System.Windows.Forms;
 
 
 using System.Windows.Media;
@@ -14,24 +12,20 @@ using System.Collections.ObjectModel;
 
 using RFID;
 using RFID.Service;
-using ReaderService;
 using RFID.Utility.VM;
-using RFID.Utility.IClass;
 
 
-using Log = RFID.Service.Logger;
 using Culture = System.Globalization.CultureInfo;
 using ICulture = System.IFormatProvider;
 
 using log4net;
-using RFID_DataOperationInterface;
 
 namespace RFID.Utility
 {
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow : Window, IDisposable, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    public partial class MainWindow : Window, IDisposable
     {
         #region B01
 
@@ -308,6 +302,7 @@ namespace RFID.Utility
                             SettingThread.Start();
                         }
                     }
+                    else IsRunning = false;
                 }
                 else
                 {
@@ -553,9 +548,9 @@ namespace RFID.Utility
                 }
                 catch (Exception ex)
                 {
-                    // A send failure is shown to the user but leaves IsReceiveDataWork set to
-                    // true. A later send will then return false until something else clears the
-                    // flag.
+                    // A send failure is shown to the user and frees the command slot, since no
+                    // reply will come.
+                    IsReceiveDataWork = false;
                     MessageShow(ex.Message, false);
                     return false;
                 }
@@ -629,10 +624,10 @@ namespace RFID.Utility
             // mode they are kept and their CRC column gets a trailing " x".
             isCrcOk = Format.CRC16(Format.HexStringToBytes(epcString[0])) == 0x1D0F;
             if (!IsMenuRecordMode && !isCrcOk) return;
-            // When the read option is on and not in record mode, a reply whose second field is
-            // shorter than two chars is ignored. This assumes the reply has a second field at all.
+            // When the read option is on and not in record mode, a reply without a second field,
+            // or whose second field is shorter than two chars, is ignored.
             if (!IsMenuRecordMode && this.VM.B02GroupReadCtrlCheckBoxIsChecked)
-                if (!(epcString[1].Length > 1)) return;
+                if (epcString.Length < 2 || !(epcString[1].Length > 1)) return;
 
             // Rows are built only when the first field is longer than 8 hex chars, i.e. more than
             // PC (4) plus CRC16 (4). Example: "3000AABB1D2C" has 12 chars, giving PC "3000", EPC
@@ -764,8 +759,9 @@ namespace RFID.Utility
                     cnt++;
                     if (cnt >= 512)
                     {
-                        // On timeout the receive flag is left set, unlike the other wait loops.
-                        // The caller's failure path decides what happens next.
+                        // On timeout the pending command is given up; the caller's failure path
+                        // decides what happens next.
+                        IsReceiveDataWork = false;
                         isWait = false;
                         break;
                     }
@@ -800,12 +796,15 @@ namespace RFID.Utility
                     {
                         Thread.Sleep(4);
                         cnt++;
-                        // This loop waits 100 polls at 4 ms, about 400 ms, even though the message
-                        // quotes 2048 ms. On timeout it returns without restoring the button and
-                        // control state that the Select-failure path restores.
-                        if (cnt >= 100)
+                        // P reply limit: 512 × 4 ms = 2048 ms. On timeout the page is given back
+                        // as on the Select-failure path.
+                        if (cnt >= 512)
                         {
                             IsReceiveDataWork = false;
+                            IsB02Repeat = false;
+                            UIControlStatus(UITempControPackets, false);
+                            UIControlStatus(UIControPackets, true);
+                            this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Access(P) command timeout(2048ms)." : "Access(P)指令超時(2048ms)", true);
                             return;
                         }
@@ -851,6 +850,8 @@ namespace RFID.Utility
                         cnt++;
                         if (cnt >= 300)
                         {
+                            IsB02ThreadRunCtrl = false;
+                            IsReceiveDataWork = false;
                             IsB02Repeat = false;
                             UIControlStatus(UITempControPackets, false);
                             UIControlStatus(UIControPackets, true);

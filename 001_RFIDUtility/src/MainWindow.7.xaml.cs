@@ -98,6 +98,7 @@ namespace RFID.Utility
                             // Clearing IsB02ThreadRunCtrl ends the outer loop once this break
                             // leaves the wait.
                             IsB02ThreadRunCtrl = false;
+                            IsReceiveDataWork = false;
                             IsB02Repeat = false;
                             UIControlStatus(UITempControPackets, false);
                             UIControlStatus(UIControPackets, true);
@@ -183,6 +184,7 @@ namespace RFID.Utility
                         if (delay >= 300)
                         {
                             IsB02ThreadRunCtrl = false;
+                            IsReceiveDataWork = false;
                             IsB02Repeat = false;
                             UIControlStatus(UITempControPackets, false);
                             UIControlStatus(UIControPackets, true);
@@ -245,6 +247,7 @@ namespace RFID.Utility
                         if (delay >= 750)
                         {
                             IsB02ThreadRunCtrl = false;
+                            IsReceiveDataWork = false;
                             IsB02Repeat = false;
                             UIControlStatus(UITempControPackets, false);
                             UIControlStatus(UIControPackets, true);
@@ -333,6 +336,7 @@ namespace RFID.Utility
                     if (delay >= 300)
                     {
                         IsB02ThreadRunCtrl = false;
+                        IsReceiveDataWork = false;
                         IsB02Repeat = false;
                         UIControlStatus(UITempControPackets, false);
                         UIControlStatus(UIControPackets, true);
@@ -400,6 +404,7 @@ namespace RFID.Utility
                     if (delay >= 300)
                     {
                         IsB02ThreadRunCtrl = false;
+                        IsReceiveDataWork = false;
                         IsB02Repeat = false;
                         UIControlStatus(UITempControPackets, false);
                         UIControlStatus(UIControPackets, true);
@@ -480,6 +485,7 @@ namespace RFID.Utility
                     if (delay >= 300)
                     {
                         IsB02ThreadRunCtrl = false;
+                        IsReceiveDataWork = false;
                         IsB02Repeat = false;
                         UIControlStatus(UITempControPackets, false);
                         UIControlStatus(UIControPackets, true);
@@ -540,8 +546,6 @@ namespace RFID.Utility
                     {
                         IsB02ThreadRunCtrl = false;
                         IsB02Repeat = false;
-                        // Only this U timeout also clears IsReceiveDataWork. The other U timeouts
-                        // leave it as it was when the wait was abandoned.
                         IsReceiveDataWork = false;
                         UIControlStatus(UITempControPackets, false);
                         UIControlStatus(UIControPackets, true);
@@ -589,6 +593,10 @@ namespace RFID.Utility
                         {
                             IsReceiveDataWork = false;
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Access(P) command timeout(2048ms)." : "Access(P)指令超時(2048ms)", true);
+                            IsB02Repeat = false;
+                            UIControlStatus(UITempControPackets, false);
+                            UIControlStatus(UIControPackets, true);
+                            this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                             // A P timeout here returns from the method, so no read is sent on this
                             // pass and the loop ends.
                             return;
@@ -626,6 +634,7 @@ namespace RFID.Utility
                         {
                             // Clearing IsB02ThreadRunCtrl ends the outer loop after this break.
                             IsB02ThreadRunCtrl = false;
+                            IsReceiveDataWork = false;
                             IsB02Repeat = false;
                             UIControlStatus(UITempControPackets, false);
                             UIControlStatus(UIControPackets, true);
@@ -683,6 +692,7 @@ namespace RFID.Utility
                         if (delay >= 512)
                         {
                             IsB02ThreadRunCtrl = false;
+                            IsReceiveDataWork = false;
                             IsB02Repeat = false;
                             UIControlStatus(UITempControPackets, false);
                             UIControlStatus(UIControPackets, true);
@@ -719,6 +729,10 @@ namespace RFID.Utility
                         {
                             IsReceiveDataWork = false;
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Access(P) command timeout(2048ms)." : "Access(P)指令超時(2048ms)", true);
+                            IsB02Repeat = false;
+                            UIControlStatus(UITempControPackets, false);
+                            UIControlStatus(UIControPackets, true);
+                            this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                             return;
                         }
                     }
@@ -749,6 +763,7 @@ namespace RFID.Utility
                         if (delay >= 512)
                         {
                             IsB02ThreadRunCtrl = false;
+                            IsReceiveDataWork = false;
                             IsB02Repeat = false;
                             UIControlStatus(UITempControPackets, false);
                             UIControlStatus(UIControPackets, true);
@@ -796,6 +811,7 @@ namespace RFID.Utility
                         if (delay >= 512)
                         {
                             IsB02ThreadRunCtrl = false;
+                            IsReceiveDataWork = false;
                             IsB02Repeat = false;
                             UIControlStatus(UITempControPackets, false);
                             UIControlStatus(UIControPackets, true);
@@ -866,11 +882,12 @@ namespace RFID.Utility
                 {
                     Thread.Sleep(4);
                     delay++;
-                    // In single mode a Q timeout only shows the message. Controls, button text and
-                    // repeat flags are left as they are, and the method goes on to clear
-                    // IsRunning.
+                    // In single mode a Q timeout frees the pending command and shows the message.
+                    // Controls, button text and repeat flags are left as they are, and the method
+                    // goes on to clear IsRunning.
                     if (delay >= 512)
                     {
+                        IsReceiveDataWork = false;
                         MessageShow(Culture.IetfLanguageTag == "en-US" ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
                         break;
                     }
@@ -920,6 +937,7 @@ namespace RFID.Utility
                     // Same fixed 2048 ms Q limit as above, with no reset on partial replies.
                     if (delay >= 512)
                     {
+                        IsReceiveDataWork = false;
                         MessageShow(Culture.IetfLanguageTag == "en-US" ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
                         break;
                     }

@@ -67,6 +67,9 @@ namespace RFID.Utility
 				this.VM.B02GroupPreSetReadLength = "2";
 				break;
 			}
+			// The range checks read the validation state, so it follows the preset values.
+			this.ValidationState["B02GroupPreSetReadAddress"] = this.VM.B02GroupPreSetReadAddress == string.Empty ? MainWindow.ValidationStates.DEFAULF : MainWindow.ValidationStates.OK;
+			this.ValidationState["B02GroupPreSetReadLength"] = this.VM.B02GroupPreSetReadLength == string.Empty ? MainWindow.ValidationStates.DEFAULF : MainWindow.ValidationStates.OK;
 		}
 
 		/// <summary>
@@ -517,6 +520,7 @@ namespace RFID.Utility
 					num++;
 					if (num >= 512)
 					{
+						this.IsReceiveDataWork = false;
 						this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
 						break;
 					}
@@ -581,6 +585,7 @@ namespace RFID.Utility
 					num++;
 					if (num >= 512)
 					{
+						this.IsReceiveDataWork = false;
 						this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
 						break;
 					}

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using RFID.Service;
-using RFID.Utility.IClass;
 using RFID.Utility.VM;
 using Timer = System.Timers.Timer;
 
@@ -13,26 +12,6 @@ namespace RFID.Utility
 {
     public partial class MainWindow
     {
-        /// <summary>
-        /// DoProcess holds one of these values, so the reply handler knows which kind of answer to
-        /// expect.
-        /// </summary>
-        private enum CommandStates
-        {
-            IDLE = 0,
-            B02_READ,
-            B02_WRITE,
-            B03_READ,
-            B03_WRITE,
-            B03_GET,
-            B03_SELECT,
-            CUSTOM_Param,
-            CUSTOM_Active,
-            CUSTOM_EM,
-            DIRECT_SEND
-            
-        }
-
         /// <summary>
         /// A drag starts only when the press lands on an item. Empty space in the list returns null
         /// and starts no drag.
@@ -93,7 +72,7 @@ namespace RFID.Utility
                 _EditCommandDialog.ShowDialog();
                 // The list is replaced only when the dialog is confirmed. The refresh runs either
                 // way, because EditCommandPassValuesEvent can already have changed single entries.
-                if (_EditCommandDialog.DialogResult == true) B02Item02Commands = _EditCommandDialog.GetSequences();
+                if (_EditCommandDialog.DialogResult == true) B02Item02ListBox.ItemsSource = B02Item02Commands = _EditCommandDialog.GetSequences();
                 B02Item02ListBox.Items.Refresh();
                 _EditCommandDialog.Close();
             }
@@ -147,9 +126,9 @@ namespace RFID.Utility
             if (_str.Length < 8) return;
             // Only keep the line when CRC16 over the first field yields 0x1D0F.
             if (Format.CRC16(Format.HexStringToBytes(arrayStr[0])) != 0x1D0F) return;
-            // The second field needs more than one character. Any "R" characters are removed
-            // before it is shown as tag data.
-            if (arrayStr[1].Length <= 1) return;
+            // The second field must exist and have more than one character. Any "R" characters
+            // are removed before it is shown as tag data.
+            if (arrayStr.Length < 2 || arrayStr[1].Length <= 1) return;
 
             var temp = new B03ListViewItem
             {

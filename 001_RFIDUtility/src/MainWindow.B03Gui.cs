@@ -421,7 +421,7 @@ namespace RFID.Utility
 
                 // Polling buttons are disabled before the group worker starts.
                 B03PollingButton(false);
-                IsB03EMWork = false;
+                IsB03EMWork = true;
 
                 B03Thread = new Thread(DoB03TagLEDFlashWork)
                 {

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO.Ports;
@@ -7,11 +9,14 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
 using log4net;
+using RFID.Service;
 using RFID.Service.Interface.COM;
 using RFID.Service.Interface.NET;
 using RFID.Service.Interface.USB;
-using RFID.Utility.IClass;
+using RFID.Utility.Properties;
+using RFID.Utility.ViewModel;
 using RFID.Utility.VM;
 using Version = RFID.Service.Module.Version;
 
@@ -148,12 +153,12 @@ namespace RFID.Utility
         /// <summary>
         ///     [Raw Log]
         /// </summary>
-        private static readonly ILog RawLogger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static ILog RawLogger;
 
         /// <summary>
         ///     [Single Fragment Summary Log]
         /// </summary>
-        private static readonly ILog FragmentSummaryLogger = LogManager.GetLogger(@"FragmentSummaryLogger");
+        private static ILog FragmentSummaryLogger;
 
         #endregion Log
 
@@ -171,176 +176,473 @@ namespace RFID.Utility
 
         #endregion XML Access
 
-        #region Layout
+        #region Link and Dialogs
 
         /// <summary>
-        /// Title-bar and page-level controls. These fields are null until something assigns them,
-        /// so any code that runs before the window is built must not touch them.
+        ///     View model behind every binding of the window (its DataContext).
         /// </summary>
-        internal Border BorderTitle;
-        internal MenuItem MenuBugReport;
-        internal MenuItem MenuTagCount;
-        internal Button BorderSettingButton;
-        internal ComboBox BorderComboBoxCulture;
-        internal Button ButtonClose;
-        internal TabControl TabControlPage;
+        private MainWindowViewModel VM;
 
         /// <summary>
-        /// Controls for the B01 page. The tag-select, access-password, memory-bank and lock fields
-        /// here feed the single-command operations that use MaskField, ActionField and
-        /// SettingThread.
+        ///     Builds the reader commands; holds the open link (COM, NET or USB).
         /// </summary>
-        internal Border Border01;
-        internal GroupBox B01GroupPreSet;
-        internal TextBox B01GroupPreSetSelectBitAddress;
-        internal TextBox B01GroupPreSetSelectBitLength;
-        internal TextBox B01GroupPreSetSelectBitData;
-        internal TextBox B01GroupPreSetAccessPassword;
-        internal GroupBox B01GroupEPC;
-        internal Button B01GroupEPCButtonReadEPC;
-        internal TextBox B01GroupEPCTextBoxEPC;
-        internal Button B01GroupEPCButtonTID;
-        internal TextBox B01GroupEPCTextBoxTID;
-        internal TextBox B01GroupEPCTextBoxTIDLength;
-        internal GroupBox B01GroupReadWrite;
-        internal ComboBox B01GroupRWComboBoxMemBank;
-        internal TextBox B01GroupRWTextBoxAddress;
-        internal TextBox B01GroupRWTextBoxLength;
-        internal TextBox B01GroupRWTextBoxWrite;
-        internal GroupBox B01GroupLock;
-        /// <summary>
-        /// The five lock combo boxes below cover the kill password, access password, EPC, TID and
-        /// user banks. The mask and action boxes after them show the bit values held in MaskField
-        /// and ActionField.
-        /// </summary>
-        internal Grid B01GridLockMemoryBlock;
-        internal ComboBox B01ComboBoxLockKillPwd;
-        internal ComboBox B01ComboBoxLockAccessPwd;
-        internal ComboBox B01ComboBoxLockEPC;
-        internal ComboBox B01ComboBoxLockTID;
-        internal ComboBox B01ComboBoxLockUser;
-        internal TextBox B01GroupLockTextBoxMask;
-        internal TextBox B01GroupLockTextBoxAction;
-        internal GroupBox B01GroupKill;
-        internal Button B01ButtonKill;
-        internal TextBox B01TextBoxKillPassword;
-        internal GroupBox B01GroupGPIO;
-        internal Button B01GroupGPIOButtonGetConfiguration;
-        internal Button B01GroupGPIOButtonGetPort;
-        internal GroupBox B01GroupMsg;
-        internal ListBox B01GroupMsgListBox;
-        internal Grid B01GroupMsgPop;
-        internal TextBox B01GroupMsgTextBoxCustom;
-        internal Button B01GroupMsgButtonCustom;
+        private ReaderService ReaderService;
 
         /// <summary>
-        /// Controls for the B02 page. The four grid columns show PC, EPC, CRC16 and read data for
-        /// each tag record.
+        ///     Link type in use, or to offer first in the connect dialog.
         /// </summary>
-        internal Border Border02;
-        internal GroupBox B02GroupRecord;
-        internal GridViewColumn _B02PC;
-        internal GridViewColumn _B02EPC;
-        internal GridViewColumn _B02CRC16;
-        internal GridViewColumn _B02Read;
-        internal Button B02ButtonSave;
-        internal Popup B02SavePop;
-        internal Button B02ButtonClear;
-        internal TabControl B02TabControlItem;
-        internal TabItem B02Item01;
-        internal GroupBox B02GroupPreSet;
-        /// <summary>
-        /// The select and access check boxes sit beside the inputs they go with, so the address,
-        /// length, data and password boxes belong to those options.
-        /// </summary>
-        internal CheckBox B02GroupPreSetSelectCheckBox;
-        internal TextBox B02GroupPreSetSelectBitAddress;
-        internal TextBox B02GroupPreSetSelectBitLength;
-        internal TextBox B02GroupPreSetSelectBitData;
-        internal CheckBox B02GroupPreSetAccessCheckBox;
-        internal TextBox B02GroupPreSetAccessPassword;
-        internal GroupBox B02GroupReadCtrl;
-        internal TextBox B02GroupPreSetReadAddress;
-        internal TextBox B02GroupPreSetReadLength;
-        internal CheckBox B02GroupPreSetURepeat;
-        internal Button B02GroupUButton;
-        internal CheckBox B02GroupPreSetQRepeat;
-        internal Button B02GroupQButton;
-        /// <summary>
-        /// B02Item02ListBox is the second B02 tab and lists B02Item02Commands.
-        /// </summary>
-        internal TabItem B02Item02;
-        internal ListBox B02Item02ListBox;
-        internal GroupBox B02GroupMsg;
-        internal ListBox B02ListBox;
+        private ReaderService.ConnectType _ConnectType;
 
         /// <summary>
-        /// Controls for the B03 page, which runs on B03Thread.
+        ///     Baud rate of the serial link.
         /// </summary>
-        internal Border Border03;
-        internal TextBlock B03GroupLEDFlash;
-        internal Popup B03GroupB03GroupLEDFlashPop;
-        internal TextBox B03GroupTagWindowTime;
-        internal TextBlock B03GroupLowBattAlarmandTemp;
-        internal Popup B03GroupLowBattAlarmandTempPop;
-        internal Button B03GroupTagWindowButtonRun;
-        internal ListBox B03ListBox;
+        private RFID.Service.Module.BaudRate _BaudRate;
 
         /// <summary>
-        /// Controls for the B04 antenna inventory page.
+        ///     Connect dialog (link type, port, address or device).
         /// </summary>
-        internal Border Border04;
-        internal GroupBox B04GroupAntennaCtrl;
-        /// <summary>
-        /// The two radio buttons pick the antenna type, labelled 5 and 8.
-        /// </summary>
-        internal RadioButton B04AntennaType5;
-        internal RadioButton B04AntennaType8;
-        /// <summary>
-        /// Each ASW check box pairs by number with the run-times box of the same number below, so
-        /// ASW3 goes with B04Antenna3RunTimes. Keep the two sets the same length and order.
-        /// </summary>
-        internal CheckBox B04CheckBoxASW1;
-        internal CheckBox B04CheckBoxASW2;
-        internal CheckBox B04CheckBoxASW3;
-        internal CheckBox B04CheckBoxASW4;
-        internal CheckBox B04CheckBoxASW5;
-        internal CheckBox B04CheckBoxASW6;
-        internal CheckBox B04CheckBoxASW7;
-        internal CheckBox B04CheckBoxASW8;
-        internal StackPanel B04AntennaGroupRunTimes;
-        internal TextBox B04Antenna1RunTimes;
-        internal TextBox B04Antenna2RunTimes;
-        internal TextBox B04Antenna3RunTimes;
-        internal TextBox B04Antenna4RunTimes;
-        internal TextBox B04Antenna5RunTimes;
-        internal TextBox B04Antenna6RunTimes;
-        internal TextBox B04Antenna7RunTimes;
-        internal TextBox B04Antenna8RunTimes;
-        internal Popup B04AntennaGroupRunTimesPop;
-        /// <summary>
-        /// Each popup here sits next to the box it is named after.
-        /// </summary>
-        internal TextBox B04AntennaLoopTimes;
-        internal Popup B04AntennaLoopTimesPop;
-        internal GroupBox B04GroupReadCtrl;
-        internal TextBox B04GroupPreSetReadAddress;
-        internal TextBox B04GroupPreSetReadLength;
-        internal GroupBox B04GroupSlotQ;
-        internal TextBox B04AntennaLoopDelayTime;
-        internal Popup B04AntennaLoopDelayTimePop;
-        internal CheckBox B04AntennaRunRepeatCheckBox;
-        internal Button B04AntennaRunButton;
-        /// <summary>
-        /// The two log check boxes match the two loggers. The raw log goes to RawLogger and the
-        /// single summary log goes to FragmentSummaryLogger.
-        /// </summary>
-        internal CheckBox B04AntennaRawLogCheckBox;
-        internal CheckBox B04AntennaSingleSummaryLogCheckBox;
-        internal Button B04AntennaRunLogButton;
+        private ConnectDialog _ConnectDialog;
 
-        internal CheckBox BorderCheckBoxStatus;
+        /// <summary>
+        ///     Settings dialog (regulation, power, frequency, baud rate).
+        /// </summary>
+        private RegulationDialog _RegulationDialog;
 
-        #endregion Layout
+        /// <summary>
+        ///     Editor of one command of the B02 command list.
+        /// </summary>
+        private EditCommandDialog _EditCommandDialog;
+
+        /// <summary>
+        ///     Validation state of each input box, keyed by the box's Name.
+        /// </summary>
+        private Hashtable ValidationState;
+
+        /// <summary>
+        ///     Groups the connected module cannot use (see DoInfoWork).
+        /// </summary>
+        private List<UIControl> UIControPackets;
+
+        /// <summary>
+        ///     Groups locked while a run goes on; unlocked again when it ends.
+        /// </summary>
+        private List<UIControl> UITempControPackets;
+
+        /// <summary>
+        ///     Page shown (index of TabControlPage).
+        /// </summary>
+        private int TabCtrlIndex;
+
+        /// <summary>
+        ///     Set once Dispose has run.
+        /// </summary>
+        private bool disposedValue;
+
+        #endregion Link and Dialogs
+
+        #region Flags
+
+        /// <summary>
+        ///     A command was sent and its reply is awaited; cleared by the reply (link thread).
+        /// </summary>
+        private volatile bool IsReceiveDataWork;
+
+        /// <summary>
+        ///     A reply line of a U inventory came in.
+        /// </summary>
+        private volatile bool IsReceiveSubDataWork;
+
+        /// <summary>
+        ///     A page 1 command runs.
+        /// </summary>
+        private volatile bool IsRunning;
+
+        /// <summary>
+        ///     The next focus of a box shows the focus style.
+        /// </summary>
+        private bool IsFocus;
+
+        /// <summary>
+        ///     The B02 worker loop goes on while set.
+        /// </summary>
+        private volatile bool IsB02ThreadRunCtrl;
+
+        /// <summary>
+        ///     B02 U or Q repeats.
+        /// </summary>
+        private volatile bool IsB02Repeat;
+
+        /// <summary>
+        ///     B03 LED flash job runs.
+        /// </summary>
+        private volatile bool IsB03EMWork;
+
+        /// <summary>
+        ///     B03 battery alarm / temperature or voltage job runs.
+        /// </summary>
+        private volatile bool IsB03EMVoltTempWork;
+
+        /// <summary>
+        ///     The next message line carries a time stamp.
+        /// </summary>
+        private volatile bool IsDateTimeStamp;
+
+        /// <summary>
+        ///     Tag record debug mode (keeps CRC-failed tags).
+        /// </summary>
+        private bool IsMenuRecordMode;
+
+        /// <summary>
+        ///     GPIO pin check boxes set from a reply rather than by the user.
+        /// </summary>
+        private volatile bool IsGetGPIOPin10, IsGetGPIOPin11, IsGetGPIOPin14;
+
+        /// <summary>
+        ///     GPIO configuration check boxes set from a reply rather than by the user.
+        /// </summary>
+        private volatile bool IsGetGPIOConfiguration10, IsGetGPIOConfiguration11, IsGetGPIOConfiguration14;
+
+        /// <summary>
+        ///     B04 run started by its button.
+        /// </summary>
+        private bool IsOnB04BtnAntennaClick;
+
+        /// <summary>
+        ///     B04 antenna step runs.
+        /// </summary>
+        private bool IsB04BtnAntennaRun;
+
+        /// <summary>
+        ///     B04 repeated run has ended.
+        /// </summary>
+        private bool IsB04RepeatRunEnd;
+
+        /// <summary>
+        ///     B04 switches antenna, then runs.
+        /// </summary>
+        private bool IsB04ChangeAndRun;
+
+        /// <summary>
+        ///     The reader echoed the antenna pins asked for.
+        /// </summary>
+        private volatile bool IsB04AntennaSetPinWork;
+
+        #endregion Flags
+
+        #region Counters and Lists
+
+        /// <summary>
+        ///     Last GPIO configuration mask read from the reader.
+        /// </summary>
+        private int GPIOConfigurMask;
+
+        /// <summary>
+        ///     B02 runs of the command list.
+        /// </summary>
+        private int B02ListViewRunCount;
+
+        /// <summary>
+        ///     B02 tags read.
+        /// </summary>
+        private int B02ListViewTagCount;
+
+        /// <summary>
+        ///     B02 run time in seconds, summed over the runs.
+        /// </summary>
+        private double B02Item02CommandRunTimesCount;
+
+        /// <summary>
+        ///     B02 tags read, one entry per read.
+        /// </summary>
+        private List<string> B02ListViewList;
+
+        /// <summary>
+        ///     B02 command list: index of the command edited.
+        /// </summary>
+        private int B02Item02SelectIdx;
+
+        /// <summary>
+        ///     B02 command list: runs its commands one by one.
+        /// </summary>
+        private DispatcherTimer B02Item02Process;
+
+        /// <summary>
+        ///     B02 command list: list a drag started from.
+        /// </summary>
+        private ListBox DragSource;
+
+        /// <summary>
+        ///     B03 LED flash time in seconds.
+        /// </summary>
+        private int EMFlashTime;
+
+        /// <summary>
+        ///     B04 antennas chosen, one bit each (A1 = bit 0).
+        /// </summary>
+        private byte B04AntennaItems;
+
+        /// <summary>
+        ///     B04 antennas not yet run in this loop.
+        /// </summary>
+        private byte B04AntennaItemsTemp;
+
+        /// <summary>
+        ///     B04 antenna pins asked of the reader.
+        /// </summary>
+        private byte B04AntennaTempData;
+
+        /// <summary>
+        ///     B04 antenna type: 1 = five antennas, else eight.
+        /// </summary>
+        private int B04AntennaType;
+
+        /// <summary>
+        ///     B04 index of the antenna step running.
+        /// </summary>
+        private int B04AntennaRunIndex;
+
+        /// <summary>
+        ///     B04 loop number.
+        /// </summary>
+        private int B04AntennaLoopIndex;
+
+        /// <summary>
+        ///     B04 runs done on the antenna.
+        /// </summary>
+        private int B04AntennaRunCount;
+
+        /// <summary>
+        ///     B04 delay between loops, in ticks of B04ProcessDelay.
+        /// </summary>
+        private int B04AntennaDelayTimes;
+
+        /// <summary>
+        ///     B04 ticks of the delay gone.
+        /// </summary>
+        private int B04AntennaDelayTimesIdx;
+
+        /// <summary>
+        ///     B04 antenna steps of one loop.
+        /// </summary>
+        private List<CommandStates> B04ProcessItem;
+
+        /// <summary>
+        ///     B04 runs of each antenna step.
+        /// </summary>
+        private List<int> B04AntennaTargetRunTimes;
+
+        /// <summary>
+        ///     B04 tags read, one entry per read.
+        /// </summary>
+        private List<string> B04ListViewList;
+
+        /// <summary>
+        ///     B04 runs the antenna steps.
+        /// </summary>
+        private DispatcherTimer B04Process;
+
+        /// <summary>
+        ///     B04 waits between loops.
+        /// </summary>
+        private DispatcherTimer B04ProcessDelay;
+
+        /// <summary>
+        ///     B04 starts a run.
+        /// </summary>
+        private DispatcherTimer B04AntennaTestStart;
+
+        #endregion Counters and Lists
+
+        #region Constructor
+
+        /// <summary>
+        ///     Builds the window and its state; once the window is loaded the connect dialog opens.
+        /// </summary>
+        public MainWindow()
+        {
+            this.InitializeComponent();
+
+            this.VM = new MainWindowViewModel();
+            this.DataContext = this.VM;
+            this.ValidationState = new Hashtable();
+            this.Culture = Settings.Default.DefaultCulture;
+
+            this.UIControPackets = new List<UIControl>();
+            this.UITempControPackets = new List<UIControl>();
+            this.B02ListViewList = new List<string>();
+            this.B04ListViewList = new List<string>();
+            this.B04ProcessItem = new List<CommandStates>();
+            this.B04AntennaTargetRunTimes = new List<int>();
+            this.B02Item02Process = new DispatcherTimer();
+            this.B04AntennaTestStart = new DispatcherTimer();
+            this.B04Process = new DispatcherTimer();
+            this.B04ProcessDelay = new DispatcherTimer();
+
+            this.InitializeB01();
+            this.InitializeB02();
+            this.InitializeB04();
+            // Page 3 has no InitializeB03; its one box starts unchecked like the other empty boxes.
+            this.ValidationState["B03GroupTagWindowTime"] = ValidationStates.DEFAULF;
+
+            // No link yet: the window stays disabled until the connect dialog opens one.
+            this.BorderCheckBoxStatus.Tag = "False";
+            this._ConnectType = ReaderService.ConnectType.COM;
+            this._BaudRate = RFID.Service.Module.BaudRate.BR38400;
+            this._INetInfo = new INETInfo();
+            this.ReaderService = new ReaderService();
+            this.GroupStatusControl(GroupStatus.ALL, false);
+
+            // Window_Loaded (attached first) fixes the size; the dialog opens after the first layout.
+            this.Loaded += (sender, e) => this.Dispatcher.BeginInvoke(new Action(this.OpenConnectDialog));
+            this.Closed += (sender, e) => this.Dispose();
+        }
+
+        #endregion Constructor
+
+        #region Group Status
+
+        /// <summary>
+        ///     Applies a list of groups: with status true each group takes its Status (false =
+        ///     disabled), with status false the opposite, which undoes an earlier call with true.
+        ///     Runs on the window's thread; callable from any thread.
+        /// </summary>
+        /// <param name="groups">groups and their state</param>
+        /// <param name="status">true to apply, false to undo</param>
+        private void UIControlStatus(List<UIControl> groups, bool status)
+        {
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                foreach (UIControl control in groups)
+                {
+                    this.SetGroupEnabled(control.Group, control.Status == status);
+                }
+            }));
+        }
+
+        /// <summary>
+        ///     Enables or disables one group (ALL: the four pages, the settings button and every
+        ///     group within them). Runs on the window's thread; callable from any thread.
+        /// </summary>
+        /// <param name="group">group</param>
+        /// <param name="status">true to enable</param>
+        private void GroupStatusControl(GroupStatus group, bool status)
+        {
+            this.Dispatcher.Invoke(new Action(() => this.SetGroupEnabled(group, status)));
+        }
+
+        private void SetGroupEnabled(GroupStatus group, bool isEnabled)
+        {
+            foreach (UIElement element in this.GroupElements(group))
+            {
+                element.IsEnabled = isEnabled;
+            }
+        }
+
+        /// <summary>
+        ///     The controls of a group. ALL leaves out the page radios, the culture and the link
+        ///     status, so that a window without a link can still switch page and language and open
+        ///     the connect menu.
+        /// </summary>
+        private List<UIElement> GroupElements(GroupStatus group)
+        {
+            switch (group)
+            {
+                case GroupStatus.ALL:
+                    var all = new List<UIElement> { this.Border01, this.Border02, this.Border03, this.Border04 };
+                    foreach (GroupStatus each in Enum.GetValues(typeof(GroupStatus)))
+                    {
+                        if (each != GroupStatus.ALL && each != GroupStatus.BORDER_PAGES && each != GroupStatus.BORDER_CULTURE && each != GroupStatus.BORDER_LIGHT)
+                            all.AddRange(this.GroupElements(each));
+                    }
+                    return all;
+                case GroupStatus.BORDER_PAGES:
+                    return new List<UIElement> { this.BorderTitlePages };
+                case GroupStatus.BORDER_CULTURE:
+                    return new List<UIElement> { this.BorderComboBoxCulture };
+                case GroupStatus.BORDER_LIGHT:
+                    return new List<UIElement> { this.BorderCheckBoxStatus };
+                case GroupStatus.BORDER_SET:
+                    return new List<UIElement> { this.BorderSettingButton };
+                case GroupStatus.GB01PRESET_SELECT:
+                    return new List<UIElement> { this.B01GroupPreSet };
+                case GroupStatus.GB01GPIO:
+                    return new List<UIElement> { this.B01GroupGPIO };
+                case GroupStatus.GB01MSG:
+                    return new List<UIElement> { this.B01GroupMsg };
+                case GroupStatus.GB01CUSTOM:
+                    return new List<UIElement> { this.B01GroupMsgPop };
+                case GroupStatus.GB02PRESET_SELECT:
+                    return new List<UIElement> { this.B02GroupPreSetSelectCheckBox, this.B02GroupPreSetSelectBitAddress, this.B02GroupPreSetSelectBitLength, this.B02GroupPreSetSelectBitData };
+                case GroupStatus.GB02PRESET_ACCESS:
+                    return new List<UIElement> { this.B02GroupPreSetAccessCheckBox, this.B02GroupPreSetAccessPassword };
+                case GroupStatus.GB02READCTRL:
+                    // Not B02GroupReadCtrl as a whole: it also holds the U / Q buttons, which stop a run.
+                    return new List<UIElement> { this.B02GroupPreSetReadAddress, this.B02GroupPreSetReadLength };
+                case GroupStatus.GB02BTN_U:
+                    return new List<UIElement> { this.B02GroupUButton };
+                case GroupStatus.GB02BTN_Q:
+                    return new List<UIElement> { this.B02GroupQButton };
+                case GroupStatus.GB02BTN_CLR:
+                    return new List<UIElement> { this.B02ButtonClear };
+                case GroupStatus.GB02BTN_SAVE:
+                    return new List<UIElement> { this.B02ButtonSave };
+                case GroupStatus.GB02PRESET_CONTINUE_U:
+                    return new List<UIElement> { this.B02GroupPreSetURepeat };
+                case GroupStatus.GB02PRESET_CONTINUE_Q:
+                    return new List<UIElement> { this.B02GroupPreSetQRepeat };
+                case GroupStatus.GB02TABCONTROLITEM:
+                    // The command-list tab: a run on the first tab keeps the user on it.
+                    return new List<UIElement> { this.B02Item02 };
+                case GroupStatus.GB03:
+                    return new List<UIElement> { this.Border03 };
+                case GroupStatus.GB04:
+                    return new List<UIElement> { this.Border04 };
+                case GroupStatus.GB04AntennaCtrl:
+                    return new List<UIElement> { this.B04GroupAntennaCtrl };
+                case GroupStatus.GB04ReadCtrl:
+                    return new List<UIElement> { this.B04GroupReadCtrl };
+                case GroupStatus.GB04SlotQ:
+                    return new List<UIElement> { this.B04GroupSlotQ };
+                default:
+                    // GB02SlotQ, GB02TABBTN: no control of their own.
+                    return new List<UIElement>();
+            }
+        }
+
+        #endregion Group Status
+
+        #region Error Code
+
+        /// <summary>
+        ///     Shows on the message line what went wrong when a tag command failed. READ passes the
+        ///     read reply that carries no data (empty when data came back); KILL the reply to a
+        ///     write, lock or kill ("W&lt;OK&gt;" when it worked); B02_UR_SLOTQ the "X" that ends a
+        ///     failed inventory.
+        /// </summary>
+        /// <param name="state">command</param>
+        /// <param name="code">reply without line ends</param>
+        private void ErrorCodeCheck(CommandStates state, string code)
+        {
+            if (string.IsNullOrEmpty(code) || code.EndsWith("<OK>"))
+                return;
+            bool en = this.Culture.IetfLanguageTag == "en-US";
+            switch (state)
+            {
+                case CommandStates.READ:
+                    this.MessageShow(en ? $"Read error: {code}" : $"讀取失敗: {code}", true);
+                    break;
+                case CommandStates.KILL:
+                    this.MessageShow(en ? $"Write / Lock / Kill error: {code}" : $"寫入 / 鎖定 / 銷毀失敗: {code}", true);
+                    break;
+                case CommandStates.B02_UR_SLOTQ:
+                    this.MessageShow(en ? $"The inventory ended with an error ({code})." : $"盤點結束於錯誤 ({code})", true);
+                    break;
+                default:
+                    this.MessageShow(en ? $"Error: {code}" : $"錯誤: {code}", true);
+                    break;
+            }
+        }
+
+        #endregion Error Code
     }
 }
