@@ -550,18 +550,7 @@ namespace RFID.Utility
             // hover. Together they drive B02SavePop.
             this.B02ButtonSave.MouseMove += this.OnB02ButtonSaveMouseMove;
             this.B02ButtonSave.MouseLeave += this.OnB02ButtonSaveMouseLeave;
-            this.B02SavePop = new System.Windows.Controls.Primitives.Popup
-            {
-                PlacementTarget = this.B02ButtonSave,
-                Child = new Border
-                {
-                    Background = System.Windows.SystemColors.InfoBrush,
-                    BorderBrush = System.Windows.Media.Brushes.Gray,
-                    BorderThickness = new Thickness(1),
-                    Padding = new Thickness(4),
-                    Child = new TextBlock { Text = "Saves the record list (PC, EPC, CRC16, data, count, %) to a file." }
-                }
-            };
+            this.B02SavePop = HelpPopup(this.B02ButtonSave, "Saves the record list (PC, EPC, CRC16, data, count, %) to a file.");
             this.B02ButtonClear = Caption(new Button(), ContentControl.ContentProperty, "Group_Record_Clear");
             this.B02ButtonClear.Click += this.OnB02ButtonClearClick;
             var recordButtons = Stack(this.B02ButtonSave, this.B02SavePop, this.B02ButtonClear);

@@ -60,7 +60,9 @@ namespace RFID.Service.Interface.NET
 		public bool IsConnected()
 		{
 			// Poll returning readable with nothing available means the peer closed the connection.
-			return !(ClientSocket.Poll(1000, SelectMode.SelectRead) && (ClientSocket.Available == 0));
+			// Once the link is closed (or its receive loop ended on an error) the socket may be
+			// disposed, so it is not polled.
+			return !IsNetReceiveEnd && !(ClientSocket.Poll(1000, SelectMode.SelectRead) && (ClientSocket.Available == 0));
 		}
 
 		public void Send(byte[] sb, Module.CommandType t = Module.CommandType.Normal)
