@@ -92,21 +92,7 @@ namespace RFID.Utility
         private void OnB02GroupQButtonClick(object sender, RoutedEventArgs e)
         {
             this.MessageShow(string.Empty, false);
-            if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
-            {
-                if ((MainWindow.ValidationStates)this.ValidationState["B02GroupPreSetReadAddress"] != MainWindow.ValidationStates.OK)
-                {
-                    this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "Address is null or over range: 0 ~ 0x3FFF" : "讀取位址為空或超出規範值: 0 ~ 0x3FFF", true);
-                    this.B02GroupPreSetReadAddress.Focus();
-                    return;
-                }
-                if ((MainWindow.ValidationStates)this.ValidationState["B02GroupPreSetReadLength"] != MainWindow.ValidationStates.OK)
-                {
-                    this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "Length is null or over range: 1 ~ 0x20" : "讀取長度為空或超出規範值:1 ~ 0x20", true);
-                    this.B02GroupPreSetReadLength.Focus();
-                    return;
-                }
-            }
+            if (!this.B02ReadCtrlCheck()) return;
 
             if (this.IsB02Repeat)
             {

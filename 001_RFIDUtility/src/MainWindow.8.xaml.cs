@@ -73,6 +73,30 @@ namespace RFID.Utility
 		}
 
 		/// <summary>
+		/// With read control on, the read address and length must be valid; false (with a message
+		/// and the focus on the field) when they are not. The U and Q buttons check this first.
+		/// </summary>
+		private bool B02ReadCtrlCheck()
+		{
+			if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
+			{
+				if ((MainWindow.ValidationStates)this.ValidationState["B02GroupPreSetReadAddress"] != MainWindow.ValidationStates.OK)
+				{
+					this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "Address is null or over range: 0 ~ 0x3FFF" : "讀取位址為空或超出規範值: 0 ~ 0x3FFF", true);
+					this.B02GroupPreSetReadAddress.Focus();
+					return false;
+				}
+				if ((MainWindow.ValidationStates)this.ValidationState["B02GroupPreSetReadLength"] != MainWindow.ValidationStates.OK)
+				{
+					this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "Length is null or over range: 1 ~ 0x20" : "讀取長度為空或超出規範值:1 ~ 0x20", true);
+					this.B02GroupPreSetReadLength.Focus();
+					return false;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// One button does two things. While a repeated inventory runs it acts as Stop; otherwise
 		/// it starts a single or repeated run. The run can be preceded by Select, Access(P), both
 		/// or neither.
@@ -82,21 +106,7 @@ namespace RFID.Utility
 			this.MessageShow(string.Empty, false);
 			// The address and length are checked only when read control is on. A plain inventory
 			// needs neither field, so empty or out-of-range values are allowed then.
-			if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
-			{
-				if ((MainWindow.ValidationStates)this.ValidationState["B02GroupPreSetReadAddress"] != MainWindow.ValidationStates.OK)
-				{
-					this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "Address is null or over range: 0 ~ 0x3FFF" : "讀取位址為空或超出規範值: 0 ~ 0x3FFF", true);
-					this.B02GroupPreSetReadAddress.Focus();
-					return;
-				}
-				if ((MainWindow.ValidationStates)this.ValidationState["B02GroupPreSetReadLength"] != MainWindow.ValidationStates.OK)
-				{
-					this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "Length is null or over range: 1 ~ 0x20" : "讀取長度為空或超出規範值:1 ~ 0x20", true);
-					this.B02GroupPreSetReadLength.Focus();
-					return;
-				}
-			}
+			if (!this.B02ReadCtrlCheck()) return;
 			// IsB02Repeat decides whether this click starts work or stops a repeated run. It must
 			// be set before the worker thread starts, so that the next click goes to the stop
 			// branch.
