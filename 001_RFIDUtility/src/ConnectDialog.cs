@@ -126,13 +126,13 @@ namespace RFID.Utility
         /// </summary>
         private void InitializeComponent(BaudRate baudRate, IUSB usb, INETInfo net)
         {
-            Caption(this, TitleProperty, nameof(Properties.Resources.Connect));
+            MainWindow.Caption(this, TitleProperty, nameof(Properties.Resources.Connect));
             this.SizeToContent = SizeToContent.WidthAndHeight;
             this.ResizeMode = ResizeMode.NoResize;
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
             // Serial: the ports of this PC and the baud rates, each shown in bits per second.
-            this.COMRadioButton = Caption(new RadioButton { MinWidth = 60 }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectCOM));
+            this.COMRadioButton = MainWindow.Caption(new RadioButton { MinWidth = 60 }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectCOM));
             this.PortComboBox = new ComboBox { MinWidth = 100, ItemsSource = SerialPort.GetPortNames() };
             this.PortComboBox.SelectedIndex = this.PortComboBox.Items.Count > 0 ? 0 : -1;
             this.BaudRateComboBox = new ComboBox { MinWidth = 100, DisplayMemberPath = "Content" };
@@ -145,12 +145,12 @@ namespace RFID.Utility
             }
 
             // Network: the address used before.
-            this.NETRadioButton = Caption(new RadioButton { MinWidth = 60 }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectNet));
+            this.NETRadioButton = MainWindow.Caption(new RadioButton { MinWidth = 60 }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectNet));
             this.IPTextBox = new TextBox { MinWidth = 100, Text = net?.IP ?? string.Empty };
             this.NetPortTextBox = new TextBox { MinWidth = 60, Text = net?.Port ?? string.Empty };
 
             // USB: the HID devices present; the one used before is selected again.
-            this.USBRadioButton = Caption(new RadioButton { MinWidth = 60 }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectUSB));
+            this.USBRadioButton = MainWindow.Caption(new RadioButton { MinWidth = 60 }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectUSB));
             this.DeviceComboBox = new ComboBox { MinWidth = 160, DisplayMemberPath = nameof(IUSB.ProductName) };
             this.MessageTextBlock = new TextBlock { Foreground = System.Windows.Media.Brushes.DarkRed, Margin = new Thickness(4), TextWrapping = TextWrapping.Wrap, MaxWidth = 400 };
             try
@@ -169,9 +169,9 @@ namespace RFID.Utility
             if (this.DeviceComboBox.SelectedItem == null && this.DeviceComboBox.Items.Count > 0)
                 this.DeviceComboBox.SelectedIndex = 0;
 
-            var okButton = Caption(new Button { MinWidth = 80, Margin = new Thickness(4), IsDefault = true }, ContentControl.ContentProperty, nameof(Properties.Resources.Connect));
+            var okButton = MainWindow.Caption(new Button { MinWidth = 80, Margin = new Thickness(4), IsDefault = true }, ContentControl.ContentProperty, nameof(Properties.Resources.Connect));
             okButton.Click += this.OnConnectClick;
-            var cancelButton = Caption(new Button { MinWidth = 80, Margin = new Thickness(4), IsCancel = true }, ContentControl.ContentProperty, nameof(Properties.Resources.Disconnect));
+            var cancelButton = MainWindow.Caption(new Button { MinWidth = 80, Margin = new Thickness(4), IsCancel = true }, ContentControl.ContentProperty, nameof(Properties.Resources.Disconnect));
             cancelButton.Click += this.OnCancelClick;
 
             var root = new StackPanel { Margin = new Thickness(8) };
@@ -193,15 +193,6 @@ namespace RFID.Utility
                 row.Children.Add(child);
             }
             return row;
-        }
-
-        /// <summary>
-        /// Shows the resource string named by key, and follows CulturesHelper.ChangeCulture.
-        /// </summary>
-        private static T Caption<T>(T element, DependencyProperty property, string key) where T : DependencyObject
-        {
-            BindingOperations.SetBinding(element, property, new Binding(key) { Source = CulturesHelper.ResourceProvider });
-            return element;
         }
 
         #endregion

@@ -1142,7 +1142,7 @@ namespace RFID.Utility
         /// <summary>
         /// Shows the resource string named by key, and follows CulturesHelper.ChangeCulture.
         /// </summary>
-        private static T Caption<T>(T element, DependencyProperty property, string key) where T : DependencyObject
+        internal static T Caption<T>(T element, DependencyProperty property, string key) where T : DependencyObject
         {
             BindingOperations.SetBinding(element, property, new Binding(key) { Source = CulturesHelper.ResourceProvider });
             return element;
