@@ -132,7 +132,7 @@ namespace RFID.Utility
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
             // Serial: the ports of this PC and the baud rates, each shown in bits per second.
-            this.COMRadioButton = MainWindow.Caption(new RadioButton { MinWidth = 60 }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectCOM));
+            this.COMRadioButton = MainWindow.Caption(new RadioButton { MinWidth = 60, GroupName = "Link" }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectCOM));
             this.PortComboBox = new ComboBox { MinWidth = 100, ItemsSource = SerialPort.GetPortNames() };
             this.PortComboBox.SelectedIndex = this.PortComboBox.Items.Count > 0 ? 0 : -1;
             this.BaudRateComboBox = new ComboBox { MinWidth = 100, DisplayMemberPath = "Content" };
@@ -145,12 +145,12 @@ namespace RFID.Utility
             }
 
             // Network: the address used before.
-            this.NETRadioButton = MainWindow.Caption(new RadioButton { MinWidth = 60 }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectNet));
+            this.NETRadioButton = MainWindow.Caption(new RadioButton { MinWidth = 60, GroupName = "Link" }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectNet));
             this.IPTextBox = new TextBox { MinWidth = 100, Text = net?.IP ?? string.Empty };
             this.NetPortTextBox = new TextBox { MinWidth = 60, Text = net?.Port ?? string.Empty };
 
             // USB: the HID devices present; the one used before is selected again.
-            this.USBRadioButton = MainWindow.Caption(new RadioButton { MinWidth = 60 }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectUSB));
+            this.USBRadioButton = MainWindow.Caption(new RadioButton { MinWidth = 60, GroupName = "Link" }, ContentControl.ContentProperty, nameof(Properties.Resources.ConnectUSB));
             this.DeviceComboBox = new ComboBox { MinWidth = 160, DisplayMemberPath = nameof(IUSB.ProductName) };
             this.MessageTextBlock = new TextBlock { Foreground = System.Windows.Media.Brushes.DarkRed, Margin = new Thickness(4), TextWrapping = TextWrapping.Wrap, MaxWidth = 400 };
             try

@@ -217,6 +217,14 @@ namespace RFID.Utility
                        true);
                     return;
                 }
+                if ((ValidationStates)ValidationState["B04AntennaLoopDelayTime"] != ValidationStates.OK)
+                {
+                    MessageShow(
+                       Culture.IetfLanguageTag == "en-US" ?
+                       "Error parameter in the delay field" : "延遲時間欄位參數錯誤",
+                       true);
+                    return;
+                }
                 #endregion
                 #region 設定GPIO為 Output mode
                 // The pins are switched to output before any read cycle. Every exit below this
@@ -295,8 +303,7 @@ namespace RFID.Utility
                 IsB04BtnAntennaRun = true;
                 B04AntennaLoopIndex = 0;
                 // The delay field is taken as a decimal and scaled by ten, so "1.5" becomes 15 and
-                // "0.3" becomes 3. A value that does not parse as a double throws here, because
-                // the delay field is not checked with the other fields above.
+                // "0.3" becomes 3. The delay field was checked with the other fields above.
                 B04AntennaDelayTimes = (int)(double.Parse(VM.B04AntennaLoopDelayTime) * 10);
                 #region Button string
                 B04AntennaRunButton.Content = Properties.Resources.B04AntennaStop;

@@ -580,6 +580,11 @@ namespace RFID.Utility
             this.B02GroupPreSetSelectBitData = Bind(this.HexTextBox(nameof(this.B02GroupPreSetSelectBitData)), TextBox.TextProperty, "B02GroupPreSetSelectBitData");
             this.B02GroupPreSetAccessCheckBox = Caption(new CheckBox(), ContentControl.ContentProperty, "Group_PreSet_Access");
             this.B02GroupPreSetAccessPassword = Bind(this.HexTextBox(nameof(this.B02GroupPreSetAccessPassword)), TextBox.TextProperty, "B02GroupPreSetAccessPassword");
+            // As on page 1, each box holds no more hex digits than its value may have.
+            this.B02GroupPreSetSelectBitAddress.MaxLength = 4;
+            this.B02GroupPreSetSelectBitLength.MaxLength = 2;
+            this.B02GroupPreSetSelectBitData.MaxLength = 24;
+            this.B02GroupPreSetAccessPassword.MaxLength = 8;
             this.B02GroupPreSet = Caption(new GroupBox
             {
                 Content = Stack(this.B02GroupPreSetSelectCheckBox,
@@ -603,6 +608,8 @@ namespace RFID.Utility
             readMemBankCombo.DropDownClosed += this.OnB02GroupPreSetReadMemBankDownClosed;
             this.B02GroupPreSetReadAddress = Bind(this.HexTextBox(nameof(this.B02GroupPreSetReadAddress)), TextBox.TextProperty, "B02GroupPreSetReadAddress");
             this.B02GroupPreSetReadLength = Bind(this.HexTextBox(nameof(this.B02GroupPreSetReadLength)), TextBox.TextProperty, "B02GroupPreSetReadLength");
+            this.B02GroupPreSetReadAddress.MaxLength = 4;
+            this.B02GroupPreSetReadLength.MaxLength = 2;
             var slotQCheckBox = Bind(Caption(new CheckBox(), ContentControl.ContentProperty, "Group_U_SlotQ1"),
                 System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, "B02GroupUSlotQCheckBoxIsChecked");
             var slotQCombo = new ComboBox { DisplayMemberPath = "Content" };
@@ -704,6 +711,9 @@ namespace RFID.Utility
         {
             var getButton = Caption(new Button(), ContentControl.ContentProperty, "Group_TagWindow_Get");
             getButton.Click += this.OnB03GroupTagWindowButtonGetClick;
+            // Get clears the list the group workers walk by index, so it waits with the run
+            // button while one of them runs (B03PollingButton).
+            BindingOperations.SetBinding(getButton, UIElement.IsEnabledProperty, new Binding("B03GroupTagWindowButtonRunIsEnabled"));
 
             // The hover handlers sit on the Underline inline rather than on the TextBlock. The
             // popup therefore reacts only while the pointer is over the underlined run.
@@ -717,6 +727,10 @@ namespace RFID.Utility
 
             this.B03GroupTagWindowTime = Bind(this.HexTextBox(nameof(this.B03GroupTagWindowTime)), TextBox.TextProperty, "B03GroupTagWindowTime");
             this.B03GroupTagWindowTime.MinWidth = 40;
+            // Two hex digits (1 ~ FF), upper case: the flash reply echoes the time as sent
+            // (upper case), and the workers compare that echo with this text.
+            this.B03GroupTagWindowTime.MaxLength = 2;
+            this.B03GroupTagWindowTime.CharacterCasing = CharacterCasing.Upper;
 
             var battAlarmLink = new Underline(new Run("Low Battery Alarm / Temperature"));
             battAlarmLink.MouseMove += this.OnB03GroupLowBattAlarmandTempMouseMove;
@@ -733,13 +747,17 @@ namespace RFID.Utility
             tagWindowCheckBox.Unchecked += this.OnB03GroupTagWindowUnchecked;
 
             // B03PollingButton switches these three through the view model while a group job runs.
+            // The view model alone drives them (one way): a disabled page must not write its
+            // coerced false back.
             this.B03GroupTagWindowButtonRun = Caption(new Button(), ContentControl.ContentProperty, "Group_TagWindow_Run");
-            Bind(this.B03GroupTagWindowButtonRun, UIElement.IsEnabledProperty, "B03GroupTagWindowButtonRunIsEnabled");
+            BindingOperations.SetBinding(this.B03GroupTagWindowButtonRun, UIElement.IsEnabledProperty, new Binding("B03GroupTagWindowButtonRunIsEnabled"));
             // The run button's click goes to the LED flash handler.
             this.B03GroupTagWindowButtonRun.Click += this.OnB03GroupTagWindowButtonLEDFlashClick;
-            var battAlarmTempButton = Bind(new Button { Content = "Alarm / Temp" }, UIElement.IsEnabledProperty, "B03GroupTagWindowButtonBattAlarmTempIsEnabled");
+            var battAlarmTempButton = new Button { Content = "Alarm / Temp" };
+            BindingOperations.SetBinding(battAlarmTempButton, UIElement.IsEnabledProperty, new Binding("B03GroupTagWindowButtonBattAlarmTempIsEnabled"));
             battAlarmTempButton.Click += this.OnB03GroupTagWindowButtonBattAlarmTempClick;
-            var battVoltButton = Bind(new Button { Content = "Voltage" }, UIElement.IsEnabledProperty, "B03GroupTagWindowButtonBattVoltIsEnabled");
+            var battVoltButton = new Button { Content = "Voltage" };
+            BindingOperations.SetBinding(battVoltButton, UIElement.IsEnabledProperty, new Binding("B03GroupTagWindowButtonBattVoltIsEnabled"));
             battVoltButton.Click += this.OnB03GroupTagWindowButtonBattVoltClick;
 
             // Tag list. Every cell template's DataContext is its row, a B03ListViewItem, so the
@@ -904,6 +922,8 @@ namespace RFID.Utility
             foreach (TextBox runTimes in this.B04AntennaGroupRunTimes.Children)
             {
                 runTimes.MinWidth = 40;
+                // 1 ~ 1000, so the validation never parses more digits than an int holds.
+                runTimes.MaxLength = 4;
                 runTimes.IsEnabled = false;
             }
             this.B04AntennaGroupRunTimes.MouseMove += this.B04AntennaGroupRunTimesMouseMove;
@@ -913,6 +933,7 @@ namespace RFID.Utility
 
             this.B04AntennaLoopTimes = Bind(this.DecTextBox(nameof(this.B04AntennaLoopTimes)), TextBox.TextProperty, "B04AntennaLoopTimes");
             this.B04AntennaLoopTimes.MinWidth = 40;
+            this.B04AntennaLoopTimes.MaxLength = 4;
             this.B04AntennaLoopTimes.MouseMove += this.B04AntennaLoopTimesMouseMove;
             this.B04AntennaLoopTimes.MouseLeave += this.B04AntennaLoopTimesMouseLeave;
             this.B04AntennaLoopTimesPop = HelpPopup(this.B04AntennaLoopTimes,
@@ -942,6 +963,9 @@ namespace RFID.Utility
             readMemBankCombo.DropDownClosed += this.OnB04GroupPreSetReadMemBankDownClosed;
             this.B04GroupPreSetReadAddress = Bind(this.HexTextBox(nameof(this.B04GroupPreSetReadAddress)), TextBox.TextProperty, "B04GroupPreSetReadAddress");
             this.B04GroupPreSetReadLength = Bind(this.HexTextBox(nameof(this.B04GroupPreSetReadLength)), TextBox.TextProperty, "B04GroupPreSetReadLength");
+            // Hex digits the values may have (0 ~ 3FFF, 1 ~ 20), as on page 1.
+            this.B04GroupPreSetReadAddress.MaxLength = 4;
+            this.B04GroupPreSetReadLength.MaxLength = 2;
             this.B04GroupReadCtrl = new GroupBox
             {
                 Header = readCtrlCheckBox,

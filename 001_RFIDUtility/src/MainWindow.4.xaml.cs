@@ -140,6 +140,7 @@ namespace RFID.Utility
                         case Version.A501_E710:
                             // These modules get every group enabled. There is no per-group list
                             // for them.
+                            UIControPackets.Clear();
                             GroupStatusControl(GroupStatus.ALL, true);
                             break;
                         // Version.ALL is what an unrecognised code maps to. Everything is disabled
@@ -363,8 +364,11 @@ namespace RFID.Utility
             {
                 // When data has not passed validation, it is still accepted if its hex digit count
                 // fits the bit length. This is why the length is cross-checked here instead of
-                // simply rejecting.
-                if ((ValidationStates)ValidationState["B01GroupPreSetSelectBitData"] != ValidationStates.OK)
+                // simply rejecting. A data state set before the length was changed is compared
+                // again, as Command_T would throw on it.
+                if ((ValidationStates)ValidationState["B01GroupPreSetSelectBitData"] != ValidationStates.OK
+                    || Convert.ToInt32(this.VM.B01GroupPreSetSelectBitLength, 16) > this.VM.B01GroupPreSetSelectBitData.Length * 4
+                    || Convert.ToInt32(this.VM.B01GroupPreSetSelectBitLength, 16) < this.VM.B01GroupPreSetSelectBitData.Length * 4 - 3)
                 {
                     int Length1 = this.VM.B01GroupPreSetSelectBitData.Length;
                     if (Length1 == 0)

@@ -321,7 +321,10 @@ namespace RFID.Utility
                     return;
                 }
                 //寫入內容與位元組長度的檢核
-                else if ((ValidationStates)this.ValidationState["B01GroupRWTextBoxWrite"] != ValidationStates.OK)
+                // The data state is set at its own key-up; a length changed afterwards (typed or
+                // by the bank preset) is compared here too, as Command_W would throw on it.
+                else if ((ValidationStates)this.ValidationState["B01GroupRWTextBoxWrite"] != ValidationStates.OK
+                    || Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4 != this.B01GroupRWTextBoxWrite.Text.Length)
                 {
                     var index = this.B01GroupRWTextBoxWrite.Text.Length;
                     // An empty data field is reported on its own, before the length comparison.

@@ -710,8 +710,10 @@ namespace RFID.Utility
             else
             {
                 // The length-versus-data check runs only when the data field has not already
-                // passed validation.
-                if (!((ValidationStates)ValidationState["B02GroupPreSetSelectBitData"] == ValidationStates.OK))
+                // passed validation, or when the length was changed after the data passed.
+                if (!((ValidationStates)ValidationState["B02GroupPreSetSelectBitData"] == ValidationStates.OK)
+                    || Convert.ToInt32(this.VM.B02GroupPreSetSelectBitLength, 16) > this.VM.B02GroupPreSetSelectBitData.Length * 4
+                    || Convert.ToInt32(this.VM.B02GroupPreSetSelectBitLength, 16) < this.VM.B02GroupPreSetSelectBitData.Length * 4 - 3)
                 {
                     int len = this.VM.B02GroupPreSetSelectBitData.Length;
                     if (len == 0)

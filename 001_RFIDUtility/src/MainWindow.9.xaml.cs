@@ -178,7 +178,8 @@ namespace RFID.Utility
                 catch (Exception e)
                 {
                     // A failed send is reported to the user and returns false, so callers record
-                    // it as a send failure rather than a timeout.
+                    // it as a send failure rather than a timeout; no reply is pending after it.
+                    IsReceiveDataWork = false;
                     MessageShow(e.Message, false);
                     return false;
                 }
