@@ -63,6 +63,23 @@ namespace RFID.Service.Tests
 		}
 
 		[Fact]
+		public void TagSettingAndEmFramesCarryTheirValues()
+		{
+			Assert.Equal("\nK12345678,1\r", Text(Service.Command_K("12345678", "1")));
+			Assert.Equal("\nP12345678\r", Text(Service.Command_P("12345678")));
+			Assert.Equal("\nhello\r", Text(Service.Custom("hello")));
+			Assert.Equal("\nN1,0A\r", Text(Service.SetPower("a")));
+			Assert.Equal("\nI6008903\r", Text(Service.SetFrequency("3")));
+			Assert.Equal("\nN7,77\r", Text(Service.SetGPIOConfiguration("77")));
+			Assert.Equal("\nN9,05\r", Text(Service.SetGPIOPins("5")));
+			Assert.Equal("\nY1,1,E00A\r", Text(Service.EM_Flash("a")));
+			Assert.Equal("\nR3,100,1\r", Text(Service.EM_GetLowBattAlarmandTemp()));
+			// Passwords above 32 bits and recommissioning above 7 are refused.
+			Assert.Throws<IndexOutOfRangeException>(() => Service.Command_P("100000000"));
+			Assert.Throws<IndexOutOfRangeException>(() => Service.Command_K("0", "8"));
+		}
+
+		[Fact]
 		public void SettingsSendTheDescriptionPayload()
 		{
 			Assert.Equal("\nN5,02\r", Text(Service.SetRegulation(Regulation.TW)));
