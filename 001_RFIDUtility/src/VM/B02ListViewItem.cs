@@ -1,12 +1,10 @@
-using System.ComponentModel;
-
 namespace RFID.Utility.VM
 {
     /// <summary>
     /// One row of the B02 record list: a tag seen by the inventory and how often it was seen.
     /// Count and percentage change after the row is added.
     /// </summary>
-    public class B02ListViewItem : INotifyPropertyChanged
+    public class B02ListViewItem : Notifier
     {
         private string _B02PC;
         /// <summary>
@@ -15,14 +13,7 @@ namespace RFID.Utility.VM
         public string B02PC
         {
             get => this._B02PC;
-            set
-            {
-                if (this._B02PC != value)
-                {
-                    this._B02PC = value;
-                    this.RaisePropertyChanged("B02PC");
-                }
-            }
+            set => this.SetProperty(ref this._B02PC, value);
         }
 
         private string _B02EPC;
@@ -32,14 +23,7 @@ namespace RFID.Utility.VM
         public string B02EPC
         {
             get => this._B02EPC;
-            set
-            {
-                if (this._B02EPC != value)
-                {
-                    this._B02EPC = value;
-                    this.RaisePropertyChanged("B02EPC");
-                }
-            }
+            set => this.SetProperty(ref this._B02EPC, value);
         }
 
         private string _B02CRC16;
@@ -49,14 +33,7 @@ namespace RFID.Utility.VM
         public string B02CRC16
         {
             get => this._B02CRC16;
-            set
-            {
-                if (this._B02CRC16 != value)
-                {
-                    this._B02CRC16 = value;
-                    this.RaisePropertyChanged("B02CRC16");
-                }
-            }
+            set => this.SetProperty(ref this._B02CRC16, value);
         }
 
         private string _B02Read;
@@ -66,14 +43,7 @@ namespace RFID.Utility.VM
         public string B02Read
         {
             get => this._B02Read;
-            set
-            {
-                if (this._B02Read != value)
-                {
-                    this._B02Read = value;
-                    this.RaisePropertyChanged("B02Read");
-                }
-            }
+            set => this.SetProperty(ref this._B02Read, value);
         }
 
         private string _B02Count;
@@ -83,14 +53,7 @@ namespace RFID.Utility.VM
         public string B02Count
         {
             get => this._B02Count;
-            set
-            {
-                if (this._B02Count != value)
-                {
-                    this._B02Count = value;
-                    this.RaisePropertyChanged("B02Count");
-                }
-            }
+            set => this.SetProperty(ref this._B02Count, value);
         }
 
         private string _B02Percentage;
@@ -100,23 +63,7 @@ namespace RFID.Utility.VM
         public string B02Percentage
         {
             get => this._B02Percentage;
-            set
-            {
-                if (this._B02Percentage != value)
-                {
-                    this._B02Percentage = value;
-                    this.RaisePropertyChanged("B02Percentage");
-                }
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-        /// <summary>
-        /// The null-conditional invoke makes raising with no subscribers a no-op.
-        /// </summary>
-        private void RaisePropertyChanged(string prop)
-        {
-            this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(prop));
+            set => this.SetProperty(ref this._B02Percentage, value);
         }
     }
 }

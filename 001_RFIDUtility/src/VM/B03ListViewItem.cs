@@ -1,12 +1,10 @@
-using System.ComponentModel;
-
 namespace RFID.Utility.VM
 {
     /// <summary>
     /// One row of the B03 tag list (EM tags). Its fields are changed from worker threads after the
     /// row is added.
     /// </summary>
-    public class B03ListViewItem : INotifyPropertyChanged
+    public class B03ListViewItem : Notifier
     {
         private string _B03ListViewTagWindowData = string.Empty;
         /// <summary>
@@ -15,14 +13,7 @@ namespace RFID.Utility.VM
         public string B03ListViewTagWindowData
         {
             get => this._B03ListViewTagWindowData;
-            set
-            {
-                if (this._B03ListViewTagWindowData != value)
-                {
-                    this._B03ListViewTagWindowData = value;
-                    this.RaisePropertyChanged("B03ListViewTagWindowData");
-                }
-            }
+            set => this.SetProperty(ref this._B03ListViewTagWindowData, value);
         }
 
         private bool _B03ListViewTagWindowSelCheck;
@@ -32,14 +23,7 @@ namespace RFID.Utility.VM
         public bool B03ListViewTagWindowSelCheck
         {
             get => this._B03ListViewTagWindowSelCheck;
-            set
-            {
-                if (this._B03ListViewTagWindowSelCheck != value)
-                {
-                    this._B03ListViewTagWindowSelCheck = value;
-                    this.RaisePropertyChanged("B03ListViewTagWindowSelCheck");
-                }
-            }
+            set => this.SetProperty(ref this._B03ListViewTagWindowSelCheck, value);
         }
 
         private bool _B03ListViewTagWindowLights;
@@ -49,14 +33,7 @@ namespace RFID.Utility.VM
         public bool B03ListViewTagWindowLights
         {
             get => this._B03ListViewTagWindowLights;
-            set
-            {
-                if (this._B03ListViewTagWindowLights != value)
-                {
-                    this._B03ListViewTagWindowLights = value;
-                    this.RaisePropertyChanged("B03ListViewTagWindowLights");
-                }
-            }
+            set => this.SetProperty(ref this._B03ListViewTagWindowLights, value);
         }
 
         private string _B03ListViewTagWindowLightsTimes = string.Empty;
@@ -66,14 +43,7 @@ namespace RFID.Utility.VM
         public string B03ListViewTagWindowLightsTimes
         {
             get => this._B03ListViewTagWindowLightsTimes;
-            set
-            {
-                if (this._B03ListViewTagWindowLightsTimes != value)
-                {
-                    this._B03ListViewTagWindowLightsTimes = value;
-                    this.RaisePropertyChanged("B03ListViewTagWindowLightsTimes");
-                }
-            }
+            set => this.SetProperty(ref this._B03ListViewTagWindowLightsTimes, value);
         }
 
         private string _B03ListViewTagWindowStatus = string.Empty;
@@ -83,14 +53,7 @@ namespace RFID.Utility.VM
         public string B03ListViewTagWindowStatus
         {
             get => this._B03ListViewTagWindowStatus;
-            set
-            {
-                if (this._B03ListViewTagWindowStatus != value)
-                {
-                    this._B03ListViewTagWindowStatus = value;
-                    this.RaisePropertyChanged("B03ListViewTagWindowStatus");
-                }
-            }
+            set => this.SetProperty(ref this._B03ListViewTagWindowStatus, value);
         }
 
         private string _B03ListViewBattAlarmTemp = string.Empty;
@@ -100,14 +63,7 @@ namespace RFID.Utility.VM
         public string B03ListViewBattAlarmTemp
         {
             get => this._B03ListViewBattAlarmTemp;
-            set
-            {
-                if (this._B03ListViewBattAlarmTemp != value)
-                {
-                    this._B03ListViewBattAlarmTemp = value;
-                    this.RaisePropertyChanged("B03ListViewBattAlarmTemp");
-                }
-            }
+            set => this.SetProperty(ref this._B03ListViewBattAlarmTemp, value);
         }
 
         private string _B03ListViewBattVolt = string.Empty;
@@ -117,14 +73,7 @@ namespace RFID.Utility.VM
         public string B03ListViewBattVolt
         {
             get => this._B03ListViewBattVolt;
-            set
-            {
-                if (this._B03ListViewBattVolt != value)
-                {
-                    this._B03ListViewBattVolt = value;
-                    this.RaisePropertyChanged("B03ListViewBattVolt");
-                }
-            }
+            set => this.SetProperty(ref this._B03ListViewBattVolt, value);
         }
 
         private int _Times;
@@ -134,23 +83,7 @@ namespace RFID.Utility.VM
         public int Times
         {
             get => this._Times;
-            set
-            {
-                if (this._Times != value)
-                {
-                    this._Times = value;
-                    this.RaisePropertyChanged("Times");
-                }
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-        /// <summary>
-        /// The null-conditional invoke makes raising with no subscribers a no-op.
-        /// </summary>
-        private void RaisePropertyChanged(string prop)
-        {
-            this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(prop));
+            set => this.SetProperty(ref this._Times, value);
         }
     }
 }

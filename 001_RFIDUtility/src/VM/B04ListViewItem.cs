@@ -1,12 +1,10 @@
-using System.ComponentModel;
-
 namespace RFID.Utility.VM
 {
     /// <summary>
     /// One row of the B04 tag list: a tag and its read counts per antenna, which change after the
     /// row is added.
     /// </summary>
-    public class B04ListViewItem : INotifyPropertyChanged
+    public class B04ListViewItem : Notifier
     {
         private string _TagValue = string.Empty;
         /// <summary>
@@ -15,14 +13,7 @@ namespace RFID.Utility.VM
         public string TagValue
         {
             get => this._TagValue;
-            set
-            {
-                if (this._TagValue != value)
-                {
-                    this._TagValue = value;
-                    this.RaisePropertyChanged("TagValue");
-                }
-            }
+            set => this.SetProperty(ref this._TagValue, value);
         }
 
         private string _A1Count = string.Empty;
@@ -32,14 +23,7 @@ namespace RFID.Utility.VM
         public string A1Count
         {
             get => this._A1Count;
-            set
-            {
-                if (this._A1Count != value)
-                {
-                    this._A1Count = value;
-                    this.RaisePropertyChanged("A1Count");
-                }
-            }
+            set => this.SetProperty(ref this._A1Count, value);
         }
 
         private string _A2Count = string.Empty;
@@ -49,14 +33,7 @@ namespace RFID.Utility.VM
         public string A2Count
         {
             get => this._A2Count;
-            set
-            {
-                if (this._A2Count != value)
-                {
-                    this._A2Count = value;
-                    this.RaisePropertyChanged("A2Count");
-                }
-            }
+            set => this.SetProperty(ref this._A2Count, value);
         }
 
         private string _A3Count = string.Empty;
@@ -66,14 +43,7 @@ namespace RFID.Utility.VM
         public string A3Count
         {
             get => this._A3Count;
-            set
-            {
-                if (this._A3Count != value)
-                {
-                    this._A3Count = value;
-                    this.RaisePropertyChanged("A3Count");
-                }
-            }
+            set => this.SetProperty(ref this._A3Count, value);
         }
 
         private string _A4Count = string.Empty;
@@ -83,14 +53,7 @@ namespace RFID.Utility.VM
         public string A4Count
         {
             get => this._A4Count;
-            set
-            {
-                if (this._A4Count != value)
-                {
-                    this._A4Count = value;
-                    this.RaisePropertyChanged("A4Count");
-                }
-            }
+            set => this.SetProperty(ref this._A4Count, value);
         }
 
         private string _A5Count = string.Empty;
@@ -100,14 +63,7 @@ namespace RFID.Utility.VM
         public string A5Count
         {
             get => this._A5Count;
-            set
-            {
-                if (this._A5Count != value)
-                {
-                    this._A5Count = value;
-                    this.RaisePropertyChanged("A5Count");
-                }
-            }
+            set => this.SetProperty(ref this._A5Count, value);
         }
 
         private string _A6Count = string.Empty;
@@ -117,14 +73,7 @@ namespace RFID.Utility.VM
         public string A6Count
         {
             get => this._A6Count;
-            set
-            {
-                if (this._A6Count != value)
-                {
-                    this._A6Count = value;
-                    this.RaisePropertyChanged("A6Count");
-                }
-            }
+            set => this.SetProperty(ref this._A6Count, value);
         }
 
         private string _A7Count = string.Empty;
@@ -134,14 +83,7 @@ namespace RFID.Utility.VM
         public string A7Count
         {
             get => this._A7Count;
-            set
-            {
-                if (this._A7Count != value)
-                {
-                    this._A7Count = value;
-                    this.RaisePropertyChanged("A7Count");
-                }
-            }
+            set => this.SetProperty(ref this._A7Count, value);
         }
 
         private string _A8Count = string.Empty;
@@ -151,14 +93,7 @@ namespace RFID.Utility.VM
         public string A8Count
         {
             get => this._A8Count;
-            set
-            {
-                if (this._A8Count != value)
-                {
-                    this._A8Count = value;
-                    this.RaisePropertyChanged("A8Count");
-                }
-            }
+            set => this.SetProperty(ref this._A8Count, value);
         }
 
         private string _A1RR = string.Empty;
@@ -168,14 +103,7 @@ namespace RFID.Utility.VM
         public string A1RR
         {
             get => this._A1RR;
-            set
-            {
-                if (this._A1RR != value)
-                {
-                    this._A1RR = value;
-                    this.RaisePropertyChanged("A1RR");
-                }
-            }
+            set => this.SetProperty(ref this._A1RR, value);
         }
 
         private string _A2RR = string.Empty;
@@ -185,14 +113,7 @@ namespace RFID.Utility.VM
         public string A2RR
         {
             get => this._A2RR;
-            set
-            {
-                if (this._A2RR != value)
-                {
-                    this._A2RR = value;
-                    this.RaisePropertyChanged("A2RR");
-                }
-            }
+            set => this.SetProperty(ref this._A2RR, value);
         }
 
         private string _A3RR = string.Empty;
@@ -202,14 +123,7 @@ namespace RFID.Utility.VM
         public string A3RR
         {
             get => this._A3RR;
-            set
-            {
-                if (this._A3RR != value)
-                {
-                    this._A3RR = value;
-                    this.RaisePropertyChanged("A3RR");
-                }
-            }
+            set => this.SetProperty(ref this._A3RR, value);
         }
 
         private string _A4RR = string.Empty;
@@ -219,14 +133,7 @@ namespace RFID.Utility.VM
         public string A4RR
         {
             get => this._A4RR;
-            set
-            {
-                if (this._A4RR != value)
-                {
-                    this._A4RR = value;
-                    this.RaisePropertyChanged("A4RR");
-                }
-            }
+            set => this.SetProperty(ref this._A4RR, value);
         }
 
         private string _A5RR = string.Empty;
@@ -236,14 +143,7 @@ namespace RFID.Utility.VM
         public string A5RR
         {
             get => this._A5RR;
-            set
-            {
-                if (this._A5RR != value)
-                {
-                    this._A5RR = value;
-                    this.RaisePropertyChanged("A5RR");
-                }
-            }
+            set => this.SetProperty(ref this._A5RR, value);
         }
 
         private string _A6RR = string.Empty;
@@ -253,14 +153,7 @@ namespace RFID.Utility.VM
         public string A6RR
         {
             get => this._A6RR;
-            set
-            {
-                if (this._A6RR != value)
-                {
-                    this._A6RR = value;
-                    this.RaisePropertyChanged("A6RR");
-                }
-            }
+            set => this.SetProperty(ref this._A6RR, value);
         }
 
         private string _A7RR = string.Empty;
@@ -270,14 +163,7 @@ namespace RFID.Utility.VM
         public string A7RR
         {
             get => this._A7RR;
-            set
-            {
-                if (this._A7RR != value)
-                {
-                    this._A7RR = value;
-                    this.RaisePropertyChanged("A7RR");
-                }
-            }
+            set => this.SetProperty(ref this._A7RR, value);
         }
 
         private string _A8RR = string.Empty;
@@ -287,23 +173,7 @@ namespace RFID.Utility.VM
         public string A8RR
         {
             get => this._A8RR;
-            set
-            {
-                if (this._A8RR != value)
-                {
-                    this._A8RR = value;
-                    this.RaisePropertyChanged("A8RR");
-                }
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-        /// <summary>
-        /// The null-conditional invoke makes raising with no subscribers a no-op.
-        /// </summary>
-        private void RaisePropertyChanged(string prop)
-        {
-            this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(prop));
+            set => this.SetProperty(ref this._A8RR, value);
         }
     }
 }

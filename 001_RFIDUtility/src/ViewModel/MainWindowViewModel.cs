@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
 using RFID.Utility.VM;
@@ -13,7 +10,7 @@ namespace RFID.Utility.ViewModel
     /// View model of MainWindow (its DataContext): one property per control the code reads or
     /// writes, the item lists of the combo boxes and the row lists of the list views.
     /// </summary>
-    public class MainWindowViewModel : INotifyPropertyChanged
+    public class MainWindowViewModel : Notifier
     {
         /// <summary>
         /// Builds the combo lists and points every combo at its starting item.
@@ -1035,29 +1032,6 @@ namespace RFID.Utility.ViewModel
         public void B04ListViewAddNewItem(B04ListViewItem item)
         {
             Application.Current.Dispatcher.Invoke(new Action(() => this.B04ListViewItemsSource.Add(item)));
-        }
-
-        #endregion
-
-        #region INotifyPropertyChanged
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        /// <summary>
-        /// Stores the value and raises PropertyChanged, only when the value actually changes.
-        /// </summary>
-        private void SetProperty<T>(ref T field, T value, [CallerMemberName] string prop = null)
-        {
-            if (!EqualityComparer<T>.Default.Equals(field, value))
-            {
-                field = value;
-                this.RaisePropertyChanged(prop);
-            }
-        }
-
-        private void RaisePropertyChanged(string prop)
-        {
-            this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(prop));
         }
 
         #endregion
