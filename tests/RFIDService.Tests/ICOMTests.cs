@@ -13,7 +13,7 @@ namespace RFID.Service.Tests
 {
 	/// <summary>
 	/// ICOM over a pseudo-terminal pair made by socat; the far end plays the reader.
-	/// Without socat (CI installs it) the tests return at once.
+	/// Without socat (CI installs it) the tests that need the pair fail.
 	/// </summary>
 	public sealed class ICOMTests : LinkTestBase<ICOM.CombineDataReceiveArgument>, IDisposable
 	{
@@ -24,7 +24,9 @@ namespace RFID.Service.Tests
 
 		public ICOMTests()
 		{
-			string socat = new[] { "/usr/bin/socat", "/bin/socat", "/usr/local/bin/socat" }.FirstOrDefault(File.Exists);
+			string socat = (Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator)
+				.Concat(new[] { "/usr/bin", "/bin", "/usr/local/bin" })
+				.Select(dir => Path.Combine(dir, "socat")).FirstOrDefault(File.Exists);
 			if (socat == null) return;
 			Socat = Process.Start(new ProcessStartInfo(socat,
 				$"pty,raw,echo=0,link={Link}a pty,raw,echo=0,link={Link}b") { RedirectStandardError = true });
@@ -45,6 +47,8 @@ namespace RFID.Service.Tests
 			Socat?.Dispose();
 		}
 
+		private void NeedSocat() => Assert.True(Com != null, "socat is needed for the serial-link tests: install it (CI does)");
+
 		private void PeerSend(string s)
 		{
 			Peer.Write(Encoding.ASCII.GetBytes(s));
@@ -54,7 +58,7 @@ namespace RFID.Service.Tests
 		[Fact]
 		public void LinesArriveOnceEachAsOKWhetherSplitOrJoined()
 		{
-			if (Com == null) return;
+			NeedSocat();
 			var raw = new ConcurrentQueue<byte[]>();
 			Com.RawDataReceiveEvent += (s, e) => raw.Enqueue(e.Data);
 			PeerSend("\nR12");
@@ -71,7 +75,7 @@ namespace RFID.Service.Tests
 		[Fact]
 		public void SendReachesThePortAndReceiveReturnsTheReply()
 		{
-			if (Com == null) return;
+			NeedSocat();
 			Com.Send(Format.StringToBytes("\nV\r"));
 			var buffer = new byte[3];
 			int n = 0;
@@ -87,7 +91,7 @@ namespace RFID.Service.Tests
 		[Fact]
 		public void OpenAtAnotherBaudRateKeepsThePortWorking()
 		{
-			if (Com == null) return;
+			NeedSocat();
 			Com.Open(BaudRate.BR115200);
 			Assert.True(Com.IsOpen());
 			Assert.Equal(115200, Com.GetSerialPort().BaudRate);
@@ -99,7 +103,7 @@ namespace RFID.Service.Tests
 		[Fact]
 		public void CloseFromTheHandlerReturnsAndClosesThePort()
 		{
-			if (Com == null) return;
+			NeedSocat();
 			var closed = new ManualResetEventSlim();
 			Com.CombineDataReceiveEvent += (s, e) => { Com.Close(); closed.Set(); };
 			PeerSend("\nX\r\n");
@@ -110,7 +114,7 @@ namespace RFID.Service.Tests
 		[Fact]
 		public void SendingOnAClosedPortOrNothingRaisesAnError()
 		{
-			if (Com == null) return;
+			NeedSocat();
 			Com.Send(null);
 			Assert.Equal(ReadStatus.WaitFail, Next().Status);
 			Com.Close();

@@ -35,17 +35,19 @@ namespace RFID.Service.Tests
 		private void PeerSend(string s) => Peer.Send(Encoding.ASCII.GetBytes(s));
 
 		[Fact]
-		public void ALineSplitOverTwoReadsArrivesOnceAsOK()
+		public void ALineSplitOverReadsArrivesOnceAsOKApartFromTheNext()
 		{
 			PeerSend("\nR12");
 			Thread.Sleep(100);
 			PeerSend("34\r");
 			Thread.Sleep(100);
-			PeerSend("\n");
+			// The read that ends the line also brings the next one.
+			PeerSend("\n\nU\r\n");
 			var e = Next();
 			Assert.Equal(ReadStatus.OK, e.Status);
 			Assert.False(e.IsError);
 			Assert.Equal("\nR1234\r\n", e.Data);
+			Assert.Equal("\nU\r\n", Next().Data);
 			Net.Close();
 		}
 
@@ -69,6 +71,18 @@ namespace RFID.Service.Tests
 			Assert.Equal("\nN7,77\r", Encoding.ASCII.GetString(sent, 0, n));
 			PeerSend("\nN7\r\n");
 			Assert.Equal("\nN7\r\n", Format.BytesToString(Net.Receive()));
+			Net.Close();
+		}
+
+		[Fact]
+		public void AnAAReplyIsExactlyTheFrameReceived()
+		{
+			byte[] frame = new ReaderService().Command_AA("01", "02", "0003", "04");
+			Net.Send(frame, CommandType.AA);
+			var sent = new byte[64];
+			int n = Peer.Receive(sent);
+			Peer.Send(sent, n, SocketFlags.None);
+			Assert.Equal(frame, Net.Receive());
 			Net.Close();
 		}
 

@@ -182,9 +182,9 @@ namespace RFID.Service.Interface.NET
 							// is the whole packet.
 							Thread.Sleep(64);
 							length = ClientSocket.Receive(data);
-							// The whole 1024-byte buffer is converted, not just the received
-							// length.
-							NetReceive = Format.BytesToHexString(data);
+							byte[] frame = new byte[length];
+							Array.Copy(data, frame, length);
+							NetReceive = Format.BytesToHexString(frame);
 						}
 					}
 					// Readable with nothing to read means the peer closed the connection.
@@ -205,35 +205,16 @@ namespace RFID.Service.Interface.NET
 		{
 			int iEnd;
 			// Bytes are read as ASCII, so values above 127 do not survive.
-			string sReceive = System.Text.Encoding.ASCII.GetString(data, 0, size);
-			do
+			NetSubPacket.Append(System.Text.Encoding.ASCII.GetString(data, 0, size));
+			// Each complete line, end marker kept, raises one event; the rest waits for the next
+			// read, so a marker split across two reads is still found.
+			while ((iEnd = NetSubPacket.ToString().IndexOf(ReaderService.COMMAND_END)) != -1)
 			{
-				iEnd = sReceive.IndexOf(ReaderService.COMMAND_END);
-				if (iEnd != -1)
-				{
-					// iEnd + 2 keeps the end marker, which is taken as two characters.
-					NetSubPacket = NetSubPacket.Append(sReceive, 0, iEnd + 2);
-					NetReceive = NetSubPacket.ToString();
-					// Handlers run on the receive thread, not the caller's.
-					NetTCPDataReceive(false, ReadStatus.Success, NetReceive);
-					NetSubPacket.Remove(0, NetSubPacket.Length);
-
-					// The rest after the marker is searched again, so several packets in one read
-					// each raise an event.
-					sReceive = sReceive.Substring((iEnd + 2), sReceive.Length - iEnd - 2);
-				}
-				else
-				{
-					NetSubPacket = NetSubPacket.Append(sReceive);
-					// Catches a marker split across two reads, once the pieces are joined.
-					if (NetSubPacket.ToString().IndexOf(ReaderService.COMMAND_END) != -1)
-					{
-						NetReceive = NetSubPacket.ToString();
-						NetTCPDataReceive(false, ReadStatus.Success, NetReceive);
-						NetSubPacket.Remove(0, NetSubPacket.Length);
-					}
-				}
-			} while (iEnd != -1);
+				NetReceive = NetSubPacket.ToString(0, iEnd + 2);
+				NetSubPacket.Remove(0, iEnd + 2);
+				// Handlers run on the receive thread, not the caller's.
+				NetTCPDataReceive(false, ReadStatus.Success, NetReceive);
+			}
 		}
 
 		protected virtual void Dispose(bool disposing)
