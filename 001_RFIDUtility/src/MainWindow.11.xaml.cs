@@ -204,11 +204,13 @@ namespace RFID.Utility
             titleText.ContextMenu.Items.Add(this.MenuTagCount);
 
             // The Tag is the one-based page number OnRadioButtonTitleChecked reads; the first page
-            // is checked before TabControlPage exists, so the handler returns at once.
+            // is checked before TabControlPage exists, so the handler returns at once. GPIO
+            // (Border04) has no page of its own: its Tag 5 is one the handler does not map, and
+            // the multi-antenna radio (Border05) opens page 4.
             var titleRadios = new StackPanel { Orientation = Orientation.Horizontal };
             for (int i = 0; i < 5; i++)
             {
-                var radio = Caption(new RadioButton { Tag = (i + 1).ToString(), Margin = new Thickness(4, 0, 4, 0) },
+                var radio = Caption(new RadioButton { Tag = new[] { "1", "2", "3", "5", "4" }[i], Margin = new Thickness(4, 0, 4, 0) },
                     ContentControl.ContentProperty, "Border0" + (i + 1));
                 radio.Checked += this.OnRadioButtonTitleChecked;
                 titleRadios.Children.Add(radio);
@@ -657,6 +659,7 @@ namespace RFID.Utility
             {
                 Height = 250,
                 AllowDrop = true,
+                HorizontalContentAlignment = HorizontalAlignment.Stretch,
                 ItemTemplate = new DataTemplate { VisualTree = commandText },
                 ContextMenu = new ContextMenu()
             };

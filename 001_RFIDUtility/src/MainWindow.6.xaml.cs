@@ -620,13 +620,14 @@ namespace RFID.Utility
             cnt = epcString[0].Length;                                  //The number of PC, EPC, CRC
 
             // A CRC16 computed over PC+EPC+CRC must equal the residue 0x1D0F when the received CRC
-            // matches. Outside record mode, frames that fail this check are dropped. In record
-            // mode they are kept and their CRC column gets a trailing " x".
+            // matches. Outside record mode, tag lines that fail this check are dropped. In record
+            // mode they are kept and their CRC column gets a trailing " x". The run's end line
+            // passes both checks on to the percentage refresh below.
             isCrcOk = Format.CRC16(Format.HexStringToBytes(epcString[0])) == 0x1D0F;
-            if (!IsMenuRecordMode && !isCrcOk) return;
-            // When the read option is on and not in record mode, a reply without a second field,
+            if (cnt > 8 && !IsMenuRecordMode && !isCrcOk) return;
+            // When the read option is on and not in record mode, a tag line without a second field,
             // or whose second field is shorter than two chars, is ignored.
-            if (!IsMenuRecordMode && this.VM.B02GroupReadCtrlCheckBoxIsChecked)
+            if (cnt > 8 && !IsMenuRecordMode && this.VM.B02GroupReadCtrlCheckBoxIsChecked)
                 if (epcString.Length < 2 || !(epcString[1].Length > 1)) return;
 
             // Rows are built only when the first field is longer than 8 hex chars, i.e. more than

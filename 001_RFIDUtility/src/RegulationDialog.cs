@@ -228,8 +228,14 @@ namespace RFID.Utility
             {
                 power = Value(this.Exchange(this._Service.ReadPower()));
                 area = Value(this.Exchange(this._Service.ReadRegulation()));
-                frequency = Value(this.Exchange(this._Service.ReadModeandChannel()));
-                offset = Value(this.Exchange(this._Service.ReadFrequencyOffset()));
+                // Registers 0x89-0x8B: the frequency SetFrequency writes, then the offset bytes
+                // SetFrequencyAddrH/L write.
+                string registers = Value(this.Exchange(this._Service.ReadFrequencyOffset()));
+                if (registers != null && registers.Length >= 6)
+                {
+                    frequency = registers.Substring(0, 2);
+                    offset = registers.Substring(2, 4);
+                }
             })) return;
 
             this.StatusPower.Text = power ?? "N/A";
