@@ -114,22 +114,7 @@ namespace RFID.Utility
                 this.VM.B02GroupQButton = (this.Culture.IetfLanguageTag == "en-US") ? "Stop" : "停止讀取";
                 // The same controls as for a repeated U run are locked, with the U button in
                 // place of the Q button, which stays the Stop button.
-                this.UITempControPackets.Clear();
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_PAGES, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_CULTURE, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_LIGHT, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_SET, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_SELECT, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_ACCESS, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02READCTRL, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_U, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_Q, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_U, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_CLR, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_SAVE, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02SlotQ, false));
-                this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02TABCONTROLITEM, false));
-                this.UIControlStatus(this.UITempControPackets, true);
+                this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_U);
                 this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? MainWindow.CommandStates.B02_QR : MainWindow.CommandStates.B02_Q;
                 this.IsB02ThreadRunCtrl = true;
                 ThreadStart work = isSelect

@@ -138,22 +138,7 @@ namespace RFID.Utility
 								// branch passes the same list back to UIControlStatus with false,
 								// so any control disabled here is exactly the set restored on
 								// stop.
-								this.UITempControPackets.Clear();
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_PAGES, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_CULTURE, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_LIGHT, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_SET, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_SELECT, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_ACCESS, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02READCTRL, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_U, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_Q, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_Q, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_CLR, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_SAVE, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02SlotQ, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02TABCONTROLITEM, false));
-								this.UIControlStatus(this.UITempControPackets, true);
+								this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_Q);
 								// The command state comes from two check boxes. Read control adds
 								// the R (memory read) variant, and the slot-Q option adds the
 								// SLOTQ variant. The worker reads this value, so it must be set
@@ -193,22 +178,7 @@ namespace RFID.Utility
 							{
 								this.IsB02Repeat = true;
 								this.VM.B02GroupUButton = ((this.Culture.IetfLanguageTag == "en-US") ? "Stop" : "停止讀取");
-								this.UITempControPackets.Clear();
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_PAGES, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_CULTURE, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_LIGHT, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_SET, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_SELECT, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_ACCESS, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02READCTRL, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_U, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_Q, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_Q, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_CLR, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_SAVE, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02SlotQ, false));
-								this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02TABCONTROLITEM, false));
-								this.UIControlStatus(this.UITempControPackets, true);
+								this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_Q);
 								if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
 								{
 									if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
@@ -248,22 +218,7 @@ namespace RFID.Utility
 						}
 						this.IsB02Repeat = true;
 						this.VM.B02GroupUButton = ((this.Culture.IetfLanguageTag == "en-US") ? "Stop" : "停止讀取");
-						this.UITempControPackets.Clear();
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_PAGES, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_CULTURE, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_LIGHT, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_SET, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_SELECT, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_ACCESS, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_U, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_Q, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02READCTRL, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_Q, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_CLR, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_SAVE, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02SlotQ, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02TABCONTROLITEM, false));
-						this.UIControlStatus(this.UITempControPackets, true);
+						this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_Q);
 						if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
@@ -294,22 +249,7 @@ namespace RFID.Utility
 					{
 						this.IsB02Repeat = true;
 						this.VM.B02GroupUButton = ((this.Culture.IetfLanguageTag == "en-US") ? "Stop" : "停止讀取");
-						this.UITempControPackets.Clear();
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_PAGES, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_CULTURE, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_LIGHT, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_SET, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_SELECT, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_ACCESS, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_U, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02PRESET_CONTINUE_Q, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02READCTRL, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_Q, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_CLR, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_SAVE, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02SlotQ, false));
-						this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02TABCONTROLITEM, false));
-						this.UIControlStatus(this.UITempControPackets, true);
+						this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_Q);
 						if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)

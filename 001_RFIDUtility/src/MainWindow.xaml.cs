@@ -520,6 +520,24 @@ namespace RFID.Utility
         }
 
         /// <summary>
+        ///     Fills UITempControPackets with the groups a repeated U or Q run locks: page 2's
+        ///     settings, its clear and save buttons and the other run button (the running one
+        ///     stays its Stop button); then disables them. The stop branch passes the same list
+        ///     back to UIControlStatus with false.
+        /// </summary>
+        /// <param name="otherButton">GB02BTN_Q for a U run, GB02BTN_U for a Q run</param>
+        private void LockB02RepeatRun(GroupStatus otherButton)
+        {
+            this.UITempControPackets.Clear();
+            foreach (GroupStatus group in new[] { GroupStatus.BORDER_PAGES, GroupStatus.BORDER_CULTURE, GroupStatus.BORDER_LIGHT,
+                GroupStatus.BORDER_SET, GroupStatus.GB02PRESET_SELECT, GroupStatus.GB02PRESET_ACCESS, GroupStatus.GB02READCTRL,
+                GroupStatus.GB02PRESET_CONTINUE_U, GroupStatus.GB02PRESET_CONTINUE_Q, otherButton, GroupStatus.GB02BTN_CLR,
+                GroupStatus.GB02BTN_SAVE, GroupStatus.GB02SlotQ, GroupStatus.GB02TABCONTROLITEM })
+                this.UITempControPackets.Add(new UIControl(group, false));
+            this.UIControlStatus(this.UITempControPackets, true);
+        }
+
+        /// <summary>
         ///     Enables or disables one group (ALL: the four pages, the settings button and every
         ///     group within them). Runs on the window's thread; callable from any thread.
         /// </summary>
