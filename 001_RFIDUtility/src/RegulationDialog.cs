@@ -217,9 +217,9 @@ namespace RFID.Utility
         #region Status
 
         /// <summary>
-        /// Reads power (N0), regulation (N4), mode and channel (I4 0087) and frequency offset
-        /// (I4 0089) and shows them; the regulation is shown by its Regulation name when its code
-        /// is one of them.
+        /// Reads power (N0), regulation (N4) and registers 0x89-0x8B (I4 0089), whose first byte is
+        /// the frequency and the next two the offset, and shows them; the regulation is shown by its
+        /// Regulation name when its code is one of them.
         /// </summary>
         private async Task UpdateStatusAsync()
         {
