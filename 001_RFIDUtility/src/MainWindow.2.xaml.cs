@@ -645,7 +645,8 @@ namespace RFID.Utility
                         {
                             // Each hex digit carries 4 bits, so N digits fit a bit length from
                             // 4N-3 to 4N. Example: "A5" allows 0x05 to 0x08. An unparsable length
-                            // field lands in the catch block and its message is shown.
+                            // field lands in the catch block, which marks the data as an error and
+                            // shows the message.
                             int tmpLength = _this.Name == "B01GroupPreSetSelectBitData" ? Convert.ToInt32(this.VM.B01GroupPreSetSelectBitLength, 16) : Convert.ToInt32(this.VM.B02GroupPreSetSelectBitLength, 16);
                             int tmp_max = _this.Text.Length * 4;
                             int tmp_min = _this.Text.Length * 4 - 3;
@@ -667,6 +668,8 @@ namespace RFID.Utility
                         }
                         catch (Exception ex)
                         {
+                            _this.Style = (Style)FindResource("TextBoxErrorStyle");
+                            this.ValidationState[_this.Name] = ValidationStates.ERROR;
                             this.MessageShow(ex.Message, false);
                         }
                         break;
@@ -709,8 +712,9 @@ namespace RFID.Utility
                     case "B01GroupRWTextBoxWrite":
                         // Write data must have exactly 4 hex digits for each length unit. Example:
                         // length 0x2 needs 8 digits.
-                        int baseLength = Convert.ToInt32(this.VM.B01GroupRWTextBoxLength, 16);
-                        if (baseLength * 4 != _this.Text.Length)
+                        // With the Length field empty the data has no length to match.
+                        int baseLength = this.VM.B01GroupRWTextBoxLength == string.Empty ? 0 : Convert.ToInt32(this.VM.B01GroupRWTextBoxLength, 16);
+                        if (baseLength == 0 || baseLength * 4 != _this.Text.Length)
                         {
                             _this.Style = (Style)FindResource("TextBoxErrorStyle");
                             this.ValidationState[_this.Name] = ValidationStates.ERROR;

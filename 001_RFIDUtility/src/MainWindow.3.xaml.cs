@@ -86,8 +86,9 @@ namespace RFID.Utility
                     case "B04AntennaLoopDelayTime":
 
                         // The delay is parsed with the current culture and must lie between 0.1
-                        // and 86400 seconds inclusive (one day).
-                        if ((tb.Text == string.Empty) || Convert.ToDouble(tb.Text) > 86400 || (Convert.ToDouble(tb.Text) < 0.1))
+                        // and 86400 seconds inclusive (one day); text such as "1..5", which the
+                        // pattern admits, does not parse and is an error.
+                        if ((tb.Text == string.Empty) || !double.TryParse(tb.Text, out double delay) || delay > 86400 || (delay < 0.1))
                         {
                             tb.Style = (Style)FindResource("TextBoxErrorStyle");
                             ValidationState[tb.Name] = ValidationStates.ERROR;
@@ -217,6 +218,8 @@ namespace RFID.Utility
                         }
                         catch (Exception ex)
                         {
+                            tb.Style = (Style)FindResource("TextBoxErrorStyle");
+                            ValidationState[tb.Name] = ValidationStates.ERROR;
                             MessageShow(ex.Message, false);
                         }
 
@@ -326,9 +329,9 @@ namespace RFID.Utility
                     case "B04Antenna8RunTimes":
                     case "B04AntennaLoopTimes":
                         // These counts are decimal, not hex, even though this handler's pattern
-                        // admits hex letters; text such as "1A" passes the pattern and then throws
-                        // in Convert.ToInt32.
-                        if ((tb.Text == string.Empty) || (Convert.ToInt32(tb.Text) > 1000) || Convert.ToInt32(tb.Text) < 1)
+                        // admits hex letters; text such as "1A" passes the pattern and is then
+                        // marked as an error, as it does not parse as a decimal.
+                        if ((tb.Text == string.Empty) || !int.TryParse(tb.Text, out int count) || (count > 1000) || count < 1)
                         {
                             tb.Style = (Style)FindResource("TextBoxErrorStyle");
                             ValidationState[tb.Name] = ValidationStates.ERROR;
@@ -370,7 +373,7 @@ namespace RFID.Utility
 
                     case "B04AntennaLoopDelayTime":
 
-                        if ((tb.Text == string.Empty) || Convert.ToDouble(tb.Text) > 86400 || (Convert.ToDouble(tb.Text) < 0.1))
+                        if ((tb.Text == string.Empty) || !double.TryParse(tb.Text, out double delay) || delay > 86400 || (delay < 0.1))
                         {
                             tb.Style = (Style)FindResource("TextBoxErrorStyle");
                             ValidationState[tb.Name] = ValidationStates.ERROR;
@@ -467,6 +470,10 @@ namespace RFID.Utility
             }
             catch (Exception ex)
             {
+                // The handler detached above is attached again, so the window keeps receiving.
+                if (_ConnectType == Reader.ConnectType.COM) _ICOM.CombineDataReceiveEvent += _CombineDataHandler;
+                else if (_ConnectType == Reader.ConnectType.USB) _IUSB.USBDataReceiveEvent += _USBDataHandler;
+                else if (_ConnectType == Reader.ConnectType.NET) _INet.NetTCPDataReceiveEvent += _NetTCPDataHandler;
                 MessageBox.Show(ex.ToString());
             }
 

@@ -198,12 +198,12 @@ namespace RFID.Utility
                     VM.BorderTBReaderID = Format.RemoveCRLF(Format.BytesToString(receive));
                 }
 
-                // DEFAULT is restored only on success. An exception thrown above leaves DoProcess
-                // at INFO.
                 DoProcess = CommandStates.DEFAULT;
             }
             catch (Exception Up)
             {
+                // A failed query ends the INFO state too, so later replies are not taken for it.
+                DoProcess = CommandStates.DEFAULT;
                 MessageShow(Up.Message, false);
             }
         }
@@ -879,9 +879,7 @@ namespace RFID.Utility
                     {
                         if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
                         {
-                            // This path tests only for empty text, not for validation state as the
-                            // other password checks do.
-                            if (this.VM.B01GroupPreSetAccessPassword == string.Empty)
+                            if ((ValidationStates)ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                             {
                                 MessageShow((Culture.IetfLanguageTag == "en-US") ? "Access(P) command is pre-processed, the field is null" : "Access(P)指令已設為預處理指令，密碼欄位不得為空", true);
                                 IsFocus = true;

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO.Ports;
 using System.Net.NetworkInformation;
 using System.Runtime.Remoting.Messaging;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Timers;
 using System.Windows;
@@ -353,6 +354,16 @@ namespace RFID.Utility
                             else this.MessageShow(Culture.IetfLanguageTag == "en-US" ?
                                 $"Length and data field is not match, data field must be remove {index - (Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4)} char." :
                                 $"位元組長度值與資料內容不匹配，資料欄位應再移除{index - (Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4)}字元", true);
+                            this.IsFocus = true;
+                            this.IsRunning = false;
+                            this.B01GroupRWTextBoxWrite.Focus();
+                            return;
+                        }
+                        // The length matches, so the state failed on the data itself (a pasted
+                        // non-hex character); a state left from an older length passes on.
+                        else if (!Regex.IsMatch(this.B01GroupRWTextBoxWrite.Text, @"\A[0-9a-fA-F]+\Z"))
+                        {
+                            this.MessageShow(Culture.IetfLanguageTag == "en-US" ? "Data field must be hex" : "寫入資料須為16進位", true);
                             this.IsFocus = true;
                             this.IsRunning = false;
                             this.B01GroupRWTextBoxWrite.Focus();

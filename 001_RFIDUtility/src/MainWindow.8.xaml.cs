@@ -360,6 +360,7 @@ namespace RFID.Utility
 							this.SettingThread.Start();
 							return;
 						}
+						else this.IsRunning = false;
 					}
 					else if (this.B02GroupPreSetAccessCheckBox.IsChecked.Value)
 					{

@@ -144,7 +144,7 @@ namespace RFID.Utility
         /// <summary>
         /// Runs one request/reply exchange at a time. It returns false without sending while
         /// IsReceiveDataWork is still set from an earlier exchange. Callers then poll that flag
-        /// until another thread clears it.
+        /// until another thread clears it, and clear it themselves when they stop waiting.
         /// </summary>
         private bool DoB03SendReceiveWork(byte[] command, CommandStates process)
         {
@@ -201,7 +201,7 @@ namespace RFID.Utility
             if (item.Times == 0)
             {
                 item.B03ListViewTagWindowLights = false;
-                (sender as Timer).Enabled = false;
+                (sender as Timer).Dispose();
             }
         }
 
@@ -240,6 +240,7 @@ namespace RFID.Utility
                     sendTimeout++;
                     if (sendTimeout >= 100)
                     {
+                        IsReceiveDataWork = false;
                         IsSuccess = false;
                         break;
                     }
@@ -273,13 +274,15 @@ namespace RFID.Utility
                     {
                         IsSuccess = true;
                         // 100 polls of 4 ms give a select reply about 400 ms or more, since Sleep
-                        // can overshoot. Breaking out with the flag still set counts as a timeout.
+                        // can overshoot. A timeout gives the pending reply up, so the flag is
+                        // cleared.
                         while (IsReceiveDataWork)
                         {
                             Thread.Sleep(4);
                             sendTimeout++;
                             if (sendTimeout >= 100)
                             {
+                                IsReceiveDataWork = false;
                                 IsSuccess = false;
                                 break;
                             }
@@ -310,6 +313,7 @@ namespace RFID.Utility
                                 sendTimeout++;
                                 if (sendTimeout >= 100)
                                 {
+                                    IsReceiveDataWork = false;
                                     IsSuccess = false;
                                     break;
                                 }
@@ -401,6 +405,7 @@ namespace RFID.Utility
                             sendTimeout++;
                             if (sendTimeout >= 100)
                             {
+                                IsReceiveDataWork = false;
                                 IsSuccess = false;
                                 break;
                             }
@@ -428,6 +433,7 @@ namespace RFID.Utility
                                 sendTimeout++;
                                 if (sendTimeout >= 100)
                                 {
+                                    IsReceiveDataWork = false;
                                     IsSuccess = false;
                                     break;
                                 }
@@ -463,6 +469,7 @@ namespace RFID.Utility
                                         sendTimeout++;
                                         if (sendTimeout >= 100)
                                         {
+                                            IsReceiveDataWork = false;
                                             IsSuccess = false;
                                             break;
                                         }
@@ -487,6 +494,7 @@ namespace RFID.Utility
                                             sendTimeout++;
                                             if (sendTimeout >= 100)
                                             {
+                                                IsReceiveDataWork = false;
                                                 IsSuccess = false;
                                                 break;
                                             }
@@ -577,6 +585,7 @@ namespace RFID.Utility
                             sendTimeout++;
                             if (sendTimeout >= 100)
                             {
+                                IsReceiveDataWork = false;
                                 IsSuccess = false;
                                 break;
                             }
@@ -601,6 +610,7 @@ namespace RFID.Utility
                                 sendTimeout++;
                                 if (sendTimeout >= 100)
                                 {
+                                    IsReceiveDataWork = false;
                                     IsSuccess = false;
                                     break;
                                 }
@@ -671,6 +681,7 @@ namespace RFID.Utility
                     sendTimeout++;
                     if (sendTimeout >= 100)
                     {
+                        IsReceiveDataWork = false;
                         IsSuccess = false;
                         break;
                     }
@@ -701,6 +712,7 @@ namespace RFID.Utility
                         sendTimeout++;
                         if (sendTimeout >= 100)
                         {
+                            IsReceiveDataWork = false;
                             IsSuccess = false;
                             break;
                         }
