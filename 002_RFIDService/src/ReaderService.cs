@@ -1170,7 +1170,9 @@ namespace RFID.Service.Interface.USB
             // to observe the cleared flag and the cancelled read before the handle is closed
             // underneath it.
             System.Threading.SpinWait.SpinUntil(() => false, 100);
-            NativeMethods.CloseHandle(Handle);
+            // Disposing the stream closes the handle it wraps, once, so a later Open does not
+            // close a reused handle value when it drops this stream.
+            HidStream?.Dispose();
             IsOpen = false;
         }
 
@@ -1182,12 +1184,16 @@ namespace RFID.Service.Interface.USB
         public void Send(byte[] data, Module.CommandType t = Module.CommandType.Normal)
         {
             // Restarts the receive thread if a write or read error stopped it; without this,
-            // replies to this send would never be collected.
+            // replies to this send would never be collected. A thread still waiting on its read
+            // goes on once the flag is set again, so no second one is started beside it.
             if (!IsReceiveThreadEnable)
             {
                 IsReceiveThreadEnable = true;
-                USBReceiveThread = new Thread(new ThreadStart(DoUSBReveiceWork)) { IsBackground = true };
-                USBReceiveThread.Start();
+                if (USBReceiveThread == null || !USBReceiveThread.IsAlive)
+                {
+                    USBReceiveThread = new Thread(new ThreadStart(DoUSBReveiceWork)) { IsBackground = true };
+                    USBReceiveThread.Start();
+                }
             }
 
             int start = 0;
@@ -1206,10 +1212,10 @@ namespace RFID.Service.Interface.USB
                 Array.Copy(data, start, tmpdata, 0, Math.Min(data.Length - start, tmpdata.Length));
                 HidSendReport.Data = tmpdata;
                 WriteData(HidSendReport.GetBytes());
-                // Advances by 0x3F (63) bytes per report, matching a 64-byte output report minus
-                // its report-ID byte. Example: a 100-byte command goes out as two reports carrying
-                // bytes 0..62 and 63..99, the second zero-padded.
-                start += 0x3F;
+                // Advances by the chunk size, the output report length minus its report-ID byte
+                // (63 for a 64-byte report). Example: a 100-byte command goes out as two such
+                // reports carrying bytes 0..62 and 63..99, the second zero-padded.
+                start += tmpdata.Length;
             } while (start < data.Length);
         }
 
@@ -1483,6 +1489,14 @@ namespace RFID.Service.Interface.USB
                             Console.WriteLine("   Exception: {0}", v.GetType().Name);
                     }
                     Console.WriteLine();
+                    // A faulted read (device unplugged) is a lost device, as below; a read
+                    // cancelled by Close finds the flag already cleared.
+                    if (IsReceiveThreadEnable)
+                    {
+                        IsReceiveThreadEnable = false;
+                        if (USBDataReceiveEvent != null)
+                            USBDataReceive(ReadStatus.NotConnected, "NativeMethods.NotConnected");
+                    }
                 }
                 catch (OperationCanceledException)
                 {

@@ -42,6 +42,8 @@ namespace RFID.Service.Interface.NET
 			}
 			catch (Exception Ex)
 			{
+				// The caller gets no object to dispose, so the socket is closed here.
+				ClientSocket?.Close();
 				// Only the message is kept; the original exception type and stack are lost.
 				throw new Exception(Ex.Message);
 			}
@@ -156,8 +158,9 @@ namespace RFID.Service.Interface.NET
 			{
 				ClientSocket.Shutdown(SocketShutdown.Both);
 				ClientSocket.Disconnect(false);
-				ClientSocket.Close();
 			}
+			// Closed even when the peer dropped the link or a socket error ended it.
+			ClientSocket.Close();
 		}
 
 		private void DoNetReceiveWork()
@@ -228,8 +231,9 @@ namespace RFID.Service.Interface.NET
 				{
 					ClientSocket.Shutdown(SocketShutdown.Both);
 					ClientSocket.Disconnect(false);
-					ClientSocket.Close();
 				}
+				// Closed even when the peer dropped the link or a socket error ended it.
+				ClientSocket.Close();
 			}
 		}
 

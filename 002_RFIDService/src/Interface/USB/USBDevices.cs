@@ -29,8 +29,7 @@ namespace RFID.Service.Interface.USB
 
 		public static IEnumerable<IUSB> Enumerate(System.Guid guid)
 		{
-			// Only the path and guid come from enumeration; DGuid and Description stay at their
-			// defaults here.
+			// Only the path and guid come from enumeration; Description stays at its default here.
 			// Entries whose detail call failed have no path and can't be opened, so they are left out.
 			return EnumerateDevices(guid).Where(x => x.Path != null).Select(x => new IUSB(x.Path, x.DGuid, x.Description));
 		}
@@ -62,7 +61,7 @@ namespace RFID.Service.Interface.USB
 				// A failed detail call still adds an entry, with a null path (Enumerate skips it).
 				string strDP = NativeMethods.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref spDid, ref spDidd, nRequiredSize, ref nRequiredSize, System.IntPtr.Zero) ? spDidd.DevicePath : null;
 
-				gDeviceList.Add(new DeviceInfo { Path = strDP });
+				gDeviceList.Add(new DeviceInfo { Path = strDP, DGuid = spDid.InterfaceClassGuid });
 				iM++;
 			}
 
