@@ -27,7 +27,7 @@ namespace RFID.Utility
         public App()
         {
             this.Resources.Add("TextBoxDefaultStyle", TextBoxStyle(Brushes.Gray, false));
-            // The antenna run-time, loop and delay boxes (MainWindow.3, TextBoxLostFocusValidation).
+            // The antenna run-time, loop and delay boxes (MainWindow.ValidationAndConnect, TextBoxLostFocusValidation).
             this.Resources.Add("TextBoxDefaultDStyle", TextBoxStyle(Brushes.Gray, false));
             this.Resources.Add("TextBoxNormalStyle", TextBoxStyle(Brushes.Gray, false));
             this.Resources.Add("TextBoxFocusStyle", TextBoxStyle(Brushes.DodgerBlue, false));

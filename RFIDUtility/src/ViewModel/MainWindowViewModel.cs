@@ -17,9 +17,9 @@ namespace RFID.Utility.ViewModel
         /// </summary>
         public MainWindowViewModel()
         {
-            // The presets of the bank combos (MainWindow.5/.8/.10, *MemBankDownClosed) fill in
+            // The presets of the bank combos (MainWindow.B01ReadWriteLock, .B02UButton, .B04Gui: *MemBankDownClosed) fill in
             // address and length by index: 0 "0,4", 1 "2,6", 2 "0,4", 3 "0,1", 4 empty, 5 "0,2",
-            // 6 "2,2". The contents follow the labels of MainWindow.10; each Tag is the bank number
+            // 6 "2,2". The contents follow the labels of MainWindow.B04Gui; each Tag is the bank number
             // ReaderService sends (RESERVED = 0, EPC = 1, TID = 2, USER = 3).
             this.MemBank = new ObservableCollection<BaudRate>
             {

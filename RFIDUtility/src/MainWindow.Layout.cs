@@ -340,7 +340,7 @@ namespace RFID.Utility
             // EPC / TID.
             this.B01GroupEPCButtonReadEPC = Caption(new Button(), ContentControl.ContentProperty, "GroupEPCReadEPC");
             this.B01GroupEPCButtonReadEPC.Click += this.OnB01GroupEPCButtonReadEPCClick;
-            // EPC and TID show the replies (MainWindow.2, EPC / TID cases).
+            // EPC and TID show the replies (MainWindow.ReceiveAndValidation, EPC / TID cases).
             this.B01GroupEPCTextBoxEPC = BoundBox(new TextBox { IsReadOnly = true }, "B01GroupEPCTextBoxEPC");
             this.B01GroupEPCButtonTID = Caption(new Button(), ContentControl.ContentProperty, "GroupEPCReadTID");
             this.B01GroupEPCButtonTID.Click += this.OnB01GroupEPCButtonReadTIDClick;
@@ -363,7 +363,7 @@ namespace RFID.Utility
             this.B01GroupRWTextBoxWrite = BoundBox(this.HexTextBox(nameof(this.B01GroupRWTextBoxWrite)), "B01GroupRWTextBoxWrite", 128);
             var readButton = Caption(new Button(), ContentControl.ContentProperty, "Group_ReadWrite_Read");
             readButton.Click += this.OnB01GroupRWButtonReadClick;
-            // The read result (MainWindow.2, READ case).
+            // The read result (MainWindow.ReceiveAndValidation, READ case).
             var readTextBox = BoundBox(new TextBox { IsReadOnly = true }, "B01GroupRWTextBoxRead");
             this.B01GroupReadWrite = Caption(new GroupBox
             {
@@ -442,7 +442,7 @@ namespace RFID.Utility
             pinsCombo.DropDownClosed += this.OnB01GroupGPIOComboBoxPinsDownClosed;
             this.B01GroupGPIOButtonGetPort = Caption(new Button(), ContentControl.ContentProperty, "Group_GPIO_Read");
             this.B01GroupGPIOButtonGetPort.Click += this.OnB01GroupGPIOButtonGetPortClick;
-            // The pin levels read back by the get-port button (MainWindow.2, GPIO_GET_PINS); they
+            // The pin levels read back by the get-port button (MainWindow.ReceiveAndValidation, GPIO_GET_PINS); they
             // only show the reply, so they take no clicks.
             CheckBox StatusCheckBox(string content, string path)
             {
