@@ -82,13 +82,13 @@ namespace RFID.Utility
                     {
                         MessageShow(Culture.IetfLanguageTag == "en-US" ? s_crlf : s_crlf, false);
                         // GroupControl
-                        GroupStatusControl(RFID.Utility.MainWindow.GroupStatus.ALL, false);
+                        GroupStatusControl(GroupStatus.ALL, false);
                         // Buttom
                         this.BorderCheckBoxStatus.Tag = "False";
                         this.VM.BorderTextBlockStatus = string.Empty;
                         this.VM.BorderFirmwareVersion = string.Empty;
                         this.VM.BorderTBReaderID = string.Empty;
-                        DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                        DoProcess = CommandStates.DEFAULT;
                     }
                 ));
                 // Dialogs are closed and the connect dialog is opened from a separate background
@@ -121,49 +121,49 @@ namespace RFID.Utility
             // a return end at the generic page-1 log at the bottom.
             switch (DoProcess)
             {
-                case RFID.Utility.MainWindow.CommandStates.SELECT:
-                case RFID.Utility.MainWindow.CommandStates.PASSWORD:
-                case RFID.Utility.MainWindow.CommandStates.CUSTOM:
+                case CommandStates.SELECT:
+                case CommandStates.PASSWORD:
+                case CommandStates.CUSTOM:
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.EPC:
+                case CommandStates.EPC:
                     // The leading marker letter is stripped, along with the line breaks, before
                     // the reply goes into the field; 'Q' for EPC and 'R' for TID and read data.
                     this.VM.B01GroupEPCTextBoxEPC = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'Q');
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.TID:
+                case CommandStates.TID:
                     this.VM.B01GroupEPCTextBoxTID = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'R');
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.READ:
+                case CommandStates.READ:
                     this.VM.B01GroupRWTextBoxRead = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'R');
                     // A reply that has no 'R' marker is not data, so the stripped text is passed
                     // on for error-code lookup. A reply that has data passes an empty string
                     // instead.
-                    this.ErrorCodeCheck(RFID.Utility.MainWindow.CommandStates.READ, s_crlf.IndexOf('R') == -1 ? this.VM.B01GroupRWTextBoxRead : string.Empty);
+                    this.ErrorCodeCheck(CommandStates.READ, s_crlf.IndexOf('R') == -1 ? this.VM.B01GroupRWTextBoxRead : string.Empty);
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.WRITE:
-                case RFID.Utility.MainWindow.CommandStates.LOCK:
-                case RFID.Utility.MainWindow.CommandStates.KILL:
+                case CommandStates.WRITE:
+                case CommandStates.LOCK:
+                case CommandStates.KILL:
                     // Write, lock and kill replies all go through the KILL error-code mapping.
-                    this.ErrorCodeCheck(RFID.Utility.MainWindow.CommandStates.KILL, RFID.Service.Format.RemoveCRLF(s_crlf));
+                    this.ErrorCodeCheck(CommandStates.KILL, RFID.Service.Format.RemoveCRLF(s_crlf));
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.GPIO_CONFIG: // 設定GPIO Configuration
+                case CommandStates.GPIO_CONFIG: // 設定GPIO Configuration
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     // GPIO replies are expected to be exactly 5 bytes. Byte 2 holds the pin bit
                     // mask: 0x4 is pin 10, 0x2 is pin 11, 0x1 is pin 14. Any other length is
@@ -201,14 +201,14 @@ namespace RFID.Utility
                         this.MessageShow(Culture.IetfLanguageTag == "en-US" ? "Set GPIO configuration error." : "設定GPIO configuration失敗", false);
                     }
                     return;
-                case RFID.Utility.MainWindow.CommandStates.GPIO_CONFIG_10C:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_CONFIG_10UC:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_CONFIG_11C:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_CONFIG_11UC:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_CONFIG_14C:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_CONFIG_14UC:
+                case CommandStates.GPIO_CONFIG_10C:
+                case CommandStates.GPIO_CONFIG_10UC:
+                case CommandStates.GPIO_CONFIG_11C:
+                case CommandStates.GPIO_CONFIG_11UC:
+                case CommandStates.GPIO_CONFIG_14C:
+                case CommandStates.GPIO_CONFIG_14UC:
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
                     // Unlike the GPIO_CONFIG branch, this does not check for null. Byte 2 is used
@@ -220,9 +220,9 @@ namespace RFID.Utility
                         this.VM.B01GroupGPIOComboBoxConfigur = this.VM.GPIOConfig[strValue];
                     }
                     return;
-                case RFID.Utility.MainWindow.CommandStates.GPIO_PINS:
+                case CommandStates.GPIO_PINS:
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
                     if (temp_buffer != null && temp_buffer.Length == 5)
@@ -283,9 +283,9 @@ namespace RFID.Utility
                     else
                         this.MessageShow(Culture.IetfLanguageTag == "en-US" ? "Set GPIO Pins error." : "設定GPIO Pins失敗", false);
                     return;
-                case RFID.Utility.MainWindow.CommandStates.GPIO_GET_PINS:
+                case CommandStates.GPIO_GET_PINS:
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
                     if (temp_buffer.Length == 5)
@@ -319,14 +319,14 @@ namespace RFID.Utility
                         }
                     }
                     return;
-                case RFID.Utility.MainWindow.CommandStates.GPIO_PIN_10C:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_PIN_10UC:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_PIN_11C:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_PIN_11UC:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_PIN_14C:
-                case RFID.Utility.MainWindow.CommandStates.GPIO_PIN_14UC:
+                case CommandStates.GPIO_PIN_10C:
+                case CommandStates.GPIO_PIN_10UC:
+                case CommandStates.GPIO_PIN_11C:
+                case CommandStates.GPIO_PIN_11UC:
+                case CommandStates.GPIO_PIN_14C:
+                case CommandStates.GPIO_PIN_14UC:
                     this.B01DisplayInfoMsg("RX", s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
                     if (temp_buffer.Length == 5)
@@ -335,26 +335,26 @@ namespace RFID.Utility
                         this.VM.B01GroupGPIOComboBoxPins = this.VM.GPIOConfig[strValue];
                     }
                     return;
-                case RFID.Utility.MainWindow.CommandStates.B02_T:
-                case RFID.Utility.MainWindow.CommandStates.B02_P:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_R:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_W:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_P:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_T:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_L:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_CUSTOMIZE:
+                case CommandStates.B02_T:
+                case CommandStates.B02_P:
+                case CommandStates.B02ITEM02_R:
+                case CommandStates.B02ITEM02_W:
+                case CommandStates.B02ITEM02_P:
+                case CommandStates.B02ITEM02_T:
+                case CommandStates.B02ITEM02_L:
+                case CommandStates.B02ITEM02_CUSTOMIZE:
                     this.B02DisplayInfoMsg("RX", s_crlf, false, DateTime.Now);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.B02_UR_SLOTQ:
-                case RFID.Utility.MainWindow.CommandStates.B02_UR:
-                case RFID.Utility.MainWindow.CommandStates.B02_U_SLOTQ:
-                case RFID.Utility.MainWindow.CommandStates.B02_U:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_UR_SLOTQ:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_UR:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_U_SLOTQ:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_U:
+                case CommandStates.B02_UR_SLOTQ:
+                case CommandStates.B02_UR:
+                case CommandStates.B02_U_SLOTQ:
+                case CommandStates.B02_U:
+                case CommandStates.B02ITEM02_UR_SLOTQ:
+                case CommandStates.B02ITEM02_UR:
+                case CommandStates.B02ITEM02_U_SLOTQ:
+                case CommandStates.B02ITEM02_U:
                     // Process End Get RunTime
                     dtemp = DateTime.Now;
                     // Each tag line is logged and counted. The run time is added only once the
@@ -377,15 +377,15 @@ namespace RFID.Utility
                         this.VM.B02GroupRecordTextBlockTimeAvgCount = tempDBL.ToString("0.0");
 
                         // An X terminator is reported through the UR_SLOTQ error mapping.
-                        if (s_crlf.Equals("\nX\r\n")) this.ErrorCodeCheck(RFID.Utility.MainWindow.CommandStates.B02_UR_SLOTQ, "X"); // 2014/12/10 +X 錯誤檢查, 補上40000
-                        DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                        if (s_crlf.Equals("\nX\r\n")) this.ErrorCodeCheck(CommandStates.B02_UR_SLOTQ, "X"); // 2014/12/10 +X 錯誤檢查, 補上40000
+                        DoProcess = CommandStates.DEFAULT;
                         IsReceiveDataWork = false;
                     }
                     return;
-                case RFID.Utility.MainWindow.CommandStates.B02_QR:
-                case RFID.Utility.MainWindow.CommandStates.B02_Q:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_QR:
-                case RFID.Utility.MainWindow.CommandStates.B02ITEM02_Q:
+                case CommandStates.B02_QR:
+                case CommandStates.B02_Q:
+                case CommandStates.B02ITEM02_QR:
+                case CommandStates.B02ITEM02_Q:
                     // Process End Get RunTime
                     dtemp = DateTime.Now;
                     // A Q reply is a single read, so the elapsed time and tag rate are updated on
@@ -399,30 +399,30 @@ namespace RFID.Utility
                     B02Item02CommandRunTimesCount += ts.TotalSeconds;
                     tempDBL = (double)B02ListViewTagCount / B02Item02CommandRunTimesCount;
                     this.VM.B02GroupRecordTextBlockTimeAvgCount = tempDBL.ToString("0.0");
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.B03_SELECT:
+                case CommandStates.B03_SELECT:
                     this.B03DisplayInfoMsg("RX", s_crlf, false);
                     // EMTemp takes the reply for the B03 sequence code. SELECT stores it raw,
                     // WRITE stores it without line breaks, and READ also strips the 'R' marker.
                     EMTemp = s_crlf;
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.B03_WRITE:
+                case CommandStates.B03_WRITE:
                     this.B03DisplayInfoMsg("RX", s_crlf, false);
                     EMTemp = RFID.Service.Format.RemoveCRLF(s_crlf);
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.B03_READ:
+                case CommandStates.B03_READ:
                     this.B03DisplayInfoMsg("RX", s_crlf, false);
                     EMTemp = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'R');
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.B03_GET:
+                case CommandStates.B03_GET:
                     this.B03DisplayInfoMsg("RX", s_crlf, false);
                     this.B03DisplayStatisticsMsg(RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'U'));
                     IsReceiveSubDataWork = true; // 開始應撞作用 2014/10/30
@@ -430,12 +430,12 @@ namespace RFID.Utility
                     // DoProcess at B03_GET.
                     if (s_crlf.Equals("\nU\r\n") || s_crlf.Equals("\nX\r\n"))
                     {
-                        if (s_crlf.Equals("\nX\r\n")) this.ErrorCodeCheck(RFID.Utility.MainWindow.CommandStates.B02_UR_SLOTQ, "X"); // 2014/12/10 +X 錯誤檢查, 補上40000
+                        if (s_crlf.Equals("\nX\r\n")) this.ErrorCodeCheck(CommandStates.B02_UR_SLOTQ, "X"); // 2014/12/10 +X 錯誤檢查, 補上40000
                         IsReceiveDataWork = false;
                         this.MessageShow(Culture.IetfLanguageTag == "en-US" ? "Process end" : "執行結束", false);
                     }
                     return;
-                case RFID.Utility.MainWindow.CommandStates.CUSTOM_EM:
+                case CommandStates.CUSTOM_EM:
                     this.B03DisplayInfoMsg("RX", s_crlf, false);
                     // A CUSTOM_EM reply without a 'Y' marker leaves EMTemp empty, so callers can
                     // tell that no data came back.
@@ -444,10 +444,10 @@ namespace RFID.Utility
                         EMTemp = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'Y');
                     }
                     else EMTemp = string.Empty;
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.B04_GPIO_PINS:
+                case CommandStates.B04_GPIO_PINS:
                     this.B04RAWLOG(string.Format("[RX]{0}", RFID.Service.Format.ShowCRLF(s_crlf)));
                     temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
                     if (temp_buffer != null && temp_buffer.Length == 5)
@@ -463,37 +463,37 @@ namespace RFID.Utility
                         IsB04AntennaSetPinWork = false;
                         this.MessageShow(Culture.IetfLanguageTag == "en-US" ? "Set GPIO Pins error." : "設定GPIO Pins失敗", false);
                     }
-                    DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                    DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
-                case RFID.Utility.MainWindow.CommandStates.B04_ANTENNA01:
-                case RFID.Utility.MainWindow.CommandStates.B04_ANTENNA02:
-                case RFID.Utility.MainWindow.CommandStates.B04_ANTENNA03:
-                case RFID.Utility.MainWindow.CommandStates.B04_ANTENNA04:
-                case RFID.Utility.MainWindow.CommandStates.B04_ANTENNA05:
-                case RFID.Utility.MainWindow.CommandStates.B04_ANTENNA06:
-                case RFID.Utility.MainWindow.CommandStates.B04_ANTENNA07:
-                case RFID.Utility.MainWindow.CommandStates.B04_ANTENNA08:
+                case CommandStates.B04_ANTENNA01:
+                case CommandStates.B04_ANTENNA02:
+                case CommandStates.B04_ANTENNA03:
+                case CommandStates.B04_ANTENNA04:
+                case CommandStates.B04_ANTENNA05:
+                case CommandStates.B04_ANTENNA06:
+                case CommandStates.B04_ANTENNA07:
+                case CommandStates.B04_ANTENNA08:
                     this.B04RAWLOG(string.Format("[RX]{0}", RFID.Service.Format.ShowCRLF(s_crlf)));
                     this.B04DisplayStatisticsMsg(RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'U'));
                     IsReceiveSubDataWork = true; // 開始應撞作用 2014/10/30
                     if (s_crlf.Equals("\nU\r\n") || s_crlf.Equals("\nX\r\n"))
                     {
-                        if (s_crlf.Equals("\nX\r\n")) this.ErrorCodeCheck(RFID.Utility.MainWindow.CommandStates.B02_UR_SLOTQ, "X"); // 2014/12/10 +X 錯誤檢查, 補上40000
-                        DoProcess = RFID.Utility.MainWindow.CommandStates.DEFAULT;
+                        if (s_crlf.Equals("\nX\r\n")) this.ErrorCodeCheck(CommandStates.B02_UR_SLOTQ, "X"); // 2014/12/10 +X 錯誤檢查, 補上40000
+                        DoProcess = CommandStates.DEFAULT;
                         IsReceiveDataWork = false;
                     }
                     return;
-                case RFID.Utility.MainWindow.CommandStates.INFO:
+                case CommandStates.INFO:
                     IsReceiveDataWork = false;
                     return;
                 // REGULATION leaves both DoProcess and IsReceiveDataWork unchanged, so the reply
                 // stays for the regulation flow to handle.
-                case RFID.Utility.MainWindow.CommandStates.REGULATION:
+                case CommandStates.REGULATION:
                     return;
                 // Unsolicited replies are routed by the active tab. On page 2, each bare "\nU\r\n"
                 // counts as one finished list run.
-                case RFID.Utility.MainWindow.CommandStates.DEFAULT:
+                case CommandStates.DEFAULT:
                     // 不同分頁接收指令要處理內容不一樣
                     if (TabCtrlIndex == 0) // PAGE1
                     {
