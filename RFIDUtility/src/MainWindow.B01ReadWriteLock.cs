@@ -553,7 +553,7 @@ namespace RFID.Utility
             }
         }
         // Get Lock PayLoad Flags
-        private void NoName()
+        private void GetLockPayloadFlags()
         {
             // This reverses OnB01GroupLockComboBoxDownClosed. It rebuilds the five lock combo
             // selections from the hex Mask and Action text. An empty field leaves the combos

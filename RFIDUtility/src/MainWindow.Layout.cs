@@ -1141,7 +1141,7 @@ namespace RFID.Utility
         {
             // Each call returns a new combo with the shared lock handler already attached.
             var comboBox = new ComboBox();
-            // The handler reads each item's Tag and NoName selects by index, so index == Tag:
+            // The handler reads each item's Tag and GetLockPayloadFlags selects by index, so index == Tag:
             // 0 leaves the area unchanged, 1 ~ 4 are the actions 00, 01, 10 and 11 (Tag - 1).
             comboBox.Items.Add(new ComboBoxItem { Content = "-", Tag = "0" });
             string[] actions = { "Lock_00Description", "Lock_01Description", "Lock_10Description", "Lock_11Description" };

@@ -730,7 +730,7 @@ namespace RFID.Utility
                     case "B01GroupLockTextBoxMask":
                     case "B01GroupLockTextBoxAction":
                         // Lock mask and action must be exactly 3 hex digits and no more than
-                        // 0x3FF. Only when the input is valid does NoName run.
+                        // 0x3FF. Only when the input is valid does GetLockPayloadFlags run.
                         if (!(_this.Text != string.Empty && _this.Text.Length == 3) || Convert.ToInt32(_this.Text, 16) > 0x3FF)
                         {
                             _this.Style = (Style)FindResource("TextBoxErrorStyle");
@@ -740,7 +740,7 @@ namespace RFID.Utility
                         {
                             _this.Style = (Style)FindResource("TextBoxNormalStyle");
                             this.ValidationState[_this.Name] = ValidationStates.OK;
-                            NoName();
+                            GetLockPayloadFlags();
                         }
                         break;
 
