@@ -993,12 +993,12 @@ namespace RFID.Utility
             this.B04AntennaLoopDelayTime.MouseLeave += this.B04AntennaLoopDelayTimeMouseLeave;
             // This box is built by hand instead of with DecTextBox because its key handlers are
             // the DecDot variants. It still shares the common LostFocus handler, but its GotFocus
-            // goes to TextBoxGotFocusValidation1 rather than the handler the hex and decimal boxes
+            // goes to TextBoxGotFocusDecDotValidation rather than the handler the hex and decimal boxes
             // use.
             this.B04AntennaLoopDelayTime.PreviewKeyDown += this.TextBoxPreviewKeyDownDecDotValidation;
             this.B04AntennaLoopDelayTime.KeyUp += this.TextBoxKeyUpDecDotValidation;
             this.B04AntennaLoopDelayTime.LostFocus += this.TextBoxLostFocusValidation;
-            this.B04AntennaLoopDelayTime.GotFocus += this.TextBoxGotFocusValidation1;
+            this.B04AntennaLoopDelayTime.GotFocus += this.TextBoxGotFocusDecDotValidation;
             this.B04AntennaLoopDelayTimePop = HelpPopup(this.B04AntennaLoopDelayTime,
                 "Delay in seconds (0.1 s steps) before a repeated run starts its next loops.");
             this.B04AntennaRunRepeatCheckBox = Caption(new CheckBox(), ContentControl.ContentProperty, "B04AntennaRepeatRun");

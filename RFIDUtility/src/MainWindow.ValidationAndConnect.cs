@@ -346,7 +346,7 @@ namespace RFID.Utility
             }
         }
 
-        private void TextBoxGotFocusValidation1(object sender, RoutedEventArgs e)
+        private void TextBoxGotFocusDecDotValidation(object sender, RoutedEventArgs e)
         {
             TextBox tb = (TextBox)sender;
             // Same as the hex handler, but dots are also allowed so a decimal delay can be
