@@ -222,7 +222,7 @@ namespace RFID.Utility
         #endregion Right Button of ComboBox
 
         #region Menu        
-        private void OnMenuBugRepoetClick(object sender, RoutedEventArgs e)
+        private void OnMenuBugReportClick(object sender, RoutedEventArgs e)
         {
             MessageShow((Culture.IetfLanguageTag == "en-US") ? "Not Implemented" : "未實作", false);
         }

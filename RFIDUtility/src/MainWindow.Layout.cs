@@ -196,7 +196,7 @@ namespace RFID.Utility
             var titleText = new TextBlock { Text = this.Title, Margin = new Thickness(4, 0, 8, 0) };
             titleText.MouseRightButtonDown += this.OnBorderMenuMouseRightButtonDown;
             this.MenuBugReport = new MenuItem { Header = "Bug Report" };
-            this.MenuBugReport.Click += this.OnMenuBugRepoetClick;
+            this.MenuBugReport.Click += this.OnMenuBugReportClick;
             this.MenuTagCount = new MenuItem();
             this.MenuTagCount.Click += this.OnMenuRecordModeClick;
             titleText.ContextMenu = new ContextMenu();
