@@ -785,8 +785,8 @@ namespace RFID.Utility
                 if (!DoB02SelectWork(CommandStates.B02_T))
                 {
                     IsB02Repeat = false;
-                    UIControlStatus(UITempControPackets, false);
-                    UIControlStatus(UIControPackets, true);
+                    UIControlStatus(UITempControlPackets, false);
+                    UIControlStatus(UIControlPackets, true);
                     this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                     MessageShow(Culture.IetfLanguageTag == "en-US" ? "Select(T) command timeout(2048ms) or parameter error." : "Select(T)指令超時(2048ms)或參數錯誤。", true);
                     return;
@@ -805,8 +805,8 @@ namespace RFID.Utility
                         {
                             IsReceiveDataWork = false;
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Access(P) command timeout(2048ms)." : "Access(P)指令超時(2048ms)", true);
                             return;
@@ -856,8 +856,8 @@ namespace RFID.Utility
                             IsB02ThreadRunCtrl = false;
                             IsReceiveDataWork = false;
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Multi(U) command timeout(the last reception command interval is more than 3 seconds) and break process." : "U指令超時(最後接收的U指令起，間隔超過3秒)，執行中斷。", true);
                             break;

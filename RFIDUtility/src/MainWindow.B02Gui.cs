@@ -98,8 +98,8 @@ namespace RFID.Utility
             {
                 // Stop gives the page back and lets the repeat worker finish its pass.
                 this.IsB02Repeat = false;
-                this.UIControlStatus(this.UITempControPackets, false);
-                this.UIControlStatus(this.UIControPackets, true);
+                this.UIControlStatus(this.UITempControlPackets, false);
+                this.UIControlStatus(this.UIControlPackets, true);
                 this.VM.B02GroupQButton = (this.Culture.IetfLanguageTag == "en-US") ? "EPC(Q)" : "讀取(Q)";
                 this.IsB02ThreadRunCtrl = false;
                 return;
@@ -366,16 +366,16 @@ namespace RFID.Utility
             this.B02Item02RunIndex = 0;
             this.IsB02Item02Sent = false;
             // The page is locked while the list runs, except the run button, which stops it.
-            this.UITempControPackets.Clear();
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_PAGES, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_CULTURE, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_LIGHT, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_SET, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_U, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_Q, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_CLR, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_SAVE, false));
-            this.UIControlStatus(this.UITempControPackets, true);
+            this.UITempControlPackets.Clear();
+            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_PAGES, false));
+            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_CULTURE, false));
+            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_LIGHT, false));
+            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_SET, false));
+            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_U, false));
+            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_Q, false));
+            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_CLR, false));
+            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_SAVE, false));
+            this.UIControlStatus(this.UITempControlPackets, true);
             this.B02Item02ListBox.IsEnabled = false;
             this.B02Item02Process.Start();
         }
@@ -482,8 +482,8 @@ namespace RFID.Utility
         {
             this.B02Item02Process.Stop();
             this.IsB02Item02Sent = false;
-            this.UIControlStatus(this.UITempControPackets, false);
-            this.UIControlStatus(this.UIControPackets, true);
+            this.UIControlStatus(this.UITempControlPackets, false);
+            this.UIControlStatus(this.UIControlPackets, true);
             this.B02Item02ListBox.IsEnabled = true;
             if (message != null) this.MessageShow(message, err);
         }

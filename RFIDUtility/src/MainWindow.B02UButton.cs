@@ -433,8 +433,8 @@ namespace RFID.Utility
 				// set. The button label goes back to its idle text, and clearing the run flag lets
 				// the repeat worker finish.
 				this.IsB02Repeat = false;
-				this.UIControlStatus(this.UITempControPackets, false);
-				this.UIControlStatus(this.UIControPackets, true);
+				this.UIControlStatus(this.UITempControlPackets, false);
+				this.UIControlStatus(this.UIControlPackets, true);
 				this.VM.B02GroupUButton = ((this.Culture.IetfLanguageTag == "en-US") ? "Multi(U)" : "讀取(U)");
 				this.IsB02ThreadRunCtrl = false;
 			}

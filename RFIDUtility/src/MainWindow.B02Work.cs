@@ -35,8 +35,8 @@ namespace RFID.Utility
                 if (!DoB02SelectWork(CommandStates.B02_T))
                 {
                     IsB02Repeat = false;
-                    UIControlStatus(UITempControPackets, false);
-                    UIControlStatus(UIControPackets, true);
+                    UIControlStatus(UITempControlPackets, false);
+                    UIControlStatus(UIControlPackets, true);
                     // Any culture tag other than "en-US" gets the Chinese text, here and in every
                     // message below.
                     this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
@@ -100,8 +100,8 @@ namespace RFID.Utility
                             IsB02ThreadRunCtrl = false;
                             IsReceiveDataWork = false;
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Multi(U) command timeout(the last reception command interval is more than 3 seconds) and break process." : "Multi(U)超時(最後接收的U指令起，間隔超過3秒)，執行中斷。", true);
                             break;
@@ -186,8 +186,8 @@ namespace RFID.Utility
                             IsB02ThreadRunCtrl = false;
                             IsReceiveDataWork = false;
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Multi(U) command timeout(the last reception command interval is more than 3 seconds) and break process." : "Multi(U)超時(最後接收的U指令起，間隔超過3秒)，執行中斷。", true);
                             break;
@@ -249,8 +249,8 @@ namespace RFID.Utility
                             IsB02ThreadRunCtrl = false;
                             IsReceiveDataWork = false;
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Multi(U) command timeout(the last reception command interval is more than 3 seconds) and break process." : "Multi(U)超時(最後接收的U指令起，間隔超過3秒)，執行中斷。", true);
                             break;
@@ -338,8 +338,8 @@ namespace RFID.Utility
                         IsB02ThreadRunCtrl = false;
                         IsReceiveDataWork = false;
                         IsB02Repeat = false;
-                        UIControlStatus(UITempControPackets, false);
-                        UIControlStatus(UIControPackets, true);
+                        UIControlStatus(UITempControlPackets, false);
+                        UIControlStatus(UIControlPackets, true);
                         this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                         MessageShow(Culture.IetfLanguageTag == "en-US" ? "Multi(U) command timeout(the last reception command interval is more than 3 seconds) and break process." : "Multi(U)超時(最後接收的U指令起，間隔超過3秒)，執行中斷。", true);
                         break;
@@ -406,8 +406,8 @@ namespace RFID.Utility
                         IsB02ThreadRunCtrl = false;
                         IsReceiveDataWork = false;
                         IsB02Repeat = false;
-                        UIControlStatus(UITempControPackets, false);
-                        UIControlStatus(UIControPackets, true);
+                        UIControlStatus(UITempControlPackets, false);
+                        UIControlStatus(UIControlPackets, true);
                         this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                         MessageShow(Culture.IetfLanguageTag == "en-US" ? "Multi(U) command timeout(the last reception command interval is more than 3 seconds) and break process." : "Multi(U)超時(最後接收的U指令起，間隔超過3秒)，執行中斷。", true);
                         break;
@@ -487,8 +487,8 @@ namespace RFID.Utility
                         IsB02ThreadRunCtrl = false;
                         IsReceiveDataWork = false;
                         IsB02Repeat = false;
-                        UIControlStatus(UITempControPackets, false);
-                        UIControlStatus(UIControPackets, true);
+                        UIControlStatus(UITempControlPackets, false);
+                        UIControlStatus(UIControlPackets, true);
                         this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                         MessageShow(Culture.IetfLanguageTag == "en-US" ? "Multi(U) command timeout(the last reception command interval is more than 3 seconds) and break process." : "Multi(U)超時(最後接收的U指令起，間隔超過3秒)，執行中斷。", true);
                         break;
@@ -547,8 +547,8 @@ namespace RFID.Utility
                         IsB02ThreadRunCtrl = false;
                         IsB02Repeat = false;
                         IsReceiveDataWork = false;
-                        UIControlStatus(UITempControPackets, false);
-                        UIControlStatus(UIControPackets, true);
+                        UIControlStatus(UITempControlPackets, false);
+                        UIControlStatus(UIControlPackets, true);
                         this.VM.B02GroupUButton = Culture.IetfLanguageTag == "en-US" ? "Multi(U)" : "讀取(U)";
                         MessageShow(Culture.IetfLanguageTag == "en-US" ? "Multi(U) command timeout(the last reception command interval is more than 3 seconds) and break process." : "Multi(U)超時(最後接收的U指令起，間隔超過3秒)，執行中斷。", true);
                         break;
@@ -572,8 +572,8 @@ namespace RFID.Utility
                 if (!DoB02SelectWork(CommandStates.B02_T))
                 {
                     IsB02Repeat = false;
-                    UIControlStatus(UITempControPackets, false);
-                    UIControlStatus(UIControPackets, true);
+                    UIControlStatus(UITempControlPackets, false);
+                    UIControlStatus(UIControlPackets, true);
                     this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                     MessageShow(Culture.IetfLanguageTag == "en-US" ? "Select(T) command timeout(2048ms) or parameter error." : "Select(T)指令超時(2048ms)或參數錯誤。", true);
                     return;
@@ -594,8 +594,8 @@ namespace RFID.Utility
                             IsReceiveDataWork = false;
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Access(P) command timeout(2048ms)." : "Access(P)指令超時(2048ms)", true);
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                             // A P timeout here returns from the method, so no read is sent on this
                             // pass and the loop ends.
@@ -636,8 +636,8 @@ namespace RFID.Utility
                             IsB02ThreadRunCtrl = false;
                             IsReceiveDataWork = false;
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
                             break;
@@ -660,8 +660,8 @@ namespace RFID.Utility
                 if (!DoB02SelectWork(CommandStates.B02_T))
                 {
                     IsB02Repeat = false;
-                    UIControlStatus(UITempControPackets, false);
-                    UIControlStatus(UIControPackets, true);
+                    UIControlStatus(UITempControlPackets, false);
+                    UIControlStatus(UIControlPackets, true);
                     this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                     MessageShow(Culture.IetfLanguageTag == "en-US" ? "Select(T) command timeout(2048ms) or parameter error." : "Select(T)指令超時(2048ms)或參數錯誤。", true);
                     return;
@@ -694,8 +694,8 @@ namespace RFID.Utility
                             IsB02ThreadRunCtrl = false;
                             IsReceiveDataWork = false;
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
                             break;
@@ -730,8 +730,8 @@ namespace RFID.Utility
                             IsReceiveDataWork = false;
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "Access(P) command timeout(2048ms)." : "Access(P)指令超時(2048ms)", true);
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                             return;
                         }
@@ -765,8 +765,8 @@ namespace RFID.Utility
                             IsB02ThreadRunCtrl = false;
                             IsReceiveDataWork = false;
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
                             break;
@@ -813,8 +813,8 @@ namespace RFID.Utility
                             IsB02ThreadRunCtrl = false;
                             IsReceiveDataWork = false;
                             IsB02Repeat = false;
-                            UIControlStatus(UITempControPackets, false);
-                            UIControlStatus(UIControPackets, true);
+                            UIControlStatus(UITempControlPackets, false);
+                            UIControlStatus(UIControlPackets, true);
                             this.VM.B02GroupQButton = Culture.IetfLanguageTag == "en-US" ? "EPC(Q)" : "讀取(Q)";
                             MessageShow(Culture.IetfLanguageTag == "en-US" ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
                             break;

@@ -317,18 +317,18 @@ namespace RFID.Utility
                 B04AntennaRawLogCheckBox.IsEnabled = false;
                 B04AntennaSingleSummaryLogCheckBox.IsEnabled = false;
                 B04AntennaRunLogButton.IsEnabled = false;
-                UITempControPackets.Clear();
+                UITempControlPackets.Clear();
                 // These groups are locked for the length of the run. The same list is unlocked
                 // again in the stop branch, so it must not be cleared or replaced while a run is
                 // active.
-                UITempControPackets.Add(new UIControl(GroupStatus.BORDER_PAGES, false));
-                UITempControPackets.Add(new UIControl(GroupStatus.BORDER_CULTURE, false));
-                UITempControPackets.Add(new UIControl(GroupStatus.BORDER_LIGHT, false));
-                UITempControPackets.Add(new UIControl(GroupStatus.BORDER_SET, false));
-                UITempControPackets.Add(new UIControl(GroupStatus.GB04AntennaCtrl, false));
-                UITempControPackets.Add(new UIControl(GroupStatus.GB04ReadCtrl, false));
-                UITempControPackets.Add(new UIControl(GroupStatus.GB04SlotQ, false));
-                UIControlStatus(UITempControPackets, true);
+                UITempControlPackets.Add(new UIControl(GroupStatus.BORDER_PAGES, false));
+                UITempControlPackets.Add(new UIControl(GroupStatus.BORDER_CULTURE, false));
+                UITempControlPackets.Add(new UIControl(GroupStatus.BORDER_LIGHT, false));
+                UITempControlPackets.Add(new UIControl(GroupStatus.BORDER_SET, false));
+                UITempControlPackets.Add(new UIControl(GroupStatus.GB04AntennaCtrl, false));
+                UITempControlPackets.Add(new UIControl(GroupStatus.GB04ReadCtrl, false));
+                UITempControlPackets.Add(new UIControl(GroupStatus.GB04SlotQ, false));
+                UIControlStatus(UITempControlPackets, true);
                 // The timer drives the read cycles. This handler only prepares state and returns.
                 B04AntennaTestStart.Start();
                 #endregion
@@ -345,8 +345,8 @@ namespace RFID.Utility
             B04AntennaRawLogCheckBox.IsEnabled = true;
             B04AntennaSingleSummaryLogCheckBox.IsEnabled = true;
             B04AntennaRunLogButton.IsEnabled = true;
-            UIControlStatus(UITempControPackets, false);
-            UIControlStatus(UIControPackets, true);
+            UIControlStatus(UITempControlPackets, false);
+            UIControlStatus(UIControlPackets, true);
             MessageShow("", false);
         }
 

@@ -624,8 +624,8 @@ namespace RFID.Utility
 
                 // The saved control state is turned off before the normal controls are turned back
                 // on.
-                UIControlStatus(UITempControPackets, false);
-                UIControlStatus(UIControPackets, true);
+                UIControlStatus(UITempControlPackets, false);
+                UIControlStatus(UIControlPackets, true);
 
             }));
         }

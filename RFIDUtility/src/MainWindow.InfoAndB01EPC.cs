@@ -71,44 +71,44 @@ namespace RFID.Utility
                     // throw, and the outer catch then shows that message.
                     _VersionFW = Module.Check(Format.HexStringToInt(str.Substring(1, 4)));
 
-                    // Each module case rebuilds UIControPackets from empty and applies only the
+                    // Each module case rebuilds UIControlPackets from empty and applies only the
                     // groups that module cannot use. The list therefore never carries settings
                     // over from a previously connected reader.
                     switch (_VersionFW)
                     {
                         case Version.M516:
-                            UIControPackets.Clear();
-                            UIControPackets.Add(new UIControl(GroupStatus.GB01PRESET_SELECT, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB01GPIO, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.BORDER_SET, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB02PRESET_SELECT, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB02SlotQ, false));
+                            UIControlPackets.Clear();
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB01PRESET_SELECT, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB01GPIO, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.BORDER_SET, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB02PRESET_SELECT, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB02SlotQ, false));
                             // The slot-Q and read-control check boxes are cleared along with
                             // disabling their groups, so unticked options are not left active
                             // while hidden.
                             VM.B02GroupUSlotQCheckBoxIsChecked = false;
-                            UIControPackets.Add(new UIControl(GroupStatus.GB02READCTRL, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB02READCTRL, false));
                             VM.B02GroupReadCtrlCheckBoxIsChecked = false;
-                            UIControPackets.Add(new UIControl(GroupStatus.GB03, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB04, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB04ReadCtrl, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB04SlotQ, false));
-                            UIControlStatus(UIControPackets, true);
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB03, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB04, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB04ReadCtrl, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB04SlotQ, false));
+                            UIControlStatus(UIControlPackets, true);
 
                             MessageShow((Culture.IetfLanguageTag == "en-US") ? "the Reader version isn't support Select, compound multi command" : "此版本Reader不支援Select, 複合multi指令操作", false);
                             break;
                         case Version.M372_1V1_1V2_Lite:
-                            UIControPackets.Clear();
-                            UIControPackets.Add(new UIControl(GroupStatus.GB01GPIO, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB02SlotQ, false));
+                            UIControlPackets.Clear();
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB01GPIO, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB02SlotQ, false));
                             VM.B02GroupUSlotQCheckBoxIsChecked = false;
-                            UIControPackets.Add(new UIControl(GroupStatus.GB02READCTRL, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB02READCTRL, false));
                             VM.B02GroupReadCtrlCheckBoxIsChecked = false;
-                            UIControPackets.Add(new UIControl(GroupStatus.GB03, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB04, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB04ReadCtrl, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB04SlotQ, false));
-                            UIControlStatus(UIControPackets, true);
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB03, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB04, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB04ReadCtrl, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB04SlotQ, false));
+                            UIControlStatus(UIControlPackets, true);
 
                             MessageShow((Culture.IetfLanguageTag == "en-US") ? "the Reader version isn't support compound multi command" : "此版本Reader不支援複合multi指令操作", false);
                             break;
@@ -116,11 +116,11 @@ namespace RFID.Utility
                         case Version.M372:
                         case Version.M372_HS2:
                         case Version.M372_MP:
-                            UIControPackets.Clear();
-                            UIControPackets.Add(new UIControl(GroupStatus.GB01GPIO, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB03, false));
-                            UIControPackets.Add(new UIControl(GroupStatus.GB04, false));
-                            UIControlStatus(UIControPackets, true);
+                            UIControlPackets.Clear();
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB01GPIO, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB03, false));
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB04, false));
+                            UIControlStatus(UIControlPackets, true);
                             break;
                         case Version.EM120:
                         case Version.EM120_UI:
@@ -140,7 +140,7 @@ namespace RFID.Utility
                         case Version.A501_E710:
                             // These modules get every group enabled. There is no per-group list
                             // for them.
-                            UIControPackets.Clear();
+                            UIControlPackets.Clear();
                             GroupStatusControl(GroupStatus.ALL, true);
                             break;
                         // Version.ALL is what an unrecognised code maps to. Everything is disabled
@@ -148,9 +148,9 @@ namespace RFID.Utility
                         case Version.ALL:
                             GroupStatusControl(GroupStatus.ALL, false);
 
-                            UIControPackets.Clear();
-                            UIControPackets.Add(new UIControl(GroupStatus.GB01CUSTOM, false));
-                            UIControlStatus(UIControPackets, true);
+                            UIControlPackets.Clear();
+                            UIControlPackets.Add(new UIControl(GroupStatus.GB01CUSTOM, false));
+                            UIControlStatus(UIControlPackets, true);
 
                             MessageShow((Culture.IetfLanguageTag == "en-US") ? $"Unknown the Reader module version: {str.Substring(1, 4)}" : $"未知的Reader版本: {str.Substring(1, 4)}", false);
                             break;

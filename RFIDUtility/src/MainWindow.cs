@@ -221,12 +221,12 @@ namespace RFID.Utility
         /// <summary>
         ///     Groups the connected module cannot use (see DoInfoWork).
         /// </summary>
-        private List<UIControl> UIControPackets;
+        private List<UIControl> UIControlPackets;
 
         /// <summary>
         ///     Groups locked while a run goes on; unlocked again when it ends.
         /// </summary>
-        private List<UIControl> UITempControPackets;
+        private List<UIControl> UITempControlPackets;
 
         /// <summary>
         ///     Page shown (index of TabControlPage).
@@ -467,8 +467,8 @@ namespace RFID.Utility
             this.ValidationState = new Hashtable();
             this.Culture = Settings.Default.DefaultCulture;
 
-            this.UIControPackets = new List<UIControl>();
-            this.UITempControPackets = new List<UIControl>();
+            this.UIControlPackets = new List<UIControl>();
+            this.UITempControlPackets = new List<UIControl>();
             this.B02ListViewList = new List<string>();
             this.B04ListViewList = new List<string>();
             this.B04ProcessItem = new List<CommandStates>();
@@ -520,7 +520,7 @@ namespace RFID.Utility
         }
 
         /// <summary>
-        ///     Fills UITempControPackets with the groups a repeated U or Q run locks: page 2's
+        ///     Fills UITempControlPackets with the groups a repeated U or Q run locks: page 2's
         ///     settings, its clear and save buttons and the other run button (the running one
         ///     stays its Stop button); then disables them. The stop branch passes the same list
         ///     back to UIControlStatus with false.
@@ -528,13 +528,13 @@ namespace RFID.Utility
         /// <param name="otherButton">GB02BTN_Q for a U run, GB02BTN_U for a Q run</param>
         private void LockB02RepeatRun(GroupStatus otherButton)
         {
-            this.UITempControPackets.Clear();
+            this.UITempControlPackets.Clear();
             foreach (GroupStatus group in new[] { GroupStatus.BORDER_PAGES, GroupStatus.BORDER_CULTURE, GroupStatus.BORDER_LIGHT,
                 GroupStatus.BORDER_SET, GroupStatus.GB02PRESET_SELECT, GroupStatus.GB02PRESET_ACCESS, GroupStatus.GB02READCTRL,
                 GroupStatus.GB02PRESET_CONTINUE_U, GroupStatus.GB02PRESET_CONTINUE_Q, otherButton, GroupStatus.GB02BTN_CLR,
                 GroupStatus.GB02BTN_SAVE, GroupStatus.GB02SlotQ, GroupStatus.GB02TABCONTROLITEM })
-                this.UITempControPackets.Add(new UIControl(group, false));
-            this.UIControlStatus(this.UITempControPackets, true);
+                this.UITempControlPackets.Add(new UIControl(group, false));
+            this.UIControlStatus(this.UITempControlPackets, true);
         }
 
         /// <summary>
