@@ -17,7 +17,7 @@ namespace RFID.Utility
     using System.Windows.Input;
     using System.Windows.Threading;
     
-    public partial class MainWindow : System.Windows.Window, System.IDisposable
+    public partial class MainWindow : Window, IDisposable
     {
         #region privated methods
         /// <summary>
@@ -25,13 +25,13 @@ namespace RFID.Utility
         /// to one handler, so every link type goes through the same reply handling in
         /// ReceiveDataWork.
         /// </summary>
-        private void DoReceiveDataWork(object sender, RFID.Service.Interface.COM.ICOM.CombineDataReceiveArgument e) => this.ReceiveDataWork(e.Status, e.Data);
+        private void DoReceiveDataWork(object sender, ICOM.CombineDataReceiveArgument e) => this.ReceiveDataWork(e.Status, e.Data);
 
-        private void DoReceiveDataWork(object sender, RFID.Service.Interface.NET.INET.DataReceiveArgument e) => this.ReceiveDataWork(e.Status, e.Data);
+        private void DoReceiveDataWork(object sender, INET.DataReceiveArgument e) => this.ReceiveDataWork(e.Status, e.Data);
 
-        private void DoReceiveDataWork(object sender, RFID.Service.Interface.USB.IUSB.USBDataReceiveArgument e) => this.ReceiveDataWork(e.Status, e.Data);
+        private void DoReceiveDataWork(object sender, IUSB.USBDataReceiveArgument e) => this.ReceiveDataWork(e.Status, e.Data);
 
-        private void DoRawReceiveDataWork(object sender, RFID.Service.Interface.COM.ICOM.RawDataReceiveArgument e) 
+        private void DoRawReceiveDataWork(object sender, ICOM.RawDataReceiveArgument e) 
         {
         }
 
@@ -42,7 +42,7 @@ namespace RFID.Utility
         /// only when the closing "\nU\r\n" or "\nX\r\n" frame arrives, because one command returns
         /// many tag lines.
         /// </summary>
-        private void ReceiveDataWork(RFID.Service.ReadStatus status, string s_crlf)
+        private void ReceiveDataWork(ReadStatus status, string s_crlf)
         {
             DateTime dtemp;
             byte[] temp_buffer;
@@ -53,21 +53,21 @@ namespace RFID.Utility
 
             // An OTHER status only ends the pending wait. It leaves the link open and the UI as it
             // is.
-            if (status == RFID.Service.ReadStatus.OTHER) { IsReceiveDataWork = false; return; }
+            if (status == ReadStatus.OTHER) { IsReceiveDataWork = false; return; }
 
             // Any status other than OK or OTHER is treated as a lost link: the active interface is
             // closed, the UI is reset, and the connect dialog is opened again.
-            if (status != RFID.Service.ReadStatus.OK)
+            if (status != ReadStatus.OK)
             {
                 switch (_ConnectType)
                 {
-                    case RFID.Service.ReaderService.ConnectType.UART:
+                    case ReaderService.ConnectType.UART:
                         _ICOM.Close();
                         break;
-                    case RFID.Service.ReaderService.ConnectType.ETHERNET:
+                    case ReaderService.ConnectType.ETHERNET:
                         _INet.Close();
                         break;
-                    case RFID.Service.ReaderService.ConnectType.USB:
+                    case ReaderService.ConnectType.USB:
                         _IUSB.Close();
                         break;
                 }
@@ -77,7 +77,7 @@ namespace RFID.Utility
                 IsReceiveDataWork = false;
                 // Dispatcher.Invoke is synchronous, so the window is already reset before the
                 // dialog thread below starts.
-                this.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                     () =>
                     {
                         MessageShow(Culture.IetfLanguageTag == "en-US" ? s_crlf : s_crlf, false);
@@ -131,19 +131,19 @@ namespace RFID.Utility
                 case CommandStates.EPC:
                     // The leading marker letter is stripped, along with the line breaks, before
                     // the reply goes into the field; 'Q' for EPC and 'R' for TID and read data.
-                    this.VM.B01GroupEPCTextBoxEPC = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'Q');
+                    this.VM.B01GroupEPCTextBoxEPC = Format.RemoveCRLFandTarget(s_crlf, 'Q');
                     this.B01DisplayInfoMsg("RX", s_crlf);
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
                 case CommandStates.TID:
-                    this.VM.B01GroupEPCTextBoxTID = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'R');
+                    this.VM.B01GroupEPCTextBoxTID = Format.RemoveCRLFandTarget(s_crlf, 'R');
                     this.B01DisplayInfoMsg("RX", s_crlf);
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
                 case CommandStates.READ:
-                    this.VM.B01GroupRWTextBoxRead = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'R');
+                    this.VM.B01GroupRWTextBoxRead = Format.RemoveCRLFandTarget(s_crlf, 'R');
                     // A reply that has no 'R' marker is not data, so the stripped text is passed
                     // on for error-code lookup. A reply that has data passes an empty string
                     // instead.
@@ -156,7 +156,7 @@ namespace RFID.Utility
                 case CommandStates.LOCK:
                 case CommandStates.KILL:
                     // Write, lock and kill replies all go through the KILL error-code mapping.
-                    this.ErrorCodeCheck(CommandStates.KILL, RFID.Service.Format.RemoveCRLF(s_crlf));
+                    this.ErrorCodeCheck(CommandStates.KILL, Format.RemoveCRLF(s_crlf));
                     this.B01DisplayInfoMsg("RX", s_crlf);
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
@@ -168,10 +168,10 @@ namespace RFID.Utility
                     // GPIO replies are expected to be exactly 5 bytes. Byte 2 holds the pin bit
                     // mask: 0x4 is pin 10, 0x2 is pin 11, 0x1 is pin 14. Any other length is
                     // reported as a set error.
-                    temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
+                    temp_buffer = Format.StringToBytes(s_crlf);
                     if (temp_buffer != null && temp_buffer.Length == 5)
                     {
-                        int tmp = int.Parse(RFID.Service.Format.ByteToString(temp_buffer[2]));
+                        int tmp = int.Parse(Format.ByteToString(temp_buffer[2]));
                         int last = GPIOConfigurMask;
                         if (tmp != last)
                         {
@@ -210,13 +210,13 @@ namespace RFID.Utility
                     this.B01DisplayInfoMsg("RX", s_crlf);
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
-                    temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
+                    temp_buffer = Format.StringToBytes(s_crlf);
                     // Unlike the GPIO_CONFIG branch, this does not check for null. Byte 2 is used
                     // directly as an index into GPIOConfig, so it must fall within that list's
                     // range.
                     if (temp_buffer.Length == 5)
                     {
-                        int strValue = int.Parse(RFID.Service.Format.ByteToString(temp_buffer[2]));
+                        int strValue = int.Parse(Format.ByteToString(temp_buffer[2]));
                         this.VM.B01GroupGPIOComboBoxConfigur = this.VM.GPIOConfig[strValue];
                     }
                     return;
@@ -224,10 +224,10 @@ namespace RFID.Utility
                     this.B01DisplayInfoMsg("RX", s_crlf);
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
-                    temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
+                    temp_buffer = Format.StringToBytes(s_crlf);
                     if (temp_buffer != null && temp_buffer.Length == 5)
                     {
-                        int tmp = int.Parse(RFID.Service.Format.ByteToString(temp_buffer[2]));
+                        int tmp = int.Parse(Format.ByteToString(temp_buffer[2]));
                         // A checkbox is only written when its state differs from the reply. The
                         // matching IsGetGPIOPin flag is set first, so the checkbox handler can
                         // tell that the change came from the reader and not from the user.
@@ -287,10 +287,10 @@ namespace RFID.Utility
                     this.B01DisplayInfoMsg("RX", s_crlf);
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
-                    temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
+                    temp_buffer = Format.StringToBytes(s_crlf);
                     if (temp_buffer.Length == 5)
                     {
-                        int tmp = int.Parse(RFID.Service.Format.ByteToString(temp_buffer[2]));
+                        int tmp = int.Parse(Format.ByteToString(temp_buffer[2]));
                         // Status checkboxes are simply overwritten from the mask on every reply.
                         // There is no change detection and no flag here.
                         if ((tmp & 0x4) > 0)
@@ -328,10 +328,10 @@ namespace RFID.Utility
                     this.B01DisplayInfoMsg("RX", s_crlf);
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
-                    temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
+                    temp_buffer = Format.StringToBytes(s_crlf);
                     if (temp_buffer.Length == 5)
                     {
-                        int strValue = int.Parse(RFID.Service.Format.ByteToString(temp_buffer[2]));
+                        int strValue = int.Parse(Format.ByteToString(temp_buffer[2]));
                         this.VM.B01GroupGPIOComboBoxPins = this.VM.GPIOConfig[strValue];
                     }
                     return;
@@ -361,7 +361,7 @@ namespace RFID.Utility
                     // terminating U or X frame arrives, and that frame also ends the pending
                     // command.
                     this.B02DisplayInfoMsg("RX", s_crlf, true, dtemp);
-                    this.B02DisplayStatisticsMsg(RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'U'));
+                    this.B02DisplayStatisticsMsg(Format.RemoveCRLFandTarget(s_crlf, 'U'));
                     IsReceiveSubDataWork = true; // 開始應撞作用 2014/10/30
                     if (s_crlf.Equals("\nU\r\n") || s_crlf.Equals("\nX\r\n"))
                     {
@@ -391,7 +391,7 @@ namespace RFID.Utility
                     // A Q reply is a single read, so the elapsed time and tag rate are updated on
                     // every reply, and the command ends at once.
                     this.B02DisplayInfoMsg("RX", s_crlf, false, dtemp);
-                    this.B02DisplayStatisticsMsg(RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'Q'));
+                    this.B02DisplayStatisticsMsg(Format.RemoveCRLFandTarget(s_crlf, 'Q'));
                     aTS = new TimeSpan(dtemp.Ticks);
                     bTS = new TimeSpan(B02Item02CommandStartTime.Ticks);
                     ts = bTS.Subtract(aTS).Duration(); // 結束時間
@@ -412,19 +412,19 @@ namespace RFID.Utility
                     return;
                 case CommandStates.B03_WRITE:
                     this.B03DisplayInfoMsg("RX", s_crlf, false);
-                    EMTemp = RFID.Service.Format.RemoveCRLF(s_crlf);
+                    EMTemp = Format.RemoveCRLF(s_crlf);
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
                 case CommandStates.B03_READ:
                     this.B03DisplayInfoMsg("RX", s_crlf, false);
-                    EMTemp = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'R');
+                    EMTemp = Format.RemoveCRLFandTarget(s_crlf, 'R');
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
                 case CommandStates.B03_GET:
                     this.B03DisplayInfoMsg("RX", s_crlf, false);
-                    this.B03DisplayStatisticsMsg(RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'U'));
+                    this.B03DisplayStatisticsMsg(Format.RemoveCRLFandTarget(s_crlf, 'U'));
                     IsReceiveSubDataWork = true; // 開始應撞作用 2014/10/30
                     // At the U or X terminator this branch clears IsReceiveDataWork but leaves
                     // DoProcess at B03_GET.
@@ -441,18 +441,18 @@ namespace RFID.Utility
                     // tell that no data came back.
                     if (s_crlf.IndexOf('Y') != -1)
                     {
-                        EMTemp = RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'Y');
+                        EMTemp = Format.RemoveCRLFandTarget(s_crlf, 'Y');
                     }
                     else EMTemp = string.Empty;
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
                 case CommandStates.B04_GPIO_PINS:
-                    this.B04RAWLOG(string.Format("[RX]{0}", RFID.Service.Format.ShowCRLF(s_crlf)));
-                    temp_buffer = RFID.Service.Format.StringToBytes(s_crlf);
+                    this.B04RAWLOG(string.Format("[RX]{0}", Format.ShowCRLF(s_crlf)));
+                    temp_buffer = Format.StringToBytes(s_crlf);
                     if (temp_buffer != null && temp_buffer.Length == 5)
                     {
-                        int tmp = int.Parse(RFID.Service.Format.ByteToString(temp_buffer[2]));
+                        int tmp = int.Parse(Format.ByteToString(temp_buffer[2]));
                         // The antenna pin write counts as successful only when the echoed mask
                         // equals the value that was requested.
                         if (B04AntennaTempData.Equals((byte)tmp)) IsB04AntennaSetPinWork = true;
@@ -474,8 +474,8 @@ namespace RFID.Utility
                 case CommandStates.B04_ANTENNA06:
                 case CommandStates.B04_ANTENNA07:
                 case CommandStates.B04_ANTENNA08:
-                    this.B04RAWLOG(string.Format("[RX]{0}", RFID.Service.Format.ShowCRLF(s_crlf)));
-                    this.B04DisplayStatisticsMsg(RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'U'));
+                    this.B04RAWLOG(string.Format("[RX]{0}", Format.ShowCRLF(s_crlf)));
+                    this.B04DisplayStatisticsMsg(Format.RemoveCRLFandTarget(s_crlf, 'U'));
                     IsReceiveSubDataWork = true; // 開始應撞作用 2014/10/30
                     if (s_crlf.Equals("\nU\r\n") || s_crlf.Equals("\nX\r\n"))
                     {
@@ -506,12 +506,12 @@ namespace RFID.Utility
                         {
                             // 偵測B02清單執行
                             if (s_crlf.Equals("\nU\r\n")) B02ListViewRunCount++;
-                            this.B02DisplayStatisticsMsg(RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'U'));
+                            this.B02DisplayStatisticsMsg(Format.RemoveCRLFandTarget(s_crlf, 'U'));
                         }
                         if (s_crlf.IndexOf("Q") != -1)
                         {
                             // 偵測B02清單執行
-                            this.B02DisplayStatisticsMsg(RFID.Service.Format.RemoveCRLFandTarget(s_crlf, 'Q'));
+                            this.B02DisplayStatisticsMsg(Format.RemoveCRLFandTarget(s_crlf, 'Q'));
                         }
                     }
                     return;
@@ -655,9 +655,9 @@ namespace RFID.Utility
                                 _this.Style = (Style)FindResource("TextBoxErrorStyle");
                                 this.ValidationState[_this.Name] = ValidationStates.ERROR;
                                 if (Culture.IetfLanguageTag == "en-US")
-                                    this.MessageShow(string.Format("Bit length and data field isn't match, data={0}, the length value range is: 0x{1} ~ 0x{2}", _this.Text, tmp_min.ToString("X2", new System.Globalization.CultureInfo("en-us")), tmp_max.ToString("X2", new System.Globalization.CultureInfo("en-us"))), true);
+                                    this.MessageShow(string.Format("Bit length and data field isn't match, data={0}, the length value range is: 0x{1} ~ 0x{2}", _this.Text, tmp_min.ToString("X2", new CultureInfo("en-us")), tmp_max.ToString("X2", new CultureInfo("en-us"))), true);
                                 else
-                                    this.MessageShow(string.Format("位元長度與資料不符合,資料={0},對應的長度值範圍應為: 0x{1} ~ 0x{2}", _this.Text, tmp_min.ToString("X2", new System.Globalization.CultureInfo("en-us")), tmp_max.ToString("X2", new System.Globalization.CultureInfo("en-us"))), true);
+                                    this.MessageShow(string.Format("位元長度與資料不符合,資料={0},對應的長度值範圍應為: 0x{1} ~ 0x{2}", _this.Text, tmp_min.ToString("X2", new CultureInfo("en-us")), tmp_max.ToString("X2", new CultureInfo("en-us"))), true);
                             }
                             else
                             {
