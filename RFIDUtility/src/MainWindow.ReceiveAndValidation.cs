@@ -80,7 +80,7 @@ namespace RFID.Utility
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                     () =>
                     {
-                        MessageShow(Culture.IetfLanguageTag == "en-US" ? s_crlf : s_crlf, false);
+                        MessageShow(s_crlf, false);
                         // GroupControl
                         GroupStatusControl(GroupStatus.ALL, false);
                         // Buttom
