@@ -49,7 +49,6 @@ namespace RFID.Utility
             TimeSpan bTS;
             TimeSpan aTS;
             TimeSpan ts;
-            double tempDBL;
 
             // An OTHER status only ends the pending wait. It leaves the link open and the UI as it
             // is.
@@ -373,8 +372,7 @@ namespace RFID.Utility
                         ts = TS2.Subtract(TS).Duration();
                         // 改變計時方式 2014/11/14
                         B02Item02CommandRunTimesCount += ts.TotalSeconds;
-                        tempDBL = (double)B02ListViewTagCount / B02Item02CommandRunTimesCount;
-                        this.VM.B02GroupRecordTextBlockTimeAvgCount = tempDBL.ToString("0.0");
+                        this.VM.B02GroupRecordTextBlockTimeAvgCount = (B02ListViewTagCount / B02Item02CommandRunTimesCount).ToString("0.0");
 
                         // An X terminator is reported through the UR_SLOTQ error mapping.
                         if (s_crlf.Equals("\nX\r\n")) this.ErrorCodeCheck(CommandStates.B02_UR_SLOTQ, "X"); // 2014/12/10 +X 錯誤檢查, 補上40000
@@ -397,8 +395,7 @@ namespace RFID.Utility
                     ts = bTS.Subtract(aTS).Duration(); // 結束時間
                     // 改變計時方式 2014/11/14
                     B02Item02CommandRunTimesCount += ts.TotalSeconds;
-                    tempDBL = (double)B02ListViewTagCount / B02Item02CommandRunTimesCount;
-                    this.VM.B02GroupRecordTextBlockTimeAvgCount = tempDBL.ToString("0.0");
+                    this.VM.B02GroupRecordTextBlockTimeAvgCount = (B02ListViewTagCount / B02Item02CommandRunTimesCount).ToString("0.0");
                     DoProcess = CommandStates.DEFAULT;
                     IsReceiveDataWork = false; // 關閉啟掃描功能
                     return;
