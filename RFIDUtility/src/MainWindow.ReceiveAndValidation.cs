@@ -215,8 +215,7 @@ namespace RFID.Utility
                     // range.
                     if (temp_buffer.Length == 5)
                     {
-                        int strValue = int.Parse(Format.ByteToString(temp_buffer[2]));
-                        this.VM.B01GroupGPIOComboBoxConfigur = this.VM.GPIOConfig[strValue];
+                        this.VM.B01GroupGPIOComboBoxConfigur = this.VM.GPIOConfig[int.Parse(Format.ByteToString(temp_buffer[2]))];
                     }
                     return;
                 case CommandStates.GPIO_PINS:
@@ -330,8 +329,7 @@ namespace RFID.Utility
                     temp_buffer = Format.StringToBytes(s_crlf);
                     if (temp_buffer.Length == 5)
                     {
-                        int strValue = int.Parse(Format.ByteToString(temp_buffer[2]));
-                        this.VM.B01GroupGPIOComboBoxPins = this.VM.GPIOConfig[strValue];
+                        this.VM.B01GroupGPIOComboBoxPins = this.VM.GPIOConfig[int.Parse(Format.ByteToString(temp_buffer[2]))];
                     }
                     return;
                 case CommandStates.B02_T:
