@@ -214,7 +214,6 @@ namespace RFID.Utility
 
         private void OnBorderMenuMouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            TextBlock tbk = sender as TextBlock;
             // Only the menu header text is updated here. It names the mode the click will switch
             // to, not the current mode.
             MenuTagCount.Header = (Culture.IetfLanguageTag == "en-US") ? (IsMenuRecordMode ? "Normal Mode for Tag Record" : "Debug mode for Tag Record(Show Error)") : (IsMenuRecordMode ? "切換至正常模式" : "切換至除錯模式");

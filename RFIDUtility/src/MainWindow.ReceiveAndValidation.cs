@@ -532,7 +532,7 @@ namespace RFID.Utility
                             {
                                 e.Handled = true;
                                 this.B01GroupRWTextBoxLength.Focus();
-                                MessageBoxResult result = MessageBox.Show("請先編輯[Length]。", "Information", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                                MessageBox.Show("請先編輯[Length]。", "Information", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                             }
                         }
                         else // B01GroupPreSetSelectBitData
@@ -541,7 +541,7 @@ namespace RFID.Utility
                             {
                                 e.Handled = true;
                                 this.B01GroupPreSetSelectBitLength.Focus();
-                                MessageBoxResult result = MessageBox.Show("請先編輯[Length]。", "Information", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                                MessageBox.Show("請先編輯[Length]。", "Information", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                             }
                         }
                         break;
@@ -558,8 +558,6 @@ namespace RFID.Utility
          **/
         private void TextBoxPreviewKeyDownDecValidation(object sender, KeyEventArgs e)
         {
-            TextBox _this = (TextBox)sender;
-
             if (e.Key >= Key.D0 && e.Key <= Key.D9 || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Back || e.Key == Key.Left || e.Key == Key.Right)
             {
             }
@@ -573,8 +571,6 @@ namespace RFID.Utility
          **/
         private void TextBoxPreviewKeyDownDecDotValidation(object sender, KeyEventArgs e)
         {
-            TextBox _this = (TextBox)sender;
-
             if (e.Key >= Key.D0 && e.Key <= Key.D9 || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Decimal || e.Key == Key.Back || e.Key == Key.Left || e.Key == Key.Right)
             {
             }
@@ -775,7 +771,6 @@ namespace RFID.Utility
             {
                 _this.Style = (Style)FindResource("TextBoxErrorStyle");
                 this.ValidationState[_this.Name] = ValidationStates.ERROR;
-                Image validImage = (Image)_this.Template.FindName("ErrorImage", _this);
                 e.Handled = true;
             }
             //--強制更新

@@ -63,7 +63,6 @@ namespace RFID.Utility
             {
                 tb.Style = (Style)FindResource("TextBoxErrorStyle");
                 ValidationState[tb.Name] = ValidationStates.ERROR;
-                Image error = (Image)tb.Template.FindName("ErrorImage", tb);
                 // Marking the key event handled keeps it from bubbling further once the text is
                 // invalid.
                 e.Handled = true;
@@ -105,7 +104,6 @@ namespace RFID.Utility
             {
                 tb.Style = (Style)FindResource("TextBoxErrorStyle");
                 ValidationState[tb.Name] = ValidationStates.ERROR;
-                Image error = (Image)tb.Template.FindName("ErrorImage", tb);
                 e.Handled = true;
             }
             tb.UpdateLayout();
@@ -150,7 +148,6 @@ namespace RFID.Utility
                 tb.Style = (Style)FindResource("TextBoxErrorStyle");
                 ValidationState[tb.Name] = ValidationStates.ERROR;
                 tb.UpdateLayout();
-                Image error = (Image)tb.Template.FindName("ErrorImage", tb);
                 e.Handled = true;
             }
             else if (IsFocus)
@@ -357,7 +354,6 @@ namespace RFID.Utility
                 tb.Style = (Style)FindResource("TextBoxErrorStyle");
                 ValidationState[tb.Name] = ValidationStates.ERROR;
                 tb.UpdateLayout();
-                Image error = (Image)tb.Template.FindName("ErrorImage", tb);
                 e.Handled = true;
             }
             else if (IsFocus)
