@@ -342,8 +342,7 @@ namespace RFID.Utility
                         // Length is parsed as hex and counts 16-bit words, and each word takes 4
                         // hex characters. For example, length "6" needs 24 characters and length
                         // "10" (16 words) needs 64.
-                        bool flag = Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4 == index;
-                        if (!flag)
+                        if (Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4 != index)
                         {
                             // The message gives the exact number of characters to add or remove.
                             // For example, length 6 with 20 characters typed asks for 4 more.
