@@ -327,9 +327,9 @@ namespace RFID.Utility
                 else if ((ValidationStates)this.ValidationState["B01GroupRWTextBoxWrite"] != ValidationStates.OK
                     || Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4 != this.B01GroupRWTextBoxWrite.Text.Length)
                 {
-                    var index = this.B01GroupRWTextBoxWrite.Text.Length;
+                    var dataLength = this.B01GroupRWTextBoxWrite.Text.Length;
                     // An empty data field is reported on its own, before the length comparison.
-                    if (index == 0)
+                    if (dataLength == 0)
                     {
                         this.MessageShow(Culture.IetfLanguageTag == "en-US" ? "Data field is null" : "寫入資料不得為空", true);
                         this.IsFocus = true;
@@ -342,17 +342,17 @@ namespace RFID.Utility
                         // Length is parsed as hex and counts 16-bit words, and each word takes 4
                         // hex characters. For example, length "6" needs 24 characters and length
                         // "10" (16 words) needs 64.
-                        if (Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4 != index)
+                        if (Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4 != dataLength)
                         {
                             // The message gives the exact number of characters to add or remove.
                             // For example, length 6 with 20 characters typed asks for 4 more.
-                            if ((Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4) > index)
+                            if ((Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4) > dataLength)
                                 this.MessageShow(Culture.IetfLanguageTag == "en-US" ?
-                                    $"Length and data field is not match, data field must be fill {(Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4) - index} char." :
-                                    $"位元組長度值與資料內容不匹配，資料欄位應再填入{(Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4) - index}字元", true);
+                                    $"Length and data field is not match, data field must be fill {(Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4) - dataLength} char." :
+                                    $"位元組長度值與資料內容不匹配，資料欄位應再填入{(Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4) - dataLength}字元", true);
                             else this.MessageShow(Culture.IetfLanguageTag == "en-US" ?
-                                $"Length and data field is not match, data field must be remove {index - (Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4)} char." :
-                                $"位元組長度值與資料內容不匹配，資料欄位應再移除{index - (Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4)}字元", true);
+                                $"Length and data field is not match, data field must be remove {dataLength - (Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4)} char." :
+                                $"位元組長度值與資料內容不匹配，資料欄位應再移除{dataLength - (Convert.ToInt32(this.B01GroupRWTextBoxLength.Text, 16) * 4)}字元", true);
                             this.IsFocus = true;
                             this.IsRunning = false;
                             this.B01GroupRWTextBoxWrite.Focus();
