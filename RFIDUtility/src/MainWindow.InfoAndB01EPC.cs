@@ -369,8 +369,8 @@ namespace RFID.Utility
                     || Convert.ToInt32(this.VM.B01GroupPreSetSelectBitLength, 16) > this.VM.B01GroupPreSetSelectBitData.Length * 4
                     || Convert.ToInt32(this.VM.B01GroupPreSetSelectBitLength, 16) < this.VM.B01GroupPreSetSelectBitData.Length * 4 - 3)
                 {
-                    int Length1 = this.VM.B01GroupPreSetSelectBitData.Length;
-                    if (Length1 == 0)
+                    int dataLength = this.VM.B01GroupPreSetSelectBitData.Length;
+                    if (dataLength == 0)
                     {
                         MessageShow((Culture.IetfLanguageTag == "en-US") ? "Data is null." : "資料內容為空.", true);
                         IsFocus = true;
@@ -388,8 +388,8 @@ namespace RFID.Utility
 
                     // Each hex digit holds 4 bits, so n digits need a length from 4n−3 to 4n. For
                     // example, "A5F" (3 digits) needs 0x09 to 0x0C.
-                    int DataLengthMax = Length1 * 4;
-                    int DataLengthMin = (Length1 * 4) - 3;
+                    int DataLengthMax = dataLength * 4;
+                    int DataLengthMin = (dataLength * 4) - 3;
 
                     if ((CurrentBitLength < (DataLengthMin) || (CurrentBitLength > DataLengthMax)))
                     {
