@@ -200,11 +200,11 @@ namespace RFID.Utility
 
                 DoProcess = CommandStates.DEFAULT;
             }
-            catch (Exception Up)
+            catch (Exception ex)
             {
                 // A failed query ends the INFO state too, so later replies are not taken for it.
                 DoProcess = CommandStates.DEFAULT;
-                MessageShow(Up.Message, false);
+                MessageShow(ex.Message, false);
             }
         }
 
@@ -318,10 +318,10 @@ namespace RFID.Utility
                             break;
                     }
                 }
-                catch (Exception Up)
+                catch (Exception ex)
                 {
                     IsReceiveDataWork = false;
-                    MessageShow(Up.Message, true);
+                    MessageShow(ex.Message, true);
                     return false;
                 }
 
