@@ -609,12 +609,12 @@ namespace RFID.Utility
 
         private void OnComboBoxCultureSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            CultureInfo tCaulture = BorderComboBoxCulture.SelectedItem as CultureInfo;
-            Culture = tCaulture;
+            CultureInfo culture = BorderComboBoxCulture.SelectedItem as CultureInfo;
+            Culture = culture;
             // The change is applied only when a resource culture is already set and differs from
             // the chosen one; the run button label is refreshed from the resources either way.
-            if (Properties.Resources.Culture != null && !Properties.Resources.Culture.Equals(tCaulture))
-                CulturesHelper.ChangeCulture(tCaulture);
+            if (Properties.Resources.Culture != null && !Properties.Resources.Culture.Equals(culture))
+                CulturesHelper.ChangeCulture(culture);
             B04AntennaRunButton.Content = Properties.Resources.B04AntennaRun;
         }
         private void OnRadioButtonTitleChecked(object sender, RoutedEventArgs e)
