@@ -251,7 +251,7 @@ namespace RFID.Utility
                         }
                         break;
                     case "B01GroupRWTextBoxWrite":
-                        int len1 = tb.Text.Length;
+                        int dataLength = tb.Text.Length;
                         // With no length to compare against, focus moves to the Length field and
                         // the write data is left unchecked.
                         if (VM.B01GroupRWTextBoxLength == string.Empty)
@@ -262,7 +262,7 @@ namespace RFID.Utility
                         int length = Convert.ToInt32(VM.B01GroupRWTextBoxLength, 16);
                         // The length is read as a hex count of 16-bit words, four hex digits each.
                         // Example: hex 10 is 16 words, so 64 digits are required.
-                        if ((length * 4) == len1)                                 //16 * 4 = 64
+                        if ((length * 4) == dataLength)                                 //16 * 4 = 64
                         {
                             tb.Style = (Style)FindResource("TextBoxNormalStyle"); ;
                             ValidationState[tb.Name] = ValidationStates.OK;
