@@ -169,7 +169,7 @@ namespace RFID.Utility
                         }
                         else
                         {
-                            tb.Style = (Style)FindResource("TextBoxNormalStyle"); ;
+                            tb.Style = (Style)FindResource("TextBoxNormalStyle");
                             ValidationState[tb.Name] = ValidationStates.OK;
                         }
                         break;
@@ -264,7 +264,7 @@ namespace RFID.Utility
                         // Example: hex 10 is 16 words, so 64 digits are required.
                         if ((length * 4) == dataLength)                                 //16 * 4 = 64
                         {
-                            tb.Style = (Style)FindResource("TextBoxNormalStyle"); ;
+                            tb.Style = (Style)FindResource("TextBoxNormalStyle");
                             ValidationState[tb.Name] = ValidationStates.OK;
                         }
                         else
@@ -283,7 +283,7 @@ namespace RFID.Utility
                         }
                         else
                         {
-                            tb.Style = (Style)FindResource("TextBoxNormalStyle"); ;
+                            tb.Style = (Style)FindResource("TextBoxNormalStyle");
                             ValidationState[tb.Name] = ValidationStates.OK;
                         }
                         break;
