@@ -278,7 +278,7 @@ namespace RFID.Utility
                 {
                     if (DoB01SelectInfoCheck())
                     {
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             // The password must have passed validation before a worker starts.
                             // Otherwise focus moves to the password field and no thread is
@@ -306,7 +306,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                     {
                         if (!((ValidationStates)ValidationState["B01GroupPreSetAccessPassword"] == ValidationStates.OK))
                         {

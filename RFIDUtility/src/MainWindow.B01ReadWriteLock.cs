@@ -380,7 +380,7 @@ namespace RFID.Utility
                     {
                         // Access as a pre-step needs a valid password. It is checked here on the
                         // UI thread so the worker does not start and then fail.
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             //預檢查 沒有密碼
                             if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
@@ -412,7 +412,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                     {
                         if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {
@@ -477,7 +477,7 @@ namespace RFID.Utility
                 {
                     if (this.DoB01SelectInfoCheck())
                     {
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             //預檢查 沒有密碼
                             if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
@@ -507,7 +507,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)//預檢查
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)//預檢查
                     {
                         if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {
@@ -783,7 +783,7 @@ namespace RFID.Utility
                 {
                     if (this.DoB01SelectInfoCheck())
                     {
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             //預檢查 沒有密碼
                             if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
@@ -815,7 +815,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)//預檢查
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)//預檢查
                     {
                         if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {

@@ -804,7 +804,7 @@ namespace RFID.Utility
                 {
                     if (DoB01SelectInfoCheck())
                     {
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             // The password must have passed validation. An unchecked box skips the
                             // P command entirely.
@@ -833,7 +833,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                     {
                         if ((ValidationStates)ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {
@@ -877,7 +877,7 @@ namespace RFID.Utility
                 {
                     if (DoB01SelectInfoCheck())
                     {
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             if ((ValidationStates)ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                             {
@@ -904,7 +904,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                     {
                         if ((ValidationStates)ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {

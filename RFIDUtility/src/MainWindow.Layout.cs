@@ -325,7 +325,7 @@ namespace RFID.Utility
             // The two check boxes choose the Select (T) and Access (P) pre-steps of every page 1
             // command.
             var selectCheckBox = Caption(BoundCheckBox(null, "B01GroupPreSetSelectCheckBoxIsChecked"), ContentControl.ContentProperty, "Group_PreSet_Select");
-            var accessCheckBox = Caption(BoundCheckBox(null, "B01GroupPreSetAccessheckBoxIsChecked"), ContentControl.ContentProperty, "Group_PreSet_Access");
+            var accessCheckBox = Caption(BoundCheckBox(null, "B01GroupPreSetAccessCheckBoxIsChecked"), ContentControl.ContentProperty, "Group_PreSet_Access");
             this.B01GroupPreSet = Caption(new GroupBox
             {
                 Content = Stack(selectCheckBox,

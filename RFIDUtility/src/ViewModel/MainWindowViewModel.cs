@@ -176,14 +176,14 @@ namespace RFID.Utility.ViewModel
             set => this.SetProperty(ref this._B01GroupPreSetSelectCheckBoxIsChecked, value);
         }
 
-        private bool _B01GroupPreSetAccessheckBoxIsChecked;
+        private bool _B01GroupPreSetAccessCheckBoxIsChecked;
         /// <summary>
         /// Whether the Access (P) pre-step runs before a B01 command.
         /// </summary>
-        public bool B01GroupPreSetAccessheckBoxIsChecked
+        public bool B01GroupPreSetAccessCheckBoxIsChecked
         {
-            get => this._B01GroupPreSetAccessheckBoxIsChecked;
-            set => this.SetProperty(ref this._B01GroupPreSetAccessheckBoxIsChecked, value);
+            get => this._B01GroupPreSetAccessCheckBoxIsChecked;
+            set => this.SetProperty(ref this._B01GroupPreSetAccessCheckBoxIsChecked, value);
         }
 
         private string _B01GroupPreSetAccessPassword = string.Empty;
