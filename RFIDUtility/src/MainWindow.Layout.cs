@@ -260,7 +260,7 @@ namespace RFID.Utility
             var readerId = Bind(new TextBlock { Margin = new Thickness(4, 0, 8, 0), VerticalAlignment = VerticalAlignment.Center },
                 TextBlock.TextProperty, "BorderTBReaderID");
             var message = Bind(Bind(new TextBlock { VerticalAlignment = VerticalAlignment.Center }, TextBlock.TextProperty, "BorderLabelMessage"),
-                TextBlock.ForegroundProperty, "BorderLabelMessageForegroud");
+                TextBlock.ForegroundProperty, "BorderLabelMessageForeground");
             var statusBar = Stack(this.BorderCheckBoxStatus, firmwareVersion, readerId, message);
             statusBar.Orientation = Orientation.Horizontal;
 

@@ -404,8 +404,8 @@ namespace RFID.Utility
         }
         private void MessageShow(string s, bool err)
         {
-            if (err) VM.BorderLabelMessageForegroud = Brushes.DarkRed;
-            else VM.BorderLabelMessageForegroud = Brushes.Black;
+            if (err) VM.BorderLabelMessageForeground = Brushes.DarkRed;
+            else VM.BorderLabelMessageForeground = Brushes.Black;
             VM.BorderLabelMessage = s;
 
         }

@@ -113,14 +113,14 @@ namespace RFID.Utility.ViewModel
             set => this.SetProperty(ref this._BorderLabelMessage, value);
         }
 
-        private Brush _BorderLabelMessageForegroud = Brushes.Black;
+        private Brush _BorderLabelMessageForeground = Brushes.Black;
         /// <summary>
         /// Colour of the message line: dark red for errors, black otherwise.
         /// </summary>
-        public Brush BorderLabelMessageForegroud
+        public Brush BorderLabelMessageForeground
         {
-            get => this._BorderLabelMessageForegroud;
-            set => this.SetProperty(ref this._BorderLabelMessageForegroud, value);
+            get => this._BorderLabelMessageForeground;
+            set => this.SetProperty(ref this._BorderLabelMessageForeground, value);
         }
 
         #endregion
