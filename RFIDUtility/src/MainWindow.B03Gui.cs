@@ -611,12 +611,12 @@ namespace RFID.Utility
 
         private void OnB03GroupLEDFlashMouseMove(object sender, MouseEventArgs e)
         {
-            B03GroupB03GroupLEDFlashPop.IsOpen = true;
+            B03GroupLEDFlashPop.IsOpen = true;
         }
 
         private void OnB03GroupLEDFlashMouseLeave(object sender, MouseEventArgs e)
         {
-            B03GroupB03GroupLEDFlashPop.IsOpen = false;
+            B03GroupLEDFlashPop.IsOpen = false;
         }
 
         private void OnB03GroupLowBattAlarmandTempMouseMove(object sender, MouseEventArgs e)

@@ -130,7 +130,7 @@ namespace RFID.Utility
 
         internal Border Border03;
         internal TextBlock B03GroupLEDFlash;
-        internal System.Windows.Controls.Primitives.Popup B03GroupB03GroupLEDFlashPop;
+        internal System.Windows.Controls.Primitives.Popup B03GroupLEDFlashPop;
         internal TextBox B03GroupTagWindowTime;
         internal TextBlock B03GroupLowBattAlarmandTemp;
         internal System.Windows.Controls.Primitives.Popup B03GroupLowBattAlarmandTempPop;
@@ -725,7 +725,7 @@ namespace RFID.Utility
             ledFlashLink.MouseLeave += this.OnB03GroupLEDFlashMouseLeave;
             this.B03GroupLEDFlash = new TextBlock();
             this.B03GroupLEDFlash.Inlines.Add(ledFlashLink);
-            this.B03GroupB03GroupLEDFlashPop = HelpPopup(this.B03GroupLEDFlash,
+            this.B03GroupLEDFlashPop = HelpPopup(this.B03GroupLEDFlash,
                 "Flash time in seconds, hex 1 ~ FF.\nRun flashes the LED of every ticked tag;\na row's Flash button flashes that tag only.");
 
             this.B03GroupTagWindowTime = Bind(this.HexTextBox(nameof(this.B03GroupTagWindowTime)), TextBox.TextProperty, "B03GroupTagWindowTime");
@@ -835,7 +835,7 @@ namespace RFID.Utility
             // B03DisplayInfoMsg adds its lines straight to Items; each addition scrolls into view.
             ((System.Collections.Specialized.INotifyCollectionChanged)this.B03ListBox.Items).CollectionChanged += this.B03ListBoxCollectionChanged;
 
-            var ledFlashRow = Stack(this.B03GroupLEDFlash, this.B03GroupB03GroupLEDFlashPop, this.B03GroupTagWindowTime,
+            var ledFlashRow = Stack(this.B03GroupLEDFlash, this.B03GroupLEDFlashPop, this.B03GroupTagWindowTime,
                 this.B03GroupTagWindowButtonRun);
             ledFlashRow.Orientation = Orientation.Horizontal;
             var battRow = Stack(this.B03GroupLowBattAlarmandTemp, this.B03GroupLowBattAlarmandTempPop, battAlarmTempButton, battVoltButton);
