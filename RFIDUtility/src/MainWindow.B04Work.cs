@@ -28,7 +28,7 @@ namespace RFID.Utility
             {
                 // Only lines whose first comma field gives a CRC16 of 0x1D0F over its bytes are
                 // counted. Every other line, including command replies, is dropped silently.
-                if (Service.Format.CRC16(Service.Format.HexStringToBytes(rRFID[0])) == 0x1D0F)
+                if (Format.CRC16(Format.HexStringToBytes(rRFID[0])) == 0x1D0F)
                 {
                     B04ListViewItem temp = new B04ListViewItem()
                     {
@@ -606,7 +606,7 @@ namespace RFID.Utility
         {
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
-                System.Threading.Thread.Sleep(500);
+                Thread.Sleep(500);
 
                 B04RAWLOG("");
                 B04RAWLOG(string.Format("標籤個數:{0}, 標籤讀取次數:{1}", VM.B04TagCount, VM.B04TagReadCount));
@@ -616,7 +616,7 @@ namespace RFID.Utility
                 // B04ProcessDelay stop and call here.
                 IsOnB04BtnAntennaClick = false;
 
-                B04AntennaRunButton.Content = RFID.Utility.Properties.Resources.B04AntennaRun;
+                B04AntennaRunButton.Content = Properties.Resources.B04AntennaRun;
                 B04AntennaRunRepeatCheckBox.IsEnabled = true;
                 B04AntennaRawLogCheckBox.IsEnabled = true;
                 B04AntennaSingleSummaryLogCheckBox.IsEnabled = true;
@@ -866,32 +866,32 @@ namespace RFID.Utility
 
                 // The checkboxes are Hidden so they keep their layout space, while the run-times
                 // boxes and list columns are Collapsed.
-                VM.B04CheckBoxASW6Visibility = System.Windows.Visibility.Hidden;
-                VM.B04CheckBoxASW7Visibility = System.Windows.Visibility.Hidden;
-                VM.B04CheckBoxASW8Visibility = System.Windows.Visibility.Hidden;
+                VM.B04CheckBoxASW6Visibility = Visibility.Hidden;
+                VM.B04CheckBoxASW7Visibility = Visibility.Hidden;
+                VM.B04CheckBoxASW8Visibility = Visibility.Hidden;
 
-                VM.B04Antenna6RunTimesVisibility = System.Windows.Visibility.Collapsed;
-                VM.B04Antenna7RunTimesVisibility = System.Windows.Visibility.Collapsed;
-                VM.B04Antenna8RunTimesVisibility = System.Windows.Visibility.Collapsed;
+                VM.B04Antenna6RunTimesVisibility = Visibility.Collapsed;
+                VM.B04Antenna7RunTimesVisibility = Visibility.Collapsed;
+                VM.B04Antenna8RunTimesVisibility = Visibility.Collapsed;
 
-                VM.B04ListViewA6Visibility = System.Windows.Visibility.Collapsed;
-                VM.B04ListViewA7Visibility = System.Windows.Visibility.Collapsed;
-                VM.B04ListViewA8Visibility = System.Windows.Visibility.Collapsed;
+                VM.B04ListViewA6Visibility = Visibility.Collapsed;
+                VM.B04ListViewA7Visibility = Visibility.Collapsed;
+                VM.B04ListViewA8Visibility = Visibility.Collapsed;
             }
             else
             {
                 // Switching back to eight antennas shows A6 to A8 but does not re-tick them.
-                VM.B04CheckBoxASW6Visibility = System.Windows.Visibility.Visible;
-                VM.B04CheckBoxASW7Visibility = System.Windows.Visibility.Visible;
-                VM.B04CheckBoxASW8Visibility = System.Windows.Visibility.Visible;
+                VM.B04CheckBoxASW6Visibility = Visibility.Visible;
+                VM.B04CheckBoxASW7Visibility = Visibility.Visible;
+                VM.B04CheckBoxASW8Visibility = Visibility.Visible;
 
-                VM.B04Antenna6RunTimesVisibility = System.Windows.Visibility.Visible;
-                VM.B04Antenna7RunTimesVisibility = System.Windows.Visibility.Visible;
-                VM.B04Antenna8RunTimesVisibility = System.Windows.Visibility.Visible;
+                VM.B04Antenna6RunTimesVisibility = Visibility.Visible;
+                VM.B04Antenna7RunTimesVisibility = Visibility.Visible;
+                VM.B04Antenna8RunTimesVisibility = Visibility.Visible;
 
-                VM.B04ListViewA6Visibility = System.Windows.Visibility.Visible;
-                VM.B04ListViewA7Visibility = System.Windows.Visibility.Visible;
-                VM.B04ListViewA8Visibility = System.Windows.Visibility.Visible;
+                VM.B04ListViewA6Visibility = Visibility.Visible;
+                VM.B04ListViewA7Visibility = Visibility.Visible;
+                VM.B04ListViewA8Visibility = Visibility.Visible;
             }
         }
     }
