@@ -267,7 +267,7 @@ namespace RFID.Utility
 
                 try
                 {
-                    byte[] packge;
+                    byte[] package;
 
                     // Type 1 is the five-antenna layout, with a different mapping from antenna to
                     // pin value and B04AntennaTempData than the eight-antenna layout below. For A6
@@ -284,9 +284,9 @@ namespace RFID.Utility
                             case CommandStates.B04_ANTENNA05: B04RAWLOG("天線A5"); B04AntennaTempData = 0x07; value = "77"; break;
                         }
 
-                        packge = ReaderService.SetGPIOPins(value);
+                        package = ReaderService.SetGPIOPins(value);
 
-                        B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(packge)));
+                        B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(package)));
 
                         switch (_ConnectType)
                         {
@@ -296,13 +296,13 @@ namespace RFID.Utility
 
                                 break;
                             case ReaderService.ConnectType.COM:
-                                _ICOM.Send(packge);
+                                _ICOM.Send(package);
                                 break;
                             case ReaderService.ConnectType.USB:
-                                _IUSB.Send(packge);
+                                _IUSB.Send(package);
                                 break;
                             case ReaderService.ConnectType.NET:
-                                _INet.Send(packge);
+                                _INet.Send(package);
                                 break;
                         }
                     }
@@ -320,9 +320,9 @@ namespace RFID.Utility
                             case CommandStates.B04_ANTENNA08: B04RAWLOG("天線A8"); B04AntennaTempData = 0x07; value = "77"; break;
                         }
 
-                        packge = ReaderService.SetGPIOPins(value);
+                        package = ReaderService.SetGPIOPins(value);
 
-                        B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(packge)));
+                        B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(package)));
 
                         switch (_ConnectType)
                         {
@@ -330,13 +330,13 @@ namespace RFID.Utility
 
                                 break;
                             case ReaderService.ConnectType.COM:
-                                _ICOM.Send(packge);
+                                _ICOM.Send(package);
                                 break;
                             case ReaderService.ConnectType.USB:
-                                _IUSB.Send(packge);
+                                _IUSB.Send(package);
                                 break;
                             case ReaderService.ConnectType.NET:
-                                _INet.Send(packge);
+                                _INet.Send(package);
                                 break;
                         }
                     }
@@ -703,7 +703,7 @@ namespace RFID.Utility
 
                                 try
                                 {
-                                    byte[] packge;
+                                    byte[] package;
 
                                     // Group read adds the preset memory bank, address and length
                                     // to the inventory. The slot Q value is passed only when its
@@ -711,19 +711,19 @@ namespace RFID.Utility
                                     if (VM.B04GroupReadCtrlCheckBoxIsChecked)
                                     {
                                         if (VM.B04GroupUSlotQCheckBoxIsChecked)
-                                            packge = ReaderService.Command_UR(VM.B04GroupUSlotQComboBox.Tag, VM.B04GroupPreSetReadMemBank.Tag, VM.B04GroupPreSetReadAddress, VM.B04GroupPreSetReadLength);
+                                            package = ReaderService.Command_UR(VM.B04GroupUSlotQComboBox.Tag, VM.B04GroupPreSetReadMemBank.Tag, VM.B04GroupPreSetReadAddress, VM.B04GroupPreSetReadLength);
                                         else
-                                            packge = ReaderService.Command_UR(null, VM.B04GroupPreSetReadMemBank.Tag, VM.B04GroupPreSetReadAddress, VM.B04GroupPreSetReadLength);
+                                            package = ReaderService.Command_UR(null, VM.B04GroupPreSetReadMemBank.Tag, VM.B04GroupPreSetReadAddress, VM.B04GroupPreSetReadLength);
                                     }
                                     else
                                     {
                                         if (VM.B04GroupUSlotQCheckBoxIsChecked)
-                                            packge = ReaderService.Command_U(VM.B04GroupUSlotQComboBox.Tag);
+                                            package = ReaderService.Command_U(VM.B04GroupUSlotQComboBox.Tag);
                                         else
-                                            packge = ReaderService.Command_U();
+                                            package = ReaderService.Command_U();
                                     }
 
-                                    B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(packge)));
+                                    B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(package)));
 
                                     switch (_ConnectType)
                                     {
@@ -731,13 +731,13 @@ namespace RFID.Utility
 
                                             break;
                                         case ReaderService.ConnectType.COM:
-                                            _ICOM.Send(packge);
+                                            _ICOM.Send(package);
                                             break;
                                         case ReaderService.ConnectType.USB:
-                                            _IUSB.Send(packge);
+                                            _IUSB.Send(package);
                                             break;
                                         case ReaderService.ConnectType.NET:
-                                            _INet.Send(packge);
+                                            _INet.Send(package);
                                             break;
                                     }
                                 }
