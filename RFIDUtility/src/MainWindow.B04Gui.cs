@@ -45,42 +45,42 @@ namespace RFID.Utility
         private void OnB04CheckBoxAntenna01Checked(object sender, RoutedEventArgs e)
         {
             // Antenna n maps to bit n-1 of the mask. For example, antennas 1 and 3 give 1 | 4 = 5.
-            B04AntennaItems = (byte)(B04AntennaItems | (byte)1);
+            B04AntennaItems = (byte)(B04AntennaItems | 1);
             B04Antenna1RunTimes.IsEnabled =  true;
         }
         private void OnB04CheckBoxAntenna02Checked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems | (byte)2);
+            B04AntennaItems = (byte)(B04AntennaItems | 2);
             B04Antenna2RunTimes.IsEnabled = true;
         }
         private void OnB04CheckBoxAntenna03Checked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems | (byte)4);
+            B04AntennaItems = (byte)(B04AntennaItems | 4);
             B04Antenna3RunTimes.IsEnabled = true;
         }
         private void OnB04CheckBoxAntenna04Checked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems | (byte)8);
+            B04AntennaItems = (byte)(B04AntennaItems | 8);
             B04Antenna4RunTimes.IsEnabled = true;
         }
         private void OnB04CheckBoxAntenna05Checked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems | (byte)16);
+            B04AntennaItems = (byte)(B04AntennaItems | 16);
             B04Antenna5RunTimes.IsEnabled = true;
         }
         private void OnB04CheckBoxAntenna06Checked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems | (byte)32);
+            B04AntennaItems = (byte)(B04AntennaItems | 32);
             B04Antenna6RunTimes.IsEnabled = true;
         }
         private void OnB04CheckBoxAntenna07Checked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems | (byte)64);
+            B04AntennaItems = (byte)(B04AntennaItems | 64);
             B04Antenna7RunTimes.IsEnabled = true;
         }
         private void OnB04CheckBoxAntenna08Checked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems | (byte)128);
+            B04AntennaItems = (byte)(B04AntennaItems | 128);
             B04Antenna8RunTimes.IsEnabled = true;
         }
         #endregion
@@ -89,67 +89,67 @@ namespace RFID.Utility
         {
             // Each mask is the complement of the matching set bit. For example, 254 = 255 - 1
             // clears antenna 1, and 127 = 255 - 128 clears antenna 8.
-            B04AntennaItems = (byte)(B04AntennaItems & (byte)254);
+            B04AntennaItems = (byte)(B04AntennaItems & 254);
             B04Antenna1RunTimes.IsEnabled = false;
         }
         private void OnB04CheckBoxAntenna02UnChecked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems & (byte)253);
+            B04AntennaItems = (byte)(B04AntennaItems & 253);
             B04Antenna2RunTimes.IsEnabled = false;
         }
         private void OnB04CheckBoxAntenna03UnChecked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems & (byte)251);
+            B04AntennaItems = (byte)(B04AntennaItems & 251);
             B04Antenna3RunTimes.IsEnabled = false;
         }
         private void OnB04CheckBoxAntenna04UnChecked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems & (byte)247);
+            B04AntennaItems = (byte)(B04AntennaItems & 247);
             B04Antenna4RunTimes.IsEnabled = false;
         }
         private void OnB04CheckBoxAntenna05UnChecked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems & (byte)239);
+            B04AntennaItems = (byte)(B04AntennaItems & 239);
             B04Antenna5RunTimes.IsEnabled = false;
         }
         private void OnB04CheckBoxAntenna06UnChecked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems & (byte)223);
+            B04AntennaItems = (byte)(B04AntennaItems & 223);
             B04Antenna6RunTimes.IsEnabled = false;
         }
         private void OnB04CheckBoxAntenna07UnChecked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems & (byte)191);
+            B04AntennaItems = (byte)(B04AntennaItems & 191);
             B04Antenna7RunTimes.IsEnabled = false;
         }
         private void OnB04CheckBoxAntenna08UnChecked(object sender, RoutedEventArgs e)
         {
-            B04AntennaItems = (byte)(B04AntennaItems & (byte)127);
+            B04AntennaItems = (byte)(B04AntennaItems & 127);
             B04Antenna8RunTimes.IsEnabled = false;
         }
         #endregion
         #region Antenna Popup
-        private void B04AntennaGroupRunTimesMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        private void B04AntennaGroupRunTimesMouseMove(object sender, MouseEventArgs e)
         {
             B04AntennaGroupRunTimesPop.IsOpen = true;
         }
-        private void B04AntennaGroupRunTimesMouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+        private void B04AntennaGroupRunTimesMouseLeave(object sender, MouseEventArgs e)
         {
             B04AntennaGroupRunTimesPop.IsOpen = false;
         }
-        private void B04AntennaLoopTimesMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        private void B04AntennaLoopTimesMouseMove(object sender, MouseEventArgs e)
         {
             B04AntennaLoopTimesPop.IsOpen = true;
         }
-        private void B04AntennaLoopTimesMouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+        private void B04AntennaLoopTimesMouseLeave(object sender, MouseEventArgs e)
         {
             B04AntennaLoopTimesPop.IsOpen = false;
         }
-        private void B04AntennaLoopDelayTimeMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        private void B04AntennaLoopDelayTimeMouseMove(object sender, MouseEventArgs e)
         {
             B04AntennaLoopDelayTimePop.IsOpen = true;
         }
-        private void B04AntennaLoopDelayTimeMouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+        private void B04AntennaLoopDelayTimeMouseLeave(object sender, MouseEventArgs e)
         {
             B04AntennaLoopDelayTimePop.IsOpen = false;
         }
@@ -472,7 +472,7 @@ namespace RFID.Utility
         /// Replaces any earlier sort on the default view of the collection, so only one sort key
         /// applies at a time.
         /// </summary>
-        private void Sort(string sortBy, ListSortDirection direction, System.Collections.IEnumerable lv)
+        private void Sort(string sortBy, ListSortDirection direction, IEnumerable lv)
         {
             ICollectionView dataView = System.Windows.Data.CollectionViewSource.GetDefaultView(lv);
             dataView.SortDescriptions.Clear();
