@@ -476,8 +476,7 @@ namespace RFID.Utility
         {
             ICollectionView dataView = System.Windows.Data.CollectionViewSource.GetDefaultView(lv);
             dataView.SortDescriptions.Clear();
-            SortDescription sd = new SortDescription(sortBy, direction);
-            dataView.SortDescriptions.Add(sd);
+            dataView.SortDescriptions.Add(new SortDescription(sortBy, direction));
             dataView.Refresh();
         }
         #endregion
