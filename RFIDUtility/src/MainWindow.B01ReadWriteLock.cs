@@ -379,7 +379,7 @@ namespace RFID.Utility
                     {
                         // Access as a pre-step needs a valid password. It is checked here on the
                         // UI thread so the worker does not start and then fail.
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             //預檢查 沒有密碼
                             if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
@@ -411,7 +411,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                     {
                         if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {
@@ -476,7 +476,7 @@ namespace RFID.Utility
                 {
                     if (this.DoB01SelectInfoCheck())
                     {
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             //預檢查 沒有密碼
                             if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
@@ -506,7 +506,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)//預檢查
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)//預檢查
                     {
                         if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {
@@ -782,7 +782,7 @@ namespace RFID.Utility
                 {
                     if (this.DoB01SelectInfoCheck())
                     {
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             //預檢查 沒有密碼
                             if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
@@ -814,7 +814,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)//預檢查
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)//預檢查
                     {
                         if ((ValidationStates)this.ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {

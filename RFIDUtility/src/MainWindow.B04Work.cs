@@ -28,7 +28,7 @@ namespace RFID.Utility
             {
                 // Only lines whose first comma field gives a CRC16 of 0x1D0F over its bytes are
                 // counted. Every other line, including command replies, is dropped silently.
-                if (Service.Format.CRC16(Service.Format.HexStringToBytes(rRFID[0])) == 0x1D0F)
+                if (Format.CRC16(Format.HexStringToBytes(rRFID[0])) == 0x1D0F)
                 {
                     B04ListViewItem temp = new B04ListViewItem()
                     {
@@ -267,7 +267,7 @@ namespace RFID.Utility
 
                 try
                 {
-                    byte[] packge;
+                    byte[] package;
 
                     // Type 1 is the five-antenna layout, with a different mapping from antenna to
                     // pin value and B04AntennaTempData than the eight-antenna layout below. For A6
@@ -284,9 +284,9 @@ namespace RFID.Utility
                             case CommandStates.B04_ANTENNA05: B04RAWLOG("天線A5"); B04AntennaTempData = 0x07; value = "77"; break;
                         }
 
-                        packge = ReaderService.SetGPIOPins(value);
+                        package = ReaderService.SetGPIOPins(value);
 
-                        B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(packge)));
+                        B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(package)));
 
                         switch (_ConnectType)
                         {
@@ -296,13 +296,13 @@ namespace RFID.Utility
 
                                 break;
                             case ReaderService.ConnectType.COM:
-                                _ICOM.Send(packge);
+                                _ICOM.Send(package);
                                 break;
                             case ReaderService.ConnectType.USB:
-                                _IUSB.Send(packge);
+                                _IUSB.Send(package);
                                 break;
                             case ReaderService.ConnectType.NET:
-                                _INet.Send(packge);
+                                _INet.Send(package);
                                 break;
                         }
                     }
@@ -320,9 +320,9 @@ namespace RFID.Utility
                             case CommandStates.B04_ANTENNA08: B04RAWLOG("天線A8"); B04AntennaTempData = 0x07; value = "77"; break;
                         }
 
-                        packge = ReaderService.SetGPIOPins(value);
+                        package = ReaderService.SetGPIOPins(value);
 
-                        B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(packge)));
+                        B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(package)));
 
                         switch (_ConnectType)
                         {
@@ -330,13 +330,13 @@ namespace RFID.Utility
 
                                 break;
                             case ReaderService.ConnectType.COM:
-                                _ICOM.Send(packge);
+                                _ICOM.Send(package);
                                 break;
                             case ReaderService.ConnectType.USB:
-                                _IUSB.Send(packge);
+                                _IUSB.Send(package);
                                 break;
                             case ReaderService.ConnectType.NET:
-                                _INet.Send(packge);
+                                _INet.Send(package);
                                 break;
                         }
                     }
@@ -606,7 +606,7 @@ namespace RFID.Utility
         {
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
-                System.Threading.Thread.Sleep(500);
+                Thread.Sleep(500);
 
                 B04RAWLOG("");
                 B04RAWLOG(string.Format("標籤個數:{0}, 標籤讀取次數:{1}", VM.B04TagCount, VM.B04TagReadCount));
@@ -616,7 +616,7 @@ namespace RFID.Utility
                 // B04ProcessDelay stop and call here.
                 IsOnB04BtnAntennaClick = false;
 
-                B04AntennaRunButton.Content = RFID.Utility.Properties.Resources.B04AntennaRun;
+                B04AntennaRunButton.Content = Properties.Resources.B04AntennaRun;
                 B04AntennaRunRepeatCheckBox.IsEnabled = true;
                 B04AntennaRawLogCheckBox.IsEnabled = true;
                 B04AntennaSingleSummaryLogCheckBox.IsEnabled = true;
@@ -703,7 +703,7 @@ namespace RFID.Utility
 
                                 try
                                 {
-                                    byte[] packge;
+                                    byte[] package;
 
                                     // Group read adds the preset memory bank, address and length
                                     // to the inventory. The slot Q value is passed only when its
@@ -711,19 +711,19 @@ namespace RFID.Utility
                                     if (VM.B04GroupReadCtrlCheckBoxIsChecked)
                                     {
                                         if (VM.B04GroupUSlotQCheckBoxIsChecked)
-                                            packge = ReaderService.Command_UR(VM.B04GroupUSlotQComboBox.Tag, VM.B04GroupPreSetReadMemBank.Tag, VM.B04GroupPreSetReadAddress, VM.B04GroupPreSetReadLength);
+                                            package = ReaderService.Command_UR(VM.B04GroupUSlotQComboBox.Tag, VM.B04GroupPreSetReadMemBank.Tag, VM.B04GroupPreSetReadAddress, VM.B04GroupPreSetReadLength);
                                         else
-                                            packge = ReaderService.Command_UR(null, VM.B04GroupPreSetReadMemBank.Tag, VM.B04GroupPreSetReadAddress, VM.B04GroupPreSetReadLength);
+                                            package = ReaderService.Command_UR(null, VM.B04GroupPreSetReadMemBank.Tag, VM.B04GroupPreSetReadAddress, VM.B04GroupPreSetReadLength);
                                     }
                                     else
                                     {
                                         if (VM.B04GroupUSlotQCheckBoxIsChecked)
-                                            packge = ReaderService.Command_U(VM.B04GroupUSlotQComboBox.Tag);
+                                            package = ReaderService.Command_U(VM.B04GroupUSlotQComboBox.Tag);
                                         else
-                                            packge = ReaderService.Command_U();
+                                            package = ReaderService.Command_U();
                                     }
 
-                                    B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(packge)));
+                                    B04RAWLOG("[TX]" + Format.ShowCRLF(Format.BytesToString(package)));
 
                                     switch (_ConnectType)
                                     {
@@ -731,13 +731,13 @@ namespace RFID.Utility
 
                                             break;
                                         case ReaderService.ConnectType.COM:
-                                            _ICOM.Send(packge);
+                                            _ICOM.Send(package);
                                             break;
                                         case ReaderService.ConnectType.USB:
-                                            _IUSB.Send(packge);
+                                            _IUSB.Send(package);
                                             break;
                                         case ReaderService.ConnectType.NET:
-                                            _INet.Send(packge);
+                                            _INet.Send(package);
                                             break;
                                     }
                                 }
@@ -866,32 +866,32 @@ namespace RFID.Utility
 
                 // The checkboxes are Hidden so they keep their layout space, while the run-times
                 // boxes and list columns are Collapsed.
-                VM.B04CheckBoxASW6Visibility = System.Windows.Visibility.Hidden;
-                VM.B04CheckBoxASW7Visibility = System.Windows.Visibility.Hidden;
-                VM.B04CheckBoxASW8Visibility = System.Windows.Visibility.Hidden;
+                VM.B04CheckBoxASW6Visibility = Visibility.Hidden;
+                VM.B04CheckBoxASW7Visibility = Visibility.Hidden;
+                VM.B04CheckBoxASW8Visibility = Visibility.Hidden;
 
-                VM.B04Antenna6RunTimesVisibility = System.Windows.Visibility.Collapsed;
-                VM.B04Antenna7RunTimesVisibility = System.Windows.Visibility.Collapsed;
-                VM.B04Antenna8RunTimesVisibility = System.Windows.Visibility.Collapsed;
+                VM.B04Antenna6RunTimesVisibility = Visibility.Collapsed;
+                VM.B04Antenna7RunTimesVisibility = Visibility.Collapsed;
+                VM.B04Antenna8RunTimesVisibility = Visibility.Collapsed;
 
-                VM.B04ListViewA6Visibility = System.Windows.Visibility.Collapsed;
-                VM.B04ListViewA7Visibility = System.Windows.Visibility.Collapsed;
-                VM.B04ListViewA8Visibility = System.Windows.Visibility.Collapsed;
+                VM.B04ListViewA6Visibility = Visibility.Collapsed;
+                VM.B04ListViewA7Visibility = Visibility.Collapsed;
+                VM.B04ListViewA8Visibility = Visibility.Collapsed;
             }
             else
             {
                 // Switching back to eight antennas shows A6 to A8 but does not re-tick them.
-                VM.B04CheckBoxASW6Visibility = System.Windows.Visibility.Visible;
-                VM.B04CheckBoxASW7Visibility = System.Windows.Visibility.Visible;
-                VM.B04CheckBoxASW8Visibility = System.Windows.Visibility.Visible;
+                VM.B04CheckBoxASW6Visibility = Visibility.Visible;
+                VM.B04CheckBoxASW7Visibility = Visibility.Visible;
+                VM.B04CheckBoxASW8Visibility = Visibility.Visible;
 
-                VM.B04Antenna6RunTimesVisibility = System.Windows.Visibility.Visible;
-                VM.B04Antenna7RunTimesVisibility = System.Windows.Visibility.Visible;
-                VM.B04Antenna8RunTimesVisibility = System.Windows.Visibility.Visible;
+                VM.B04Antenna6RunTimesVisibility = Visibility.Visible;
+                VM.B04Antenna7RunTimesVisibility = Visibility.Visible;
+                VM.B04Antenna8RunTimesVisibility = Visibility.Visible;
 
-                VM.B04ListViewA6Visibility = System.Windows.Visibility.Visible;
-                VM.B04ListViewA7Visibility = System.Windows.Visibility.Visible;
-                VM.B04ListViewA8Visibility = System.Windows.Visibility.Visible;
+                VM.B04ListViewA6Visibility = Visibility.Visible;
+                VM.B04ListViewA7Visibility = Visibility.Visible;
+                VM.B04ListViewA8Visibility = Visibility.Visible;
             }
         }
     }

@@ -803,7 +803,7 @@ namespace RFID.Utility
                 {
                     if (DoB01SelectInfoCheck())
                     {
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             // The password must have passed validation. An unchecked box skips the
                             // P command entirely.
@@ -832,7 +832,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                     {
                         if ((ValidationStates)ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {
@@ -876,7 +876,7 @@ namespace RFID.Utility
                 {
                     if (DoB01SelectInfoCheck())
                     {
-                        if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                        if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                         {
                             if ((ValidationStates)ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                             {
@@ -903,7 +903,7 @@ namespace RFID.Utility
                 }
                 else
                 {
-                    if (this.VM.B01GroupPreSetAccessheckBoxIsChecked)
+                    if (this.VM.B01GroupPreSetAccessCheckBoxIsChecked)
                     {
                         if ((ValidationStates)ValidationState["B01GroupPreSetAccessPassword"] != ValidationStates.OK)
                         {

@@ -130,7 +130,7 @@ namespace RFID.Utility
 
         internal Border Border03;
         internal TextBlock B03GroupLEDFlash;
-        internal System.Windows.Controls.Primitives.Popup B03GroupB03GroupLEDFlashPop;
+        internal System.Windows.Controls.Primitives.Popup B03GroupLEDFlashPop;
         internal TextBox B03GroupTagWindowTime;
         internal TextBlock B03GroupLowBattAlarmandTemp;
         internal System.Windows.Controls.Primitives.Popup B03GroupLowBattAlarmandTempPop;
@@ -260,7 +260,7 @@ namespace RFID.Utility
             var readerId = Bind(new TextBlock { Margin = new Thickness(4, 0, 8, 0), VerticalAlignment = VerticalAlignment.Center },
                 TextBlock.TextProperty, "BorderTBReaderID");
             var message = Bind(Bind(new TextBlock { VerticalAlignment = VerticalAlignment.Center }, TextBlock.TextProperty, "BorderLabelMessage"),
-                TextBlock.ForegroundProperty, "BorderLabelMessageForegroud");
+                TextBlock.ForegroundProperty, "BorderLabelMessageForeground");
             var statusBar = Stack(this.BorderCheckBoxStatus, firmwareVersion, readerId, message);
             statusBar.Orientation = Orientation.Horizontal;
 
@@ -325,7 +325,7 @@ namespace RFID.Utility
             // The two check boxes choose the Select (T) and Access (P) pre-steps of every page 1
             // command.
             var selectCheckBox = Caption(BoundCheckBox(null, "B01GroupPreSetSelectCheckBoxIsChecked"), ContentControl.ContentProperty, "Group_PreSet_Select");
-            var accessCheckBox = Caption(BoundCheckBox(null, "B01GroupPreSetAccessheckBoxIsChecked"), ContentControl.ContentProperty, "Group_PreSet_Access");
+            var accessCheckBox = Caption(BoundCheckBox(null, "B01GroupPreSetAccessCheckBoxIsChecked"), ContentControl.ContentProperty, "Group_PreSet_Access");
             this.B01GroupPreSet = Caption(new GroupBox
             {
                 Content = Stack(selectCheckBox,
@@ -725,7 +725,7 @@ namespace RFID.Utility
             ledFlashLink.MouseLeave += this.OnB03GroupLEDFlashMouseLeave;
             this.B03GroupLEDFlash = new TextBlock();
             this.B03GroupLEDFlash.Inlines.Add(ledFlashLink);
-            this.B03GroupB03GroupLEDFlashPop = HelpPopup(this.B03GroupLEDFlash,
+            this.B03GroupLEDFlashPop = HelpPopup(this.B03GroupLEDFlash,
                 "Flash time in seconds, hex 1 ~ FF.\nRun flashes the LED of every ticked tag;\na row's Flash button flashes that tag only.");
 
             this.B03GroupTagWindowTime = Bind(this.HexTextBox(nameof(this.B03GroupTagWindowTime)), TextBox.TextProperty, "B03GroupTagWindowTime");
@@ -835,7 +835,7 @@ namespace RFID.Utility
             // B03DisplayInfoMsg adds its lines straight to Items; each addition scrolls into view.
             ((System.Collections.Specialized.INotifyCollectionChanged)this.B03ListBox.Items).CollectionChanged += this.B03ListBoxCollectionChanged;
 
-            var ledFlashRow = Stack(this.B03GroupLEDFlash, this.B03GroupB03GroupLEDFlashPop, this.B03GroupTagWindowTime,
+            var ledFlashRow = Stack(this.B03GroupLEDFlash, this.B03GroupLEDFlashPop, this.B03GroupTagWindowTime,
                 this.B03GroupTagWindowButtonRun);
             ledFlashRow.Orientation = Orientation.Horizontal;
             var battRow = Stack(this.B03GroupLowBattAlarmandTemp, this.B03GroupLowBattAlarmandTempPop, battAlarmTempButton, battVoltButton);
