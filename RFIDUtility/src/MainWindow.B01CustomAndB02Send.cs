@@ -130,7 +130,7 @@ namespace RFID.Utility
 
                 // The password is left-padded with zeros to 8 characters before sending, and the
                 // padded value is written back so the field shows what was sent.
-                this.VM.B01GroupPreSetAccessPassword = RFID.Service.Format.MakesUpZero(this.VM.B01GroupPreSetAccessPassword, 8);
+                this.VM.B01GroupPreSetAccessPassword = Format.MakesUpZero(this.VM.B01GroupPreSetAccessPassword, 8);
                 if (DoB01SendWork(ReaderService.Command_P(this.VM.B01GroupPreSetAccessPassword), CommandStates.PASSWORD))
                     while (IsReceiveDataWork)
                     {
@@ -208,7 +208,7 @@ namespace RFID.Utility
             int cnt = 0;
             bool isTimeout = false;
 
-            this.VM.B01GroupPreSetAccessPassword = RFID.Service.Format.MakesUpZero(this.VM.B01GroupPreSetAccessPassword, 8);
+            this.VM.B01GroupPreSetAccessPassword = Format.MakesUpZero(this.VM.B01GroupPreSetAccessPassword, 8);
             if (DoB01SendWork(ReaderService.Command_P(this.VM.B01GroupPreSetAccessPassword), CommandStates.PASSWORD))
                 while (IsReceiveDataWork)
                 {
@@ -342,7 +342,7 @@ namespace RFID.Utility
             object[] itemsTake = new object[B01GroupMsgListBox.SelectedItems.Count];
             B01GroupMsgListBox.SelectedItems.CopyTo(itemsTake, 0);
             foreach (object item in itemsTake)
-                this.VM.B01GroupMsgListBox.Remove(item as RFID.Utility.VM.B01ListboxItem);
+                this.VM.B01GroupMsgListBox.Remove(item as B01ListboxItem);
         }
         private void OnB01GroupMsgListBoxMenuItemCopyClick(object sender, RoutedEventArgs e)
         {
@@ -355,7 +355,7 @@ namespace RFID.Utility
             // to guard that loop.
             if (B01GroupMsgListBox.SelectedItems != null)
             {
-                System.Windows.Clipboard.SetText(strTemp);
+                Clipboard.SetText(strTemp);
             }
         }
 
@@ -381,7 +381,7 @@ namespace RFID.Utility
                         item.HandlerColor = Brushes.SeaGreen;
                         item.ContentColor = Brushes.SeaGreen;
                         item.Handler = string.Format("{0} [{1}] - ", DateTime.Now.ToString("yy/MM/dd H:mm:ss.fff"), str);
-                        item.Content = RFID.Service.Format.ShowCRLF(data);
+                        item.Content = Format.ShowCRLF(data);
                         break;
 
                     case "RX":
@@ -390,14 +390,14 @@ namespace RFID.Utility
                         if (IsDateTimeStamp)
                         {
                             item.Handler = string.Format("{0} [{1}] - ", DateTime.Now.ToString("yy/MM/dd H:mm:ss.fff"), str);
-                            item.Content = RFID.Service.Format.ShowCRLF(data);
+                            item.Content = Format.ShowCRLF(data);
                         }
                         else
                         {
                             item.Handler = string.Empty;
-                            if (IsReceiveDataWork) item.Content = RFID.Service.Format.ShowCRLF(data);
+                            if (IsReceiveDataWork) item.Content = Format.ShowCRLF(data);
                             else
-                                item.Content = string.Format("{0}  -- {1}", RFID.Service.Format.ShowCRLF(data), DateTime.Now.ToString("H:mm:ss.fff"));
+                                item.Content = string.Format("{0}  -- {1}", Format.ShowCRLF(data), DateTime.Now.ToString("H:mm:ss.fff"));
                         }
 
                         IsDateTimeStamp = false;
@@ -407,7 +407,7 @@ namespace RFID.Utility
                         item.HandlerColor = Brushes.DarkRed;
                         item.ContentColor = Brushes.DarkRed;
                         item.Handler = string.Format("{0} [{1}] - ", DateTime.Now.ToString("yy/MM/dd H:mm:ss.fff"), str);
-                        item.Content = RFID.Service.Format.ShowCRLF(data);
+                        item.Content = Format.ShowCRLF(data);
                         IsDateTimeStamp = false;
                         break;
 
@@ -452,10 +452,10 @@ namespace RFID.Utility
                     {
                         if (str == "RX") IsDateTimeStamp = false;
                         str_Handler = string.Format("{0} [{1}] - ", DateTime.Now.ToString("yy/MM/dd H:mm:ss.fff"), str);
-                        str_Data = RFID.Service.Format.ShowCRLF(buffer);
+                        str_Data = Format.ShowCRLF(buffer);
                     }
                     else
-                        str_Data = RFID.Service.Format.ShowCRLF(buffer);
+                        str_Data = Format.ShowCRLF(buffer);
 
                     // The substitution runs on the displayed text after CRLF conversion, so oldV
                     // must match the converted form.
@@ -530,7 +530,7 @@ namespace RFID.Utility
                     // The same timestamp is passed to the TX log line and kept as the start time
                     // of the command, so the logged send time and the stored start time agree.
                     B02Item02CommandStartTime = DateTime.Now;
-                    B02DisplayInfoMsg("TX", RFID.Service.Format.BytesToString(command), false, B02Item02CommandStartTime);
+                    B02DisplayInfoMsg("TX", Format.BytesToString(command), false, B02Item02CommandStartTime);
                     switch (_ConnectType)
                     {
                         case ReaderService.ConnectType.COM:
@@ -580,7 +580,7 @@ namespace RFID.Utility
                                
                                 if (data == null) item.Content = string.Format("{0} [{1}] - ", dt.ToString("H:mm:ss.fff"), str);
                                 else
-                                    item.Content = string.Format("{0} [{1}] - {2}", dt.ToString("H:mm:ss.fff"), str, RFID.Service.Format.ShowCRLF(data));
+                                    item.Content = string.Format("{0} [{1}] - {2}", dt.ToString("H:mm:ss.fff"), str, Format.ShowCRLF(data));
                             }
                             else
                             {
@@ -593,12 +593,12 @@ namespace RFID.Utility
                                             // column to that continuation line. Otherwise the line
                                             // is shown without a time.
                                             if (b)
-                                                item.Content = string.Format("{0}      - {1}", dt.ToString("H:mm:ss.fff"), RFID.Service.Format.ShowCRLF(data));
+                                                item.Content = string.Format("{0}      - {1}", dt.ToString("H:mm:ss.fff"), Format.ShowCRLF(data));
                                             else
-                                                item.Content = RFID.Service.Format.ShowCRLF(data);
+                                                item.Content = Format.ShowCRLF(data);
                                        }
                                         else
-                                            item.Content = string.Format("{0}  -- {1}", RFID.Service.Format.ShowCRLF(data), dt.ToString("H:mm:ss.fff"));
+                                            item.Content = string.Format("{0}  -- {1}", Format.ShowCRLF(data), dt.ToString("H:mm:ss.fff"));
                                     }
                                 }
 
@@ -636,7 +636,7 @@ namespace RFID.Utility
             // and only refreshes the hit-rate percentages.
             if (cnt > 8)        //More than PC(4 hex chars)+CRC16(4 hex chars)
             {
-                B02ListViewItem dummyItem = new RFID.Utility.VM.B02ListViewItem
+                B02ListViewItem dummyItem = new B02ListViewItem
                 {
                     B02PC = epcString[0].Substring(0, 4),
                     B02EPC = epcString[0].Substring(4, epcString[0].Length - 8),
@@ -793,7 +793,7 @@ namespace RFID.Utility
                 }
 
                 cnt = 0;
-                this.VM.B02GroupPreSetAccessPassword = RFID.Service.Format.MakesUpZero(this.VM.B02GroupPreSetAccessPassword, 8);
+                this.VM.B02GroupPreSetAccessPassword = Format.MakesUpZero(this.VM.B02GroupPreSetAccessPassword, 8);
                 if (DoB02SendWork(ReaderService.Command_P(this.VM.B02GroupPreSetAccessPassword), CommandStates.B02_P))
                     while (IsReceiveDataWork)
                     {
@@ -822,7 +822,7 @@ namespace RFID.Utility
                         isSent = DoB02SendWork(ReaderService.Command_UR(this.VM.B02GroupUSlotQComboBox.Tag, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR_SLOTQ);
                         break;
                     case CommandStates.B02_UR:
-                        isSent = DoB02SendWork(ReaderService.Command_UR((string)null, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR);
+                        isSent = DoB02SendWork(ReaderService.Command_UR(null, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR);
                         break;
                     case CommandStates.B02_U_SLOTQ:
                         isSent = DoB02SendWork(ReaderService.Command_U(this.VM.B02GroupUSlotQComboBox.Tag), CommandStates.B02_U_SLOTQ);
