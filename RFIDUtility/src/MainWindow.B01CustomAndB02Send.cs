@@ -558,7 +558,7 @@ namespace RFID.Utility
             }
             return false;
         }
-        private void B02DisplayInfoMsg(string str, string data, bool b, DateTime dt)
+        private void B02DisplayInfoMsg(string str, string data, bool isTimeShown, DateTime dt)
         {
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                         new Action(
@@ -589,10 +589,10 @@ namespace RFID.Utility
                                 {
                                     if (IsReceiveDataWork)
                                     {
-                                            // While a reply is still in progress, b adds a time
+                                            // While a reply is still in progress, isTimeShown adds a time
                                             // column to that continuation line. Otherwise the line
                                             // is shown without a time.
-                                            if (b)
+                                            if (isTimeShown)
                                                 item.Content = string.Format("{0}      - {1}", dt.ToString("H:mm:ss.fff"), Format.ShowCRLF(data));
                                             else
                                                 item.Content = Format.ShowCRLF(data);
@@ -613,7 +613,7 @@ namespace RFID.Utility
          }
         private void B02DisplayStatisticsMsg(string str)
         {
-            bool b = false;
+            bool isFound = false;
             bool isCrcOk = false;
             int cnt = 0;
             string[] epcString = str.Split(',');
@@ -636,7 +636,7 @@ namespace RFID.Utility
             // and only refreshes the hit-rate percentages.
             if (cnt > 8)        //More than PC(4 hex chars)+CRC16(4 hex chars)
             {
-                B02ListViewItem dummyItem = new B02ListViewItem
+                B02ListViewItem newItem = new B02ListViewItem
                 {
                     B02PC = epcString[0].Substring(0, 4),
                     B02EPC = epcString[0].Substring(4, epcString[0].Length - 8),
@@ -651,21 +651,21 @@ namespace RFID.Utility
                         // A tag counts as the same entry only when both its CRC16 text and its
                         // read data match. Because the CRC text carries " x" for bad frames, a
                         // bad-CRC copy of a tag gets its own row.
-                        if (this.VM.B02ListViewItemsSource[i].B02CRC16.Equals(dummyItem.B02CRC16) && this.VM.B02ListViewItemsSource[i].B02Read.Equals(dummyItem.B02Read))
+                        if (this.VM.B02ListViewItemsSource[i].B02CRC16.Equals(newItem.B02CRC16) && this.VM.B02ListViewItemsSource[i].B02Read.Equals(newItem.B02Read))
                         {
                             cnt++;
                             this.VM.B02ListViewItemsSource[i].B02Count = cnt.ToString();
-                            b = true;
+                            isFound = true;
                             break;
                         }
-                        else b = false;
+                        else isFound = false;
                     }
                 }
 
-                if (!b)
+                if (!isFound)
                 {
-                    dummyItem.B02Count = "1";
-                    this.VM.B02ListViewAddNewItem(dummyItem);
+                    newItem.B02Count = "1";
+                    this.VM.B02ListViewAddNewItem(newItem);
                     // Every new row appends the raw PC+EPC+CRC string. The distinct count can stay
                     // below the row count when the same EPC shows up with different read data.
                     B02ListViewList.Add(epcString[0]);
@@ -730,11 +730,11 @@ namespace RFID.Utility
                     // chars can hold between len*4-3 and len*4 bits. Example: "ABC" (3 chars)
                     // allows 0x09 to 0x0C.
                     int length = Convert.ToInt32(this.VM.B02GroupPreSetSelectBitLength, 16);      //由16進制字串轉10進制值
-                    int l1 = len * 4;
-                    int l2 = ((len * 4) - 3);
-                    if (length < l2 || length > l1)
+                    int lengthMax = len * 4;
+                    int lengthMin = ((len * 4) - 3);
+                    if (length < lengthMin || length > lengthMax)
                     {
-                        MessageShow(string.Format(Culture.IetfLanguageTag == "en-US" ? "Bit length and data field isn't match, data={0}, the length value range is: 0x{1} ~ 0x{2}" : "位元長度與資料不符合,資料={0},對應的長度值範圍應為: 0x{1} ~ 0x{2}", this.VM.B02GroupPreSetSelectBitData, l2.ToString("X2", new Culture("en-us")), l1.ToString("X2", new Culture("en-us"))), true);
+                        MessageShow(string.Format(Culture.IetfLanguageTag == "en-US" ? "Bit length and data field isn't match, data={0}, the length value range is: 0x{1} ~ 0x{2}" : "位元長度與資料不符合,資料={0},對應的長度值範圍應為: 0x{1} ~ 0x{2}", this.VM.B02GroupPreSetSelectBitData, lengthMin.ToString("X2", new Culture("en-us")), lengthMax.ToString("X2", new Culture("en-us"))), true);
                         this.IsFocus = true;
                         IsRunning = false;
                         B02GroupPreSetSelectBitLength.Focus();
