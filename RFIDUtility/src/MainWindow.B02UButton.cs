@@ -446,30 +446,30 @@ namespace RFID.Utility
 		/// </summary>
 		private void DoB02SingleQRWork()
 		{
-			int num = 0;
-			bool flag = false;
+			int delay = 0;
+			bool isSent = false;
 			switch (this.DoFakeProcess)
 			{
 			case MainWindow.CommandStates.B02_QR:
-				flag = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), MainWindow.CommandStates.B02_QR);
+				isSent = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), MainWindow.CommandStates.B02_QR);
 				break;
 			case MainWindow.CommandStates.B02_Q:
-				flag = this.DoB02SendWork(this.ReaderService.Command_Q(), MainWindow.CommandStates.B02_Q);
+				isSent = this.DoB02SendWork(this.ReaderService.Command_Q(), MainWindow.CommandStates.B02_Q);
 				break;
 			default:
-				flag = false;
+				isSent = false;
 				break;
 			}
-			if (flag)
+			if (isSent)
 			{
-				num = 0;
+				delay = 0;
 				// The wait polls every 4 ms for up to 512 rounds, so 4 × 512 = 2048 ms, which is
 				// the figure shown in the timeout message.
 				while (this.IsReceiveDataWork)
 				{
 					Thread.Sleep(4);
-					num++;
-					if (num >= 512)
+					delay++;
+					if (delay >= 512)
 					{
 						this.IsReceiveDataWork = false;
 						this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
@@ -488,8 +488,8 @@ namespace RFID.Utility
 		/// </summary>
 		private void DoB02SinglePreAccessQRWork()
 		{
-			int num = 0;
-			bool flag = false;
+			int delay = 0;
+			bool isSent = false;
 			// The password is passed through Format.MakesUpZero with width 8 before sending. The
 			// result is written back to the view model, so the field shows the value that was
 			// sent.
@@ -499,8 +499,8 @@ namespace RFID.Utility
 				while (this.IsReceiveDataWork)
 				{
 					Thread.Sleep(4);
-					num++;
-					if (num >= 512)
+					delay++;
+					if (delay >= 512)
 					{
 						// On an Access timeout the wait flag is cleared and the method returns. No
 						// inventory is sent after an access step that did not answer.
@@ -516,25 +516,25 @@ namespace RFID.Utility
 			switch (this.DoFakeProcess)
 			{
 			case MainWindow.CommandStates.B02_QR:
-				flag = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), MainWindow.CommandStates.B02_QR);
+				isSent = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), MainWindow.CommandStates.B02_QR);
 				break;
 			case MainWindow.CommandStates.B02_Q:
-				flag = this.DoB02SendWork(this.ReaderService.Command_Q(), MainWindow.CommandStates.B02_Q);
+				isSent = this.DoB02SendWork(this.ReaderService.Command_Q(), MainWindow.CommandStates.B02_Q);
 				break;
 			default:
-				flag = false;
+				isSent = false;
 				break;
 			}
-			if (flag)
+			if (isSent)
 			{
-				num = 0;
+				delay = 0;
 				// This is the same 2048 ms budget as the Access wait, counted from zero again for
 				// the inventory reply.
 				while (this.IsReceiveDataWork)
 				{
 					Thread.Sleep(4);
-					num++;
-					if (num >= 512)
+					delay++;
+					if (delay >= 512)
 					{
 						this.IsReceiveDataWork = false;
 						this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "EPC(Q) command timeout(2048ms)." : "EPC(Q)指令超時(2048ms)", true);
