@@ -18,12 +18,12 @@ namespace RFID.Utility
         /// </summary>
         private void B02Item02ListBoxPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var AB = (ListBox)sender;
-            DragSource = AB;
-            var data = GetDataFromListBox(DragSource, e.GetPosition(AB));
+            var listBox = (ListBox)sender;
+            DragSource = listBox;
+            var data = GetDataFromListBox(DragSource, e.GetPosition(listBox));
             if (data != null)
             {
-                DragDrop.DoDragDrop(AB, data, DragDropEffects.Move);
+                DragDrop.DoDragDrop(listBox, data, DragDropEffects.Move);
             }
         }
 
@@ -82,10 +82,10 @@ namespace RFID.Utility
         {
             if (e.ClickCount == 2)
             {
-                var theText = (ListBox)sender;
+                var listBox = (ListBox)sender;
                 // The index is recorded on double-click so that the template handler opens the
                 // editor at this row.
-                B02Item02SelectIdx = theText.SelectedIndex;
+                B02Item02SelectIdx = listBox.SelectedIndex;
             }
         }
 
@@ -111,26 +111,26 @@ namespace RFID.Utility
         /// One switch for the three battery and run buttons, so they are all disabled and
         /// re-enabled together.
         /// </summary>
-        private void B03PollingButton(bool b)
+        private void B03PollingButton(bool isEnabled)
         {
-            VM.B03GroupTagWindowButtonRunIsEnabled = b;
-            VM.B03GroupTagWindowButtonBattAlarmTempIsEnabled = b;
-            VM.B03GroupTagWindowButtonBattVoltIsEnabled = b;
+            VM.B03GroupTagWindowButtonRunIsEnabled = isEnabled;
+            VM.B03GroupTagWindowButtonBattAlarmTempIsEnabled = isEnabled;
+            VM.B03GroupTagWindowButtonBattVoltIsEnabled = isEnabled;
         }
 
-        private void B03DisplayStatisticsMsg(string _str)
+        private void B03DisplayStatisticsMsg(string str)
         {
-            var arrayStr = _str.Split(',');
+            var arrayStr = str.Split(',');
             // Lines shorter than 8 characters are dropped. The split runs before this check, so
             // arrayStr always has at least one element.
-            if (_str.Length < 8) return;
+            if (str.Length < 8) return;
             // Only keep the line when CRC16 over the first field yields 0x1D0F.
             if (Format.CRC16(Format.HexStringToBytes(arrayStr[0])) != 0x1D0F) return;
             // The second field must exist and have more than one character. Any "R" characters
             // are removed before it is shown as tag data.
             if (arrayStr.Length < 2 || arrayStr[1].Length <= 1) return;
 
-            var temp = new B03ListViewItem
+            var item = new B03ListViewItem
             {
                 B03ListViewTagWindowLightsTimes = string.Empty,
                 B03ListViewTagWindowLights = false,
@@ -138,7 +138,7 @@ namespace RFID.Utility
                 B03ListViewTagWindowSelCheck = false
             };
 
-            VM.B03ListViewAddNewItem(temp);
+            VM.B03ListViewAddNewItem(item);
         }
 
         /// <summary>
@@ -205,9 +205,9 @@ namespace RFID.Utility
             }
         }
 
-        private void DoB03TagPollingRunLightWork(object sender)
+        private void DoB03TagPollingRunLightWork(object obj)
         {
-            var item = sender as B03ListViewItem;
+            var item = obj as B03ListViewItem;
             while (true)
             {
                 // Ticks once a second on a background thread and ends when Times reaches 0.
@@ -512,11 +512,11 @@ namespace RFID.Utility
                                             // receive failure.
                                             if (EMTemp.Length == 4)
                                             {
-                                                var temp = Format.HexStringToBytes(EMTemp);
-                                                int temper = temp[1];
+                                                var dataBytes = Format.HexStringToBytes(EMTemp);
+                                                int temper = dataBytes[1];
                                                 // Bit 0x80 of the first byte selects "Low" or "OK"
                                                 // for the battery alarm.
-                                                if ((temp[0] & 0x80) > 0) msg = "Low / ";
+                                                if ((dataBytes[0] & 0x80) > 0) msg = "Low / ";
                                                 else msg = "OK / ";
 
                                                 // Bit 0 of the first byte is the sign above the
@@ -524,7 +524,7 @@ namespace RFID.Utility
                                                 // value. Example: bytes 0x01, 0xF8 give 248 - 256 =
                                                 // -8, shown as "-2.00". Bytes 0x00, 0x64 give 100,
                                                 // shown as "25.00".
-                                                if ((temp[0] & 1) > 0) temper -= 256;
+                                                if ((dataBytes[0] & 1) > 0) temper -= 256;
 
                                                 // The step is 0.25 per count. The "##.00" format
                                                 // drops a leading zero, so 2 counts show as ".50".
@@ -627,13 +627,13 @@ namespace RFID.Utility
                                 // read as one value.
                                 if (EMTemp.Length == 4)
                                 {
-                                    var temp = Format.HexStringToInt(EMTemp);
+                                    var voltInt = Format.HexStringToInt(EMTemp);
                                     // A zero reading is shown as "0" so the division below never
                                     // divides by zero.
-                                    if (temp == 0)
+                                    if (voltInt == 0)
                                         msg = "0";
                                     else
-                                        msg = (1048576 / temp).ToString("0");
+                                        msg = (1048576 / voltInt).ToString("0");
 
                                     VM.B03ListViewItemsSource[i].B03ListViewBattVolt = msg;
                                 }
