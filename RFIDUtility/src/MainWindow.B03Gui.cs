@@ -29,30 +29,29 @@ namespace RFID.Utility
         {
             B03ListViewItem Item = obj as B03ListViewItem;
             int TimeOuts = 0;
-            bool IsError = false;
+            bool IsSuccess = false;
             string EMBattAlarmTempData = string.Empty;
 
             Item.B03ListViewTagWindowStatus = string.Empty;
             Item.B03ListViewBattAlarmTemp = string.Empty;
 
-            // The poll loops treat IsError == true as success. It becomes true only when the send
-            // succeeds, and false again if IsReceiveDataWork stays set for 100 polls (about 100 ×
-            // 4 ms = 400 ms here).
+            // IsSuccess becomes true only when the send succeeds, and false again if
+            // IsReceiveDataWork stays set for 100 polls (about 100 × 4 ms = 400 ms here).
             if (DoB03SendReceiveWork(ReaderService.Command_T("2", "30", "30", Item.B03ListViewTagWindowData), CommandStates.B03_SELECT) == true)
             {
-                IsError = true;
+                IsSuccess = true;
                 while (IsReceiveDataWork == true)
                 {
                     Thread.Sleep(4);
                     if (++TimeOuts >= 100)
                     {
-                        IsError = false;
+                        IsSuccess = false;
                         break;
                     }
                 }
             }
 
-            if (IsError == false)
+            if (IsSuccess == false)
             {
                 Item.B03ListViewTagWindowStatus = (Culture.IetfLanguageTag == "en-US") ? "Select command timeout or parameter error." : "Select指令超時或參數錯誤。";
                 MessageShow((Culture.IetfLanguageTag == "en-US") ? string.Format("Select command timeout or parameter error. [{0}]", Item.B03ListViewTagWindowData) : string.Format("Select指令超時或參數錯誤。 [{0}]", Item.B03ListViewTagWindowData), true);
@@ -60,14 +59,14 @@ namespace RFID.Utility
                 return;
             }
 
-            IsError = false;
+            IsSuccess = false;
             TimeOuts = 0;
 
             // The reply is checked below through EMTemp. That is the only sign that the write
             // reached the tag. The read further down depends on it.
             if (DoB03SendReceiveWork(ReaderService.Command_W("3", "100", "1", "0000"), CommandStates.B03_WRITE) == true)
             {
-                IsError = true;
+                IsSuccess = true;
                 // Here the wait is up to 100 polls of 10 ms, about 1 s, which is longer than for
                 // Select.
                 while (IsReceiveDataWork == true)
@@ -75,13 +74,13 @@ namespace RFID.Utility
                     Thread.Sleep(10);
                     if (++TimeOuts >= 100)
                     {
-                        IsError = false;
+                        IsSuccess = false;
                         break;
                     }
                 }
             }
 
-            if (IsError == false)
+            if (IsSuccess == false)
             {
                 Item.B03ListViewTagWindowStatus = (Culture.IetfLanguageTag == "en-US") ? "Write command timeout." : "Write指令超時。";
                 MessageShow((Culture.IetfLanguageTag == "en-US") ? string.Format("Write command timeout. [{0}]", Item.B03ListViewTagWindowData) : string.Format("Write指令超時。 [{0}]", Item.B03ListViewTagWindowData), true);
@@ -100,26 +99,26 @@ namespace RFID.Utility
             }
             else
             {
-                IsError = false;
+                IsSuccess = false;
                 TimeOuts = 0;
 
                 // Select is sent again before the read, so the read goes to the same tag as the
                 // write.
                 if (DoB03SendReceiveWork(ReaderService.Command_T("2", "30", "30", Item.B03ListViewTagWindowData), CommandStates.B03_SELECT) == true)
                 {
-                    IsError = true;
+                    IsSuccess = true;
                     while(IsReceiveDataWork == true)
                     {
                         Thread.Sleep(4);
                         if (++TimeOuts >= 100)
                         {
-                            IsError = false;
+                            IsSuccess = false;
                             break;
                         }
                     }
                 }
 
-                if (IsError == false)
+                if (IsSuccess == false)
                 {
                     Item.B03ListViewTagWindowStatus = (Culture.IetfLanguageTag == "en-US") ? "Select command timeout or parameter error." : "Select指令超時或參數錯誤。";
                     MessageShow((Culture.IetfLanguageTag == "en-US") ? string.Format("Select command timeout or parameter error. [{0}]", Item.B03ListViewTagWindowData) : string.Format("Select指令超時或參數錯誤。 [{0}]", Item.B03ListViewTagWindowData), true);
@@ -127,23 +126,23 @@ namespace RFID.Utility
                     return;
                 }
 
-                IsError = false;
+                IsSuccess = false;
                 TimeOuts = 0;
 
                 if (DoB03SendReceiveWork(ReaderService.Command_R("3", "100", "1"), CommandStates.B03_READ) == true)
                 {
-                    IsError = true;
+                    IsSuccess = true;
                     while (IsReceiveDataWork == true)
                     {
                         Thread.Sleep(10);
                         if (++TimeOuts >= 100)
                         {
-                            IsError = false;
+                            IsSuccess = false;
                             break;
                         }
                     }
 
-                    if (IsError == false)
+                    if (IsSuccess == false)
                     {
                         Item.B03ListViewTagWindowStatus = (Culture.IetfLanguageTag == "en-US") ? "EM Battery Alarm and Temperature command timeout." : "EM Battery Alarm and Temperature指令超時。";
                         MessageShow((Culture.IetfLanguageTag == "en-US") ? string.Format("EM Battery Alarm and Temperature command timeout. [{0}]", Item.B03ListViewTagWindowData) : string.Format("EM Battery Alarm and Temperature指令超時。 [{0}]", Item.B03ListViewTagWindowData), true);
@@ -207,7 +206,7 @@ namespace RFID.Utility
         {
             B03ListViewItem Item = obj as B03ListViewItem;
             int TimeOuts = 0;
-            bool IsError = false;
+            bool IsSuccess = false;
             string EMBattVoltData = string.Empty;
 
             Item.B03ListViewTagWindowStatus = string.Empty;
@@ -215,19 +214,19 @@ namespace RFID.Utility
 
             if (DoB03SendReceiveWork(ReaderService.Command_T("2", "30", "30", Item.B03ListViewTagWindowData), CommandStates.B03_SELECT) == true)
             {
-                IsError = true;
+                IsSuccess = true;
                 while (IsReceiveDataWork == true)
                 {
                     Thread.Sleep(4);
                     if (++TimeOuts >= 100)
                     {
-                        IsError = false;
+                        IsSuccess = false;
                         break;
                     }
                 }
             }
 
-            if (IsError == false)
+            if (IsSuccess == false)
             {
                 Item.B03ListViewTagWindowStatus = (Culture.IetfLanguageTag == "en-US") ? "Select command timeout or parameter error." : "Select指令超時或參數錯誤。";
                 MessageShow((Culture.IetfLanguageTag == "en-US") ? string.Format("Select command timeout or parameter error. [{0}]", Item.B03ListViewTagWindowData) : string.Format("Select指令超時或參數錯誤。 [{0}]", Item.B03ListViewTagWindowData), true);
@@ -235,25 +234,25 @@ namespace RFID.Utility
                 return;
             }
 
-            IsError = false;
+            IsSuccess = false;
             TimeOuts = 0;
 
             // The voltage reply arrives in EMTemp, as it does for the read above. It uses the
             // CUSTOM_EM state rather than B03_READ.
             if (DoB03SendReceiveWork(ReaderService.EM_GetBattVolt(), CommandStates.CUSTOM_EM) == true)
             {
-                IsError = true;
+                IsSuccess = true;
                 while (IsReceiveDataWork == true)
                 {
                     Thread.Sleep(10);
                     if (++TimeOuts >= 100)
                     {
-                        IsError = false;
+                        IsSuccess = false;
                         break;
                     }
                 }
 
-                if (IsError == false)
+                if (IsSuccess == false)
                 {
                     Item.B03ListViewTagWindowStatus = (Culture.IetfLanguageTag == "en-US") ? "EM Battery Voltage command timeout." : "EM Battery Voltage指令超時。";
                     MessageShow((Culture.IetfLanguageTag == "en-US") ? string.Format("EM Battery Voltage command timeout. [{0}]", Item.B03ListViewTagWindowData) : string.Format("EM Battery Voltage指令超時。 [{0}]", Item.B03ListViewTagWindowData), true);
@@ -539,7 +538,7 @@ namespace RFID.Utility
         /// Marshals onto the UI thread, so workers can call this directly. "TX" lines are green and
         /// all others are dark red.
         /// </summary>
-        private void B03DisplayInfoMsg(string str, string data, bool b)
+        private void B03DisplayInfoMsg(string str, string data, bool isTimeShown)
         {
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
             {
@@ -569,13 +568,13 @@ namespace RFID.Utility
                 else
                 {
                     // Later lines that are not stamped show only the data. While a receive is in
-                    // progress, the flag b adds a time at the front, and outside a receive the
+                    // progress, isTimeShown adds a time at the front, and outside a receive the
                     // time is added at the end.
                     if (data == null)
                         MsgItem.Content = string.Format("[{0}] - ", str);
                     else if (IsReceiveDataWork == true)
                     {
-                        if (b)
+                        if (isTimeShown)
                             MsgItem.Content = string.Format("{0}      - {1}", DateTime.Now.ToString("H:mm:ss.fff"), Format.ShowCRLF(data));
                         else
                             MsgItem.Content = Format.ShowCRLF(data);
