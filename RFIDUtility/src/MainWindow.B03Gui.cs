@@ -319,7 +319,7 @@ namespace RFID.Utility
                 MessageShow((Culture.IetfLanguageTag == "en-US") ? "Time field is null" : "時間欄位不得為空", true);
                 B03GroupTagWindowTime.Focus();
             }
-            else if (System.Convert.ToInt32(VM.B03GroupTagWindowTime, 16) > 255 || (System.Convert.ToInt32(VM.B03GroupTagWindowTime, 16)) == 0)
+            else if (Convert.ToInt32(VM.B03GroupTagWindowTime, 16) > 255 || (Convert.ToInt32(VM.B03GroupTagWindowTime, 16)) == 0)
             {
                 MessageShow((Culture.IetfLanguageTag == "en-US") ? "Time field value over range: 1 ~ 0xFF" : "時間欄位值超出規範值: 1 ~ 0xFF", true);
                 B03GroupTagWindowTime.Focus();
@@ -409,7 +409,7 @@ namespace RFID.Utility
                 MessageShow((Culture.IetfLanguageTag == "en-US") ? "Time field is null" : "時間欄位不得為空", true);
                 B03GroupTagWindowTime.Focus();
             }
-            else if (System.Convert.ToInt32(VM.B03GroupTagWindowTime, 16) > 255 || (System.Convert.ToInt32(VM.B03GroupTagWindowTime, 16)) == 0)
+            else if (Convert.ToInt32(VM.B03GroupTagWindowTime, 16) > 255 || (Convert.ToInt32(VM.B03GroupTagWindowTime, 16)) == 0)
             {
                 MessageShow((Culture.IetfLanguageTag == "en-US") ? "Time field value over range: 1 ~ 0xFF" : "時間欄位值超出規範值: 1 ~ 0xFF", true);
                 B03GroupTagWindowTime.Focus();
