@@ -114,8 +114,8 @@ namespace RFID.Utility
                 this.VM.B02GroupQButton = (this.Culture.IetfLanguageTag == "en-US") ? "Stop" : "停止讀取";
                 // The same controls as for a repeated U run are locked, with the U button in
                 // place of the Q button, which stays the Stop button.
-                this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_U);
-                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? MainWindow.CommandStates.B02_QR : MainWindow.CommandStates.B02_Q;
+                this.LockB02RepeatRun(GroupStatus.GB02BTN_U);
+                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? CommandStates.B02_QR : CommandStates.B02_Q;
                 this.IsB02ThreadRunCtrl = true;
                 ThreadStart work = isSelect
                     ? (isAccess ? new ThreadStart(this.DoB02PreSelectAccessQRWork) : this.DoB02PreSelectQRWork)
@@ -136,7 +136,7 @@ namespace RFID.Utility
             {
                 if (!this.B02PreSetCheck(isSelect, isAccess)) return;
                 this.IsRunning = true;
-                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? MainWindow.CommandStates.B02_QR : MainWindow.CommandStates.B02_Q;
+                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? CommandStates.B02_QR : CommandStates.B02_Q;
                 ThreadStart work = isSelect
                     ? (isAccess ? new ThreadStart(this.DoB02SinglePreSelectAccessQRWork) : this.DoB02SinglePreSelectQRWork)
                     : (isAccess ? new ThreadStart(this.DoB02SinglePreAccessQRWork) : this.DoB02SingleQRWork);
@@ -367,14 +367,14 @@ namespace RFID.Utility
             this.IsB02Item02Sent = false;
             // The page is locked while the list runs, except the run button, which stops it.
             this.UITempControPackets.Clear();
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_PAGES, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_CULTURE, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_LIGHT, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_SET, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_U, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_Q, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_CLR, false));
-            this.UITempControPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_SAVE, false));
+            this.UITempControPackets.Add(new UIControl(GroupStatus.BORDER_PAGES, false));
+            this.UITempControPackets.Add(new UIControl(GroupStatus.BORDER_CULTURE, false));
+            this.UITempControPackets.Add(new UIControl(GroupStatus.BORDER_LIGHT, false));
+            this.UITempControPackets.Add(new UIControl(GroupStatus.BORDER_SET, false));
+            this.UITempControPackets.Add(new UIControl(GroupStatus.GB02BTN_U, false));
+            this.UITempControPackets.Add(new UIControl(GroupStatus.GB02BTN_Q, false));
+            this.UITempControPackets.Add(new UIControl(GroupStatus.GB02BTN_CLR, false));
+            this.UITempControPackets.Add(new UIControl(GroupStatus.GB02BTN_SAVE, false));
             this.UIControlStatus(this.UITempControPackets, true);
             this.B02Item02ListBox.IsEnabled = false;
             this.B02Item02Process.Start();

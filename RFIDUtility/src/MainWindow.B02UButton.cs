@@ -68,8 +68,8 @@ namespace RFID.Utility
 				break;
 			}
 			// The range checks read the validation state, so it follows the preset values.
-			this.ValidationState["B02GroupPreSetReadAddress"] = this.VM.B02GroupPreSetReadAddress == string.Empty ? MainWindow.ValidationStates.DEFAULF : MainWindow.ValidationStates.OK;
-			this.ValidationState["B02GroupPreSetReadLength"] = this.VM.B02GroupPreSetReadLength == string.Empty ? MainWindow.ValidationStates.DEFAULF : MainWindow.ValidationStates.OK;
+			this.ValidationState["B02GroupPreSetReadAddress"] = this.VM.B02GroupPreSetReadAddress == string.Empty ? ValidationStates.DEFAULF : ValidationStates.OK;
+			this.ValidationState["B02GroupPreSetReadLength"] = this.VM.B02GroupPreSetReadLength == string.Empty ? ValidationStates.DEFAULF : ValidationStates.OK;
 		}
 
 		/// <summary>
@@ -80,13 +80,13 @@ namespace RFID.Utility
 		{
 			if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
 			{
-				if ((MainWindow.ValidationStates)this.ValidationState["B02GroupPreSetReadAddress"] != MainWindow.ValidationStates.OK)
+				if ((ValidationStates)this.ValidationState["B02GroupPreSetReadAddress"] != ValidationStates.OK)
 				{
 					this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "Address is null or over range: 0 ~ 0x3FFF" : "讀取位址為空或超出規範值: 0 ~ 0x3FFF", true);
 					this.B02GroupPreSetReadAddress.Focus();
 					return false;
 				}
-				if ((MainWindow.ValidationStates)this.ValidationState["B02GroupPreSetReadLength"] != MainWindow.ValidationStates.OK)
+				if ((ValidationStates)this.ValidationState["B02GroupPreSetReadLength"] != ValidationStates.OK)
 				{
 					this.MessageShow((this.Culture.IetfLanguageTag == "en-US") ? "Length is null or over range: 1 ~ 0x20" : "讀取長度為空或超出規範值:1 ~ 0x20", true);
 					this.B02GroupPreSetReadLength.Focus();
@@ -138,7 +138,7 @@ namespace RFID.Utility
 								// branch passes the same list back to UIControlStatus with false,
 								// so any control disabled here is exactly the set restored on
 								// stop.
-								this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_Q);
+								this.LockB02RepeatRun(GroupStatus.GB02BTN_Q);
 								// The command state comes from two check boxes. Read control adds
 								// the R (memory read) variant, and the slot-Q option adds the
 								// SLOTQ variant. The worker reads this value, so it must be set
@@ -147,20 +147,20 @@ namespace RFID.Utility
 								{
 									if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 									{
-										this.DoFakeProcess = MainWindow.CommandStates.B02_UR_SLOTQ;
+										this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
 									}
 									else
 									{
-										this.DoFakeProcess = MainWindow.CommandStates.B02_UR;
+										this.DoFakeProcess = CommandStates.B02_UR;
 									}
 								}
 								else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 								{
-									this.DoFakeProcess = MainWindow.CommandStates.B02_U_SLOTQ;
+									this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
 								}
 								else
 								{
-									this.DoFakeProcess = MainWindow.CommandStates.B02_U;
+									this.DoFakeProcess = CommandStates.B02_U;
 								}
 								// The worker runs only while this flag is true. It is set before
 								// Start so the loop does not exit at once. The stop branch clears
@@ -178,25 +178,25 @@ namespace RFID.Utility
 							{
 								this.IsB02Repeat = true;
 								this.VM.B02GroupUButton = ((this.Culture.IetfLanguageTag == "en-US") ? "Stop" : "停止讀取");
-								this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_Q);
+								this.LockB02RepeatRun(GroupStatus.GB02BTN_Q);
 								if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
 								{
 									if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 									{
-										this.DoFakeProcess = MainWindow.CommandStates.B02_UR_SLOTQ;
+										this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
 									}
 									else
 									{
-										this.DoFakeProcess = MainWindow.CommandStates.B02_UR;
+										this.DoFakeProcess = CommandStates.B02_UR;
 									}
 								}
 								else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 								{
-									this.DoFakeProcess = MainWindow.CommandStates.B02_U_SLOTQ;
+									this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
 								}
 								else
 								{
-									this.DoFakeProcess = MainWindow.CommandStates.B02_U;
+									this.DoFakeProcess = CommandStates.B02_U;
 								}
 								this.IsB02ThreadRunCtrl = true;
 								this.SettingThread = new Thread(new ThreadStart(this.DoB02PreSelectURWork))
@@ -218,25 +218,25 @@ namespace RFID.Utility
 						}
 						this.IsB02Repeat = true;
 						this.VM.B02GroupUButton = ((this.Culture.IetfLanguageTag == "en-US") ? "Stop" : "停止讀取");
-						this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_Q);
+						this.LockB02RepeatRun(GroupStatus.GB02BTN_Q);
 						if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_UR_SLOTQ;
+								this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_UR;
+								this.DoFakeProcess = CommandStates.B02_UR;
 							}
 						}
 						else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 						{
-							this.DoFakeProcess = MainWindow.CommandStates.B02_U_SLOTQ;
+							this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
 						}
 						else
 						{
-							this.DoFakeProcess = MainWindow.CommandStates.B02_U;
+							this.DoFakeProcess = CommandStates.B02_U;
 						}
 						this.IsB02ThreadRunCtrl = true;
 						this.SettingThread = new Thread(new ThreadStart(this.DoB02PreAccessURWork))
@@ -249,25 +249,25 @@ namespace RFID.Utility
 					{
 						this.IsB02Repeat = true;
 						this.VM.B02GroupUButton = ((this.Culture.IetfLanguageTag == "en-US") ? "Stop" : "停止讀取");
-						this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_Q);
+						this.LockB02RepeatRun(GroupStatus.GB02BTN_Q);
 						if (this.VM.B02GroupReadCtrlCheckBoxIsChecked)
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_UR_SLOTQ;
+								this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_UR;
+								this.DoFakeProcess = CommandStates.B02_UR;
 							}
 						}
 						else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 						{
-							this.DoFakeProcess = MainWindow.CommandStates.B02_U_SLOTQ;
+							this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
 						}
 						else
 						{
-							this.DoFakeProcess = MainWindow.CommandStates.B02_U;
+							this.DoFakeProcess = CommandStates.B02_U;
 						}
 						this.IsB02ThreadRunCtrl = true;
 						this.SettingThread = new Thread(new ThreadStart(this.DoB02URWork))
@@ -312,20 +312,20 @@ namespace RFID.Utility
 								{
 									if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 									{
-										this.DoFakeProcess = MainWindow.CommandStates.B02_UR_SLOTQ;
+										this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
 									}
 									else
 									{
-										this.DoFakeProcess = MainWindow.CommandStates.B02_UR;
+										this.DoFakeProcess = CommandStates.B02_UR;
 									}
 								}
 								else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 								{
-									this.DoFakeProcess = MainWindow.CommandStates.B02_U_SLOTQ;
+									this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
 								}
 								else
 								{
-									this.DoFakeProcess = MainWindow.CommandStates.B02_U;
+									this.DoFakeProcess = CommandStates.B02_U;
 								}
 								this.SettingThread = new Thread(new ThreadStart(this.DoB02SinglePreSelectAccessURWork))
 								{
@@ -338,20 +338,20 @@ namespace RFID.Utility
 							{
 								if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 								{
-									this.DoFakeProcess = MainWindow.CommandStates.B02_UR_SLOTQ;
+									this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
 								}
 								else
 								{
-									this.DoFakeProcess = MainWindow.CommandStates.B02_UR;
+									this.DoFakeProcess = CommandStates.B02_UR;
 								}
 							}
 							else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_U_SLOTQ;
+								this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_U;
+								this.DoFakeProcess = CommandStates.B02_U;
 							}
 							this.SettingThread = new Thread(new ThreadStart(this.DoB02SinglePreSelectURWork))
 							{
@@ -376,20 +376,20 @@ namespace RFID.Utility
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_UR_SLOTQ;
+								this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_UR;
+								this.DoFakeProcess = CommandStates.B02_UR;
 							}
 						}
 						else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 						{
-							this.DoFakeProcess = MainWindow.CommandStates.B02_U_SLOTQ;
+							this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
 						}
 						else
 						{
-							this.DoFakeProcess = MainWindow.CommandStates.B02_U;
+							this.DoFakeProcess = CommandStates.B02_U;
 						}
 						this.SettingThread = new Thread(new ThreadStart(this.DoB02SinglePreAccessURWork))
 						{
@@ -404,20 +404,20 @@ namespace RFID.Utility
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_UR_SLOTQ;
+								this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = MainWindow.CommandStates.B02_UR;
+								this.DoFakeProcess = CommandStates.B02_UR;
 							}
 						}
 						else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 						{
-							this.DoFakeProcess = MainWindow.CommandStates.B02_U_SLOTQ;
+							this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
 						}
 						else
 						{
-							this.DoFakeProcess = MainWindow.CommandStates.B02_U;
+							this.DoFakeProcess = CommandStates.B02_U;
 						}
 						this.SettingThread = new Thread(new ThreadStart(this.DoB02SingleURWork))
 						{
@@ -450,11 +450,11 @@ namespace RFID.Utility
 			bool isSent = false;
 			switch (this.DoFakeProcess)
 			{
-			case MainWindow.CommandStates.B02_QR:
-				isSent = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), MainWindow.CommandStates.B02_QR);
+			case CommandStates.B02_QR:
+				isSent = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);
 				break;
-			case MainWindow.CommandStates.B02_Q:
-				isSent = this.DoB02SendWork(this.ReaderService.Command_Q(), MainWindow.CommandStates.B02_Q);
+			case CommandStates.B02_Q:
+				isSent = this.DoB02SendWork(this.ReaderService.Command_Q(), CommandStates.B02_Q);
 				break;
 			default:
 				isSent = false;
@@ -494,7 +494,7 @@ namespace RFID.Utility
 			// result is written back to the view model, so the field shows the value that was
 			// sent.
 			this.VM.B02GroupPreSetAccessPassword = Format.MakesUpZero(this.VM.B02GroupPreSetAccessPassword, 8);
-			if (this.DoB02SendWork(this.ReaderService.Command_P(this.VM.B02GroupPreSetAccessPassword), MainWindow.CommandStates.B02_P))
+			if (this.DoB02SendWork(this.ReaderService.Command_P(this.VM.B02GroupPreSetAccessPassword), CommandStates.B02_P))
 			{
 				while (this.IsReceiveDataWork)
 				{
@@ -515,11 +515,11 @@ namespace RFID.Utility
 			// returned false. In that case the inventory is still attempted.
 			switch (this.DoFakeProcess)
 			{
-			case MainWindow.CommandStates.B02_QR:
-				isSent = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), MainWindow.CommandStates.B02_QR);
+			case CommandStates.B02_QR:
+				isSent = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);
 				break;
-			case MainWindow.CommandStates.B02_Q:
-				isSent = this.DoB02SendWork(this.ReaderService.Command_Q(), MainWindow.CommandStates.B02_Q);
+			case CommandStates.B02_Q:
+				isSent = this.DoB02SendWork(this.ReaderService.Command_Q(), CommandStates.B02_Q);
 				break;
 			default:
 				isSent = false;
