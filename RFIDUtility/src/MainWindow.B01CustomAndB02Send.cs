@@ -31,10 +31,9 @@ namespace RFID.Utility
 
         private void OnB01GroupGPIOComboBoxConfigurDownClosed(object sender, EventArgs e)
         {
-            string paramModeStr = this.VM.B01GroupGPIOComboBoxConfigur.Tag;
             // The selected option's Tag is prefixed with "7" to form the parameter string for the
             // reader.
-            string cmdStr = "7" + paramModeStr;
+            string cmdStr = "7" + this.VM.B01GroupGPIOComboBoxConfigur.Tag;
 
             MessageShow(string.Empty, false);
             DoB01SendWork(ReaderService.SetGPIOConfiguration(cmdStr), CommandStates.GPIO_CONFIG);
@@ -107,8 +106,7 @@ namespace RFID.Utility
 
         private void OnB01GroupGPIOComboBoxPinsDownClosed(object sender, EventArgs e)
         {
-            string paramModeStr = this.VM.B01GroupGPIOComboBoxPins.Tag;
-            string cmdStr = "7" + paramModeStr;
+            string cmdStr = "7" + this.VM.B01GroupGPIOComboBoxPins.Tag;
 
             MessageShow(string.Empty, false);
             DoB01SendWork(ReaderService.SetGPIOPins(cmdStr), CommandStates.GPIO_PINS);
