@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Microsoft.Win32;
+using RFID.Utility.VM;
 
 namespace RFID.Utility
 {
@@ -185,7 +186,7 @@ namespace RFID.Utility
                 using (var writer = new StreamWriter(dialog.FileName, false, Encoding.UTF8))
                 {
                     writer.WriteLine("PC,EPC,CRC16,Read,Count,Percentage");
-                    foreach (RFID.Utility.VM.B02ListViewItem item in CollectionViewSource.GetDefaultView(this.VM.B02ListViewItemsSource))
+                    foreach (B02ListViewItem item in CollectionViewSource.GetDefaultView(this.VM.B02ListViewItemsSource))
                         writer.WriteLine(string.Join(",", item.B02PC, item.B02EPC, item.B02CRC16, item.B02Read, item.B02Count, item.B02Percentage));
                 }
                 this.MessageShow(string.Format((this.Culture.IetfLanguageTag == "en-US") ? "Record saved: {0}" : "記錄已儲存: {0}", dialog.FileName), false);
