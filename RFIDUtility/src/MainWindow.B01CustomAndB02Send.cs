@@ -31,10 +31,9 @@ namespace RFID.Utility
 
         private void OnB01GroupGPIOComboBoxConfigurDownClosed(object sender, EventArgs e)
         {
-            string paramModeStr = this.VM.B01GroupGPIOComboBoxConfigur.Tag;
             // The selected option's Tag is prefixed with "7" to form the parameter string for the
             // reader.
-            string cmdStr = "7" + paramModeStr;
+            string cmdStr = "7" + this.VM.B01GroupGPIOComboBoxConfigur.Tag;
 
             MessageShow(string.Empty, false);
             DoB01SendWork(ReaderService.SetGPIOConfiguration(cmdStr), CommandStates.GPIO_CONFIG);
@@ -107,8 +106,7 @@ namespace RFID.Utility
 
         private void OnB01GroupGPIOComboBoxPinsDownClosed(object sender, EventArgs e)
         {
-            string paramModeStr = this.VM.B01GroupGPIOComboBoxPins.Tag;
-            string cmdStr = "7" + paramModeStr;
+            string cmdStr = "7" + this.VM.B01GroupGPIOComboBoxPins.Tag;
 
             MessageShow(string.Empty, false);
             DoB01SendWork(ReaderService.SetGPIOPins(cmdStr), CommandStates.GPIO_PINS);
@@ -130,7 +128,7 @@ namespace RFID.Utility
 
                 // The password is left-padded with zeros to 8 characters before sending, and the
                 // padded value is written back so the field shows what was sent.
-                this.VM.B01GroupPreSetAccessPassword = RFID.Service.Format.MakesUpZero(this.VM.B01GroupPreSetAccessPassword, 8);
+                this.VM.B01GroupPreSetAccessPassword = Format.MakesUpZero(this.VM.B01GroupPreSetAccessPassword, 8);
                 if (DoB01SendWork(ReaderService.Command_P(this.VM.B01GroupPreSetAccessPassword), CommandStates.PASSWORD))
                     while (IsReceiveDataWork)
                     {
@@ -208,7 +206,7 @@ namespace RFID.Utility
             int cnt = 0;
             bool isTimeout = false;
 
-            this.VM.B01GroupPreSetAccessPassword = RFID.Service.Format.MakesUpZero(this.VM.B01GroupPreSetAccessPassword, 8);
+            this.VM.B01GroupPreSetAccessPassword = Format.MakesUpZero(this.VM.B01GroupPreSetAccessPassword, 8);
             if (DoB01SendWork(ReaderService.Command_P(this.VM.B01GroupPreSetAccessPassword), CommandStates.PASSWORD))
                 while (IsReceiveDataWork)
                 {
@@ -342,7 +340,7 @@ namespace RFID.Utility
             object[] itemsTake = new object[B01GroupMsgListBox.SelectedItems.Count];
             B01GroupMsgListBox.SelectedItems.CopyTo(itemsTake, 0);
             foreach (object item in itemsTake)
-                this.VM.B01GroupMsgListBox.Remove(item as RFID.Utility.VM.B01ListboxItem);
+                this.VM.B01GroupMsgListBox.Remove(item as B01ListboxItem);
         }
         private void OnB01GroupMsgListBoxMenuItemCopyClick(object sender, RoutedEventArgs e)
         {
@@ -355,7 +353,7 @@ namespace RFID.Utility
             // to guard that loop.
             if (B01GroupMsgListBox.SelectedItems != null)
             {
-                System.Windows.Clipboard.SetText(strTemp);
+                Clipboard.SetText(strTemp);
             }
         }
 
@@ -381,7 +379,7 @@ namespace RFID.Utility
                         item.HandlerColor = Brushes.SeaGreen;
                         item.ContentColor = Brushes.SeaGreen;
                         item.Handler = string.Format("{0} [{1}] - ", DateTime.Now.ToString("yy/MM/dd H:mm:ss.fff"), str);
-                        item.Content = RFID.Service.Format.ShowCRLF(data);
+                        item.Content = Format.ShowCRLF(data);
                         break;
 
                     case "RX":
@@ -390,14 +388,14 @@ namespace RFID.Utility
                         if (IsDateTimeStamp)
                         {
                             item.Handler = string.Format("{0} [{1}] - ", DateTime.Now.ToString("yy/MM/dd H:mm:ss.fff"), str);
-                            item.Content = RFID.Service.Format.ShowCRLF(data);
+                            item.Content = Format.ShowCRLF(data);
                         }
                         else
                         {
                             item.Handler = string.Empty;
-                            if (IsReceiveDataWork) item.Content = RFID.Service.Format.ShowCRLF(data);
+                            if (IsReceiveDataWork) item.Content = Format.ShowCRLF(data);
                             else
-                                item.Content = string.Format("{0}  -- {1}", RFID.Service.Format.ShowCRLF(data), DateTime.Now.ToString("H:mm:ss.fff"));
+                                item.Content = string.Format("{0}  -- {1}", Format.ShowCRLF(data), DateTime.Now.ToString("H:mm:ss.fff"));
                         }
 
                         IsDateTimeStamp = false;
@@ -407,7 +405,7 @@ namespace RFID.Utility
                         item.HandlerColor = Brushes.DarkRed;
                         item.ContentColor = Brushes.DarkRed;
                         item.Handler = string.Format("{0} [{1}] - ", DateTime.Now.ToString("yy/MM/dd H:mm:ss.fff"), str);
-                        item.Content = RFID.Service.Format.ShowCRLF(data);
+                        item.Content = Format.ShowCRLF(data);
                         IsDateTimeStamp = false;
                         break;
 
@@ -452,10 +450,10 @@ namespace RFID.Utility
                     {
                         if (str == "RX") IsDateTimeStamp = false;
                         str_Handler = string.Format("{0} [{1}] - ", DateTime.Now.ToString("yy/MM/dd H:mm:ss.fff"), str);
-                        str_Data = RFID.Service.Format.ShowCRLF(buffer);
+                        str_Data = Format.ShowCRLF(buffer);
                     }
                     else
-                        str_Data = RFID.Service.Format.ShowCRLF(buffer);
+                        str_Data = Format.ShowCRLF(buffer);
 
                     // The substitution runs on the displayed text after CRLF conversion, so oldV
                     // must match the converted form.
@@ -530,7 +528,7 @@ namespace RFID.Utility
                     // The same timestamp is passed to the TX log line and kept as the start time
                     // of the command, so the logged send time and the stored start time agree.
                     B02Item02CommandStartTime = DateTime.Now;
-                    B02DisplayInfoMsg("TX", RFID.Service.Format.BytesToString(command), false, B02Item02CommandStartTime);
+                    B02DisplayInfoMsg("TX", Format.BytesToString(command), false, B02Item02CommandStartTime);
                     switch (_ConnectType)
                     {
                         case ReaderService.ConnectType.COM:
@@ -558,7 +556,7 @@ namespace RFID.Utility
             }
             return false;
         }
-        private void B02DisplayInfoMsg(string str, string data, bool b, DateTime dt)
+        private void B02DisplayInfoMsg(string str, string data, bool isTimeShown, DateTime dt)
         {
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                         new Action(
@@ -580,7 +578,7 @@ namespace RFID.Utility
                                
                                 if (data == null) item.Content = string.Format("{0} [{1}] - ", dt.ToString("H:mm:ss.fff"), str);
                                 else
-                                    item.Content = string.Format("{0} [{1}] - {2}", dt.ToString("H:mm:ss.fff"), str, RFID.Service.Format.ShowCRLF(data));
+                                    item.Content = string.Format("{0} [{1}] - {2}", dt.ToString("H:mm:ss.fff"), str, Format.ShowCRLF(data));
                             }
                             else
                             {
@@ -589,16 +587,16 @@ namespace RFID.Utility
                                 {
                                     if (IsReceiveDataWork)
                                     {
-                                            // While a reply is still in progress, b adds a time
+                                            // While a reply is still in progress, isTimeShown adds a time
                                             // column to that continuation line. Otherwise the line
                                             // is shown without a time.
-                                            if (b)
-                                                item.Content = string.Format("{0}      - {1}", dt.ToString("H:mm:ss.fff"), RFID.Service.Format.ShowCRLF(data));
+                                            if (isTimeShown)
+                                                item.Content = string.Format("{0}      - {1}", dt.ToString("H:mm:ss.fff"), Format.ShowCRLF(data));
                                             else
-                                                item.Content = RFID.Service.Format.ShowCRLF(data);
+                                                item.Content = Format.ShowCRLF(data);
                                        }
                                         else
-                                            item.Content = string.Format("{0}  -- {1}", RFID.Service.Format.ShowCRLF(data), dt.ToString("H:mm:ss.fff"));
+                                            item.Content = string.Format("{0}  -- {1}", Format.ShowCRLF(data), dt.ToString("H:mm:ss.fff"));
                                     }
                                 }
 
@@ -613,7 +611,7 @@ namespace RFID.Utility
          }
         private void B02DisplayStatisticsMsg(string str)
         {
-            bool b = false;
+            bool isFound = false;
             bool isCrcOk = false;
             int cnt = 0;
             string[] epcString = str.Split(',');
@@ -636,7 +634,7 @@ namespace RFID.Utility
             // and only refreshes the hit-rate percentages.
             if (cnt > 8)        //More than PC(4 hex chars)+CRC16(4 hex chars)
             {
-                B02ListViewItem dummyItem = new RFID.Utility.VM.B02ListViewItem
+                B02ListViewItem newItem = new B02ListViewItem
                 {
                     B02PC = epcString[0].Substring(0, 4),
                     B02EPC = epcString[0].Substring(4, epcString[0].Length - 8),
@@ -651,21 +649,21 @@ namespace RFID.Utility
                         // A tag counts as the same entry only when both its CRC16 text and its
                         // read data match. Because the CRC text carries " x" for bad frames, a
                         // bad-CRC copy of a tag gets its own row.
-                        if (this.VM.B02ListViewItemsSource[i].B02CRC16.Equals(dummyItem.B02CRC16) && this.VM.B02ListViewItemsSource[i].B02Read.Equals(dummyItem.B02Read))
+                        if (this.VM.B02ListViewItemsSource[i].B02CRC16.Equals(newItem.B02CRC16) && this.VM.B02ListViewItemsSource[i].B02Read.Equals(newItem.B02Read))
                         {
                             cnt++;
                             this.VM.B02ListViewItemsSource[i].B02Count = cnt.ToString();
-                            b = true;
+                            isFound = true;
                             break;
                         }
-                        else b = false;
+                        else isFound = false;
                     }
                 }
 
-                if (!b)
+                if (!isFound)
                 {
-                    dummyItem.B02Count = "1";
-                    this.VM.B02ListViewAddNewItem(dummyItem);
+                    newItem.B02Count = "1";
+                    this.VM.B02ListViewAddNewItem(newItem);
                     // Every new row appends the raw PC+EPC+CRC string. The distinct count can stay
                     // below the row count when the same EPC shows up with different read data.
                     B02ListViewList.Add(epcString[0]);
@@ -730,11 +728,11 @@ namespace RFID.Utility
                     // chars can hold between len*4-3 and len*4 bits. Example: "ABC" (3 chars)
                     // allows 0x09 to 0x0C.
                     int length = Convert.ToInt32(this.VM.B02GroupPreSetSelectBitLength, 16);      //由16進制字串轉10進制值
-                    int l1 = len * 4;
-                    int l2 = ((len * 4) - 3);
-                    if (length < l2 || length > l1)
+                    int lengthMax = len * 4;
+                    int lengthMin = ((len * 4) - 3);
+                    if (length < lengthMin || length > lengthMax)
                     {
-                        MessageShow(string.Format(Culture.IetfLanguageTag == "en-US" ? "Bit length and data field isn't match, data={0}, the length value range is: 0x{1} ~ 0x{2}" : "位元長度與資料不符合,資料={0},對應的長度值範圍應為: 0x{1} ~ 0x{2}", this.VM.B02GroupPreSetSelectBitData, l2.ToString("X2", new Culture("en-us")), l1.ToString("X2", new Culture("en-us"))), true);
+                        MessageShow(string.Format(Culture.IetfLanguageTag == "en-US" ? "Bit length and data field isn't match, data={0}, the length value range is: 0x{1} ~ 0x{2}" : "位元長度與資料不符合,資料={0},對應的長度值範圍應為: 0x{1} ~ 0x{2}", this.VM.B02GroupPreSetSelectBitData, lengthMin.ToString("X2", new Culture("en-us")), lengthMax.ToString("X2", new Culture("en-us"))), true);
                         this.IsFocus = true;
                         IsRunning = false;
                         B02GroupPreSetSelectBitLength.Focus();
@@ -793,7 +791,7 @@ namespace RFID.Utility
                 }
 
                 cnt = 0;
-                this.VM.B02GroupPreSetAccessPassword = RFID.Service.Format.MakesUpZero(this.VM.B02GroupPreSetAccessPassword, 8);
+                this.VM.B02GroupPreSetAccessPassword = Format.MakesUpZero(this.VM.B02GroupPreSetAccessPassword, 8);
                 if (DoB02SendWork(ReaderService.Command_P(this.VM.B02GroupPreSetAccessPassword), CommandStates.B02_P))
                     while (IsReceiveDataWork)
                     {
@@ -822,7 +820,7 @@ namespace RFID.Utility
                         isSent = DoB02SendWork(ReaderService.Command_UR(this.VM.B02GroupUSlotQComboBox.Tag, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR_SLOTQ);
                         break;
                     case CommandStates.B02_UR:
-                        isSent = DoB02SendWork(ReaderService.Command_UR((string)null, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR);
+                        isSent = DoB02SendWork(ReaderService.Command_UR(null, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR);
                         break;
                     case CommandStates.B02_U_SLOTQ:
                         isSent = DoB02SendWork(ReaderService.Command_U(this.VM.B02GroupUSlotQComboBox.Tag), CommandStates.B02_U_SLOTQ);

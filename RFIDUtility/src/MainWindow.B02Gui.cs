@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Microsoft.Win32;
+using RFID.Utility.VM;
 
 namespace RFID.Utility
 {
@@ -114,8 +115,8 @@ namespace RFID.Utility
                 this.VM.B02GroupQButton = (this.Culture.IetfLanguageTag == "en-US") ? "Stop" : "停止讀取";
                 // The same controls as for a repeated U run are locked, with the U button in
                 // place of the Q button, which stays the Stop button.
-                this.LockB02RepeatRun(MainWindow.GroupStatus.GB02BTN_U);
-                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? MainWindow.CommandStates.B02_QR : MainWindow.CommandStates.B02_Q;
+                this.LockB02RepeatRun(GroupStatus.GB02BTN_U);
+                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? CommandStates.B02_QR : CommandStates.B02_Q;
                 this.IsB02ThreadRunCtrl = true;
                 ThreadStart work = isSelect
                     ? (isAccess ? new ThreadStart(this.DoB02PreSelectAccessQRWork) : this.DoB02PreSelectQRWork)
@@ -136,7 +137,7 @@ namespace RFID.Utility
             {
                 if (!this.B02PreSetCheck(isSelect, isAccess)) return;
                 this.IsRunning = true;
-                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? MainWindow.CommandStates.B02_QR : MainWindow.CommandStates.B02_Q;
+                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? CommandStates.B02_QR : CommandStates.B02_Q;
                 ThreadStart work = isSelect
                     ? (isAccess ? new ThreadStart(this.DoB02SinglePreSelectAccessQRWork) : this.DoB02SinglePreSelectQRWork)
                     : (isAccess ? new ThreadStart(this.DoB02SinglePreAccessQRWork) : this.DoB02SingleQRWork);
@@ -185,7 +186,7 @@ namespace RFID.Utility
                 using (var writer = new StreamWriter(dialog.FileName, false, Encoding.UTF8))
                 {
                     writer.WriteLine("PC,EPC,CRC16,Read,Count,Percentage");
-                    foreach (RFID.Utility.VM.B02ListViewItem item in CollectionViewSource.GetDefaultView(this.VM.B02ListViewItemsSource))
+                    foreach (B02ListViewItem item in CollectionViewSource.GetDefaultView(this.VM.B02ListViewItemsSource))
                         writer.WriteLine(string.Join(",", item.B02PC, item.B02EPC, item.B02CRC16, item.B02Read, item.B02Count, item.B02Percentage));
                 }
                 this.MessageShow(string.Format((this.Culture.IetfLanguageTag == "en-US") ? "Record saved: {0}" : "記錄已儲存: {0}", dialog.FileName), false);
@@ -367,14 +368,14 @@ namespace RFID.Utility
             this.IsB02Item02Sent = false;
             // The page is locked while the list runs, except the run button, which stops it.
             this.UITempControlPackets.Clear();
-            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_PAGES, false));
-            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_CULTURE, false));
-            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_LIGHT, false));
-            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.BORDER_SET, false));
-            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_U, false));
-            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_Q, false));
-            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_CLR, false));
-            this.UITempControlPackets.Add(new MainWindow.UIControl(MainWindow.GroupStatus.GB02BTN_SAVE, false));
+            this.UITempControlPackets.Add(new UIControl(GroupStatus.BORDER_PAGES, false));
+            this.UITempControlPackets.Add(new UIControl(GroupStatus.BORDER_CULTURE, false));
+            this.UITempControlPackets.Add(new UIControl(GroupStatus.BORDER_LIGHT, false));
+            this.UITempControlPackets.Add(new UIControl(GroupStatus.BORDER_SET, false));
+            this.UITempControlPackets.Add(new UIControl(GroupStatus.GB02BTN_U, false));
+            this.UITempControlPackets.Add(new UIControl(GroupStatus.GB02BTN_Q, false));
+            this.UITempControlPackets.Add(new UIControl(GroupStatus.GB02BTN_CLR, false));
+            this.UITempControlPackets.Add(new UIControl(GroupStatus.GB02BTN_SAVE, false));
             this.UIControlStatus(this.UITempControlPackets, true);
             this.B02Item02ListBox.IsEnabled = false;
             this.B02Item02Process.Start();
