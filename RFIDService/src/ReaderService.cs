@@ -166,21 +166,21 @@ namespace RFID.Service
             if (Convert.ToInt32(paramLength, 16) < 1 || Convert.ToInt32(paramLength, 16) > 32)
                 throw new IndexOutOfRangeException("Length value over range: 1 ~ 0x20");
 
-            var ___dlen = paramData.Length;
-            var ___slen = Convert.ToInt32(paramLength, 16);
+            var dataLength = paramData.Length;
+            var wordLength = Convert.ToInt32(paramLength, 16);
 
             // Length counts 16-bit words, so data must be exactly 4 hex digits per word. Example:
             // length "2" needs 8 data characters.
-            if (___slen * 4 != ___dlen)
+            if (wordLength * 4 != dataLength)
             {
-                if (___slen * 4 > ___dlen)
+                if (wordLength * 4 > dataLength)
                     throw new IndexOutOfRangeException(string.Format(
                         "Length and data field is not match, data field must be fill {0} char.",
-                        (___slen * 4 - ___dlen)));
+                        (wordLength * 4 - dataLength)));
                 else
                     throw new IndexOutOfRangeException(string.Format(
                         "Length and data field is not match, data field must be remove {0} char.",
-                        (___dlen - ___slen * 4)));
+                        (dataLength - wordLength * 4)));
             }
             return Command_((byte)'W')
                 .Bank_(paramBank)
@@ -372,18 +372,18 @@ namespace RFID.Service
                 (Convert.ToInt32(length, 16) < 1 || Convert.ToInt32(length, 16) > 96))
                 throw new IndexOutOfRangeException("Length value over range: 1 ~ 0x60 or empty");
 
-            var ___dlen = data.Length;
-            var ___slen = Convert.ToInt32(length, 16);
+            var dataLength = data.Length;
+            var bitLength = Convert.ToInt32(length, 16);
             // Length here is in bits and each data hex digit holds 4 bits, so the last digit may
             // be only partly used. Example: 3 data characters allow lengths 9..12 (0x09..0x0C).
-            var ___max = ___dlen * 4;
-            var ___min = ___dlen * 4 - 3;
+            var maxBitLength = dataLength * 4;
+            var minBitLength = dataLength * 4 - 3;
 
-            if (___slen < ___min || ___slen > ___max)
+            if (bitLength < minBitLength || bitLength > maxBitLength)
             {
                 throw new IndexOutOfRangeException(
                     string.Format("Bit length and data field isn't match, data={0}, the length value range is: 0x{1} ~ 0x{2}",
-                    data, ___min.ToString("X2"), ___max.ToString("X2")));
+                    data, minBitLength.ToString("X2"), maxBitLength.ToString("X2")));
             }
 
             return Command_((byte)'T')
@@ -448,22 +448,22 @@ namespace RFID.Service
         /// <returns></returns>
         public byte[] SetRegulation(Module.Regulation value)
         {
-            var ___type = value.GetType();
-            var ___pInfo = ___type.GetField(value.ToString());
+            var type = value.GetType();
+            var field = type.GetField(value.ToString());
 
             // Returns null when the value has no named enum field, for example a cast integer that
             // is not defined.
-            if (___pInfo == null) return null;
+            if (field == null) return null;
 
-            var ___attrs = ___pInfo.GetCustomAttributes(
+            var attributes = field.GetCustomAttributes(
                 typeof(System.ComponentModel.DescriptionAttribute), true);
 
-            if (___attrs != null && ___attrs.Length != 0)
+            if (attributes != null && attributes.Length != 0)
             {
                 // The bytes sent come from the Description attribute text, not the enum's name or
                 // number; a member with no description returns null.
                 return Command_("N5,").Data_(
-                    ((System.ComponentModel.DescriptionAttribute)___attrs[0]).Description)
+                    ((System.ComponentModel.DescriptionAttribute)attributes[0]).Description)
                         .Commit();
             }
             return null;
@@ -586,12 +586,12 @@ namespace RFID.Service
 
             // The length byte counts the header and length bytes plus the payload bytes. Example:
             // 10 hex chars of payload give (10 + 2) / 2 = 6.
-            var ___len = Convert.ToByte((DataBuilder.Length + 2) / 2);  // (2 Header + 1 Length + datalength) / 2
-            DataBuilder.Insert(0, Format.MakesUpZero(Format.ByteToHexString(___len), 2));
+            var length = Convert.ToByte((DataBuilder.Length + 2) / 2);  // (2 Header + 1 Length + datalength) / 2
+            DataBuilder.Insert(0, Format.MakesUpZero(Format.ByteToHexString(length), 2));
             // The CRC8 covers the length byte and the payload but not the "AA" header, which is
             // inserted only after it.
-            var ___check = Format.CRC8(Format.HexStringToBytes(DataBuilder.ToString()));
-            DataBuilder.Append(Format.MakesUpZero(Format.ByteToHexString(___check), 2));
+            var checksum = Format.CRC8(Format.HexStringToBytes(DataBuilder.ToString()));
+            DataBuilder.Append(Format.MakesUpZero(Format.ByteToHexString(checksum), 2));
             // The header goes in last so it stays outside both the length count and the checksum.
             DataBuilder.Insert(0, "AA");
 
@@ -605,11 +605,11 @@ namespace RFID.Service
         {
             DataBuilder.Append(data);
 
-            var ___len = Convert.ToByte((DataBuilder.Length + 2) / 2);  // (2 Header + 1 Length + datalength) / 2
-            DataBuilder.Insert(0, Format.MakesUpZero(Format.ByteToHexString(___len), 2));
+            var length = Convert.ToByte((DataBuilder.Length + 2) / 2);  // (2 Header + 1 Length + datalength) / 2
+            DataBuilder.Insert(0, Format.MakesUpZero(Format.ByteToHexString(length), 2));
             // The same variable is reused to hold the CRC8 of the length byte and the data.
-            ___len = Format.CRC8(Format.HexStringToBytes(DataBuilder.ToString()));
-            DataBuilder.Append(Format.MakesUpZero(Format.ByteToHexString(___len), 2));
+            length = Format.CRC8(Format.HexStringToBytes(DataBuilder.ToString()));
+            DataBuilder.Append(Format.MakesUpZero(Format.ByteToHexString(length), 2));
             DataBuilder.Insert(0, "AA");
 
             string Res = DataBuilder.ToString();
@@ -625,18 +625,18 @@ namespace RFID.Service
         /// <returns></returns>
         public byte[] SetBaudRate(Module.BaudRate br)
         {
-            var ___type = br.GetType();
-            var ___pInfo = ___type.GetField(br.ToString());
+            var type = br.GetType();
+            var field = type.GetField(br.ToString());
 
-            if (___pInfo == null) return null;
+            if (field == null) return null;
 
-            var ___attrs = ___pInfo.GetCustomAttributes(
+            var attributes = field.GetCustomAttributes(
                 typeof(System.ComponentModel.DescriptionAttribute), true);
 
-            if (___attrs != null && ___attrs.Length != 0)
+            if (attributes != null && attributes.Length != 0)
             {
                 return Command_("NA,").Data_(
-                    ((System.ComponentModel.DescriptionAttribute)___attrs[0]).Description)
+                    ((System.ComponentModel.DescriptionAttribute)attributes[0]).Description)
                         .Commit();
             }
             return null;
