@@ -1138,7 +1138,7 @@ namespace RFID.Service.Interface.USB
                     // The receive thread starts only after the stream exists, because it reads
                     // from HidStream right away.
                     IsReceiveThreadEnable = true;
-                    USBReceiveThread = new Thread(new ThreadStart(DoUSBReveiceWork)) { IsBackground = true };
+                    USBReceiveThread = new Thread(new ThreadStart(DoUSBReceiveWork)) { IsBackground = true };
                     USBReceiveThread.Start();
                 }
             }
@@ -1191,7 +1191,7 @@ namespace RFID.Service.Interface.USB
                 IsReceiveThreadEnable = true;
                 if (USBReceiveThread == null || !USBReceiveThread.IsAlive)
                 {
-                    USBReceiveThread = new Thread(new ThreadStart(DoUSBReveiceWork)) { IsBackground = true };
+                    USBReceiveThread = new Thread(new ThreadStart(DoUSBReceiveWork)) { IsBackground = true };
                     USBReceiveThread.Start();
                 }
             }
@@ -1435,7 +1435,7 @@ namespace RFID.Service.Interface.USB
         /// <summary>
         /// 接收USB裝置資料Threading
         /// </summary>
-        private void DoUSBReveiceWork()
+        private void DoUSBReceiveWork()
         {
             // Reads go into the same buffer every pass; DoCombine copies out bytes before the next
             // read overwrites them.
