@@ -1111,10 +1111,10 @@ namespace RFID.Service.Interface.USB
                 {
                     // The send report is sized to the device's output report length taken from its
                     // capabilities at construction.
-                    this.HidSendReport = new HidReport((int)this.DeviceCapabilities.OutputReportByteLength);
+                    this.HidSendReport = new HidReport(this.DeviceCapabilities.OutputReportByteLength);
                     // One byte larger than the input report length so the read buffer always has
                     // room for the report ID plus the full payload.
-                    this.HidReceiveReport = HidReport.CreateBuffer((int)this.DeviceCapabilities.InputReportByteLength + 1);
+                    this.HidReceiveReport = HidReport.CreateBuffer(this.DeviceCapabilities.InputReportByteLength + 1);
 
                     // Drops a stream left over from an earlier open so the new stream wraps the
                     // current handle.
@@ -1129,7 +1129,7 @@ namespace RFID.Service.Interface.USB
                         // Opened asynchronously to match the overlapped handle above; ReadAsync in
                         // the receive thread relies on this.
                         HidStream = new FileStream(Handle, FileAccess.ReadWrite,
-                            (int)DeviceCapabilities.InputReportByteLength, true);
+                            DeviceCapabilities.InputReportByteLength, true);
                         if (HidStream == null)
                         {
                             IsOpen = false;
@@ -1208,7 +1208,7 @@ namespace RFID.Service.Interface.USB
                 ReceiveData = string.Empty;
                 // Payload buffer is one byte shorter than the output report because the report ID
                 // takes the first byte of each report.
-                byte[] tmpdata = HidReport.CreateBuffer((int)(this.DeviceCapabilities.OutputReportByteLength - 1));
+                byte[] tmpdata = HidReport.CreateBuffer(this.DeviceCapabilities.OutputReportByteLength - 1);
                 Array.Copy(data, start, tmpdata, 0, Math.Min(data.Length - start, tmpdata.Length));
                 HidSendReport.Data = tmpdata;
                 WriteData(HidSendReport.GetBytes());
@@ -1419,7 +1419,7 @@ namespace RFID.Service.Interface.USB
 
             try
             {
-                HidStream.Write(tempdata, 0, (int)DeviceCapabilities.OutputReportByteLength);
+                HidStream.Write(tempdata, 0, DeviceCapabilities.OutputReportByteLength);
                 Thread.Sleep(1);
             }
             catch (Exception)
