@@ -37,16 +37,15 @@ namespace RFID.Service.Interface.USB
 		private static IEnumerable<DeviceInfo> EnumerateDevices(System.Guid guid)
 		{
 			var gDeviceList = new List<DeviceInfo>();
-			var DG = guid;
 			// DIGCF_DEVICEINTERFACE | DIGCF_PRESENT
-			System.IntPtr hDevInfo = NativeMethods.SetupDiGetClassDevs(ref DG, null, System.IntPtr.Zero, 18);
+			System.IntPtr hDevInfo = NativeMethods.SetupDiGetClassDevs(ref guid, null, System.IntPtr.Zero, 18);
 			NativeMethods.SP_DEVICE_INTERFACE_DATA spDid = new NativeMethods.SP_DEVICE_INTERFACE_DATA();
 			spDid.cbSize = System.Runtime.InteropServices.Marshal.SizeOf(spDid);
 
 			int iM = 0;
 			// Enumeration stops when the index passes the last interface, so iM must grow by one
 			// each pass.
-			while (NativeMethods.SetupDiEnumDeviceInterfaces(hDevInfo, System.IntPtr.Zero, ref DG, iM, ref spDid))
+			while (NativeMethods.SetupDiEnumDeviceInterfaces(hDevInfo, System.IntPtr.Zero, ref guid, iM, ref spDid))
 			{
 				int nRequiredSize = 0;
 				NativeMethods.SP_DEVICE_INTERFACE_DETAIL_DATA spDidd = new NativeMethods.SP_DEVICE_INTERFACE_DETAIL_DATA();
@@ -65,7 +64,7 @@ namespace RFID.Service.Interface.USB
 				iM++;
 			}
 
-			var r = NativeMethods.SetupDiDestroyDeviceInfoList(hDevInfo);
+			NativeMethods.SetupDiDestroyDeviceInfoList(hDevInfo);
 			return gDeviceList;
 		}
 
