@@ -17,7 +17,7 @@ namespace RFID.Service.Interface.USB
 			public string Description { get; set; }
 			public string Manufacturer { get; set; }
 			public string ProductName { get; set; }
-			public System.Guid DGuid { get; set; }
+			public System.Guid ClassGuid { get; set; }
 		}
 
 		#region Dispose
@@ -31,21 +31,21 @@ namespace RFID.Service.Interface.USB
 		{
 			// Only the path and guid come from enumeration; Description stays at its default here.
 			// Entries whose detail call failed have no path and can't be opened, so they are left out.
-			return EnumerateDevices(guid).Where(x => x.Path != null).Select(x => new IUSB(x.Path, x.DGuid, x.Description));
+			return EnumerateDevices(guid).Where(x => x.Path != null).Select(x => new IUSB(x.Path, x.ClassGuid, x.Description));
 		}
 
 		private static IEnumerable<DeviceInfo> EnumerateDevices(System.Guid guid)
 		{
-			var gDeviceList = new List<DeviceInfo>();
+			var devices = new List<DeviceInfo>();
 			// DIGCF_DEVICEINTERFACE | DIGCF_PRESENT
 			System.IntPtr hDevInfo = NativeMethods.SetupDiGetClassDevs(ref guid, null, System.IntPtr.Zero, 18);
 			NativeMethods.SP_DEVICE_INTERFACE_DATA spDid = new NativeMethods.SP_DEVICE_INTERFACE_DATA();
 			spDid.cbSize = System.Runtime.InteropServices.Marshal.SizeOf(spDid);
 
-			int iM = 0;
-			// Enumeration stops when the index passes the last interface, so iM must grow by one
+			int memberIndex = 0;
+			// Enumeration stops when the index passes the last interface, so memberIndex must grow by one
 			// each pass.
-			while (NativeMethods.SetupDiEnumDeviceInterfaces(hDevInfo, System.IntPtr.Zero, ref guid, iM, ref spDid))
+			while (NativeMethods.SetupDiEnumDeviceInterfaces(hDevInfo, System.IntPtr.Zero, ref guid, memberIndex, ref spDid))
 			{
 				int nRequiredSize = 0;
 				NativeMethods.SP_DEVICE_INTERFACE_DETAIL_DATA spDidd = new NativeMethods.SP_DEVICE_INTERFACE_DETAIL_DATA();
@@ -58,14 +58,14 @@ namespace RFID.Service.Interface.USB
 				NativeMethods.SetupDiGetDeviceInterfaceDetailBuffer(hDevInfo, ref spDid, System.IntPtr.Zero, 0, ref nRequiredSize, System.IntPtr.Zero);
 
 				// A failed detail call still adds an entry, with a null path (Enumerate skips it).
-				string strDP = NativeMethods.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref spDid, ref spDidd, nRequiredSize, ref nRequiredSize, System.IntPtr.Zero) ? spDidd.DevicePath : null;
+				string devicePath = NativeMethods.SetupDiGetDeviceInterfaceDetail(hDevInfo, ref spDid, ref spDidd, nRequiredSize, ref nRequiredSize, System.IntPtr.Zero) ? spDidd.DevicePath : null;
 
-				gDeviceList.Add(new DeviceInfo { Path = strDP, DGuid = spDid.InterfaceClassGuid });
-				iM++;
+				devices.Add(new DeviceInfo { Path = devicePath, ClassGuid = spDid.InterfaceClassGuid });
+				memberIndex++;
 			}
 
 			NativeMethods.SetupDiDestroyDeviceInfoList(hDevInfo);
-			return gDeviceList;
+			return devices;
 		}
 
 		private static string GetDeviceProperty(System.IntPtr deviceInfoSet, ref NativeMethods.SP_DEVINFO_DATA devinfoData, int property)
@@ -77,17 +77,17 @@ namespace RFID.Service.Interface.USB
 			NativeMethods.SetupDiGetDeviceRegistryProperty(deviceInfoSet, ref devinfoData, property, ref propertyDataType, propertyValueBuffer, propertyValueBuffer.Length, ref requiredSize);
 
 			// Any byte above 127 is taken as Big5 text; otherwise the buffer is read as UTF-8.
-			bool bG = false;
+			bool isBig5 = false;
 			foreach (byte b in propertyValueBuffer)
 			{
 				if (b > 127)
 				{
-					bG = true;
+					isBig5 = true;
 					break;
 				}
 			}
 			string sValue;
-			if (bG)
+			if (isBig5)
 				sValue = propertyValueBuffer.ToBig5String();
 			else
 				sValue = propertyValueBuffer.ToUTF8String();
