@@ -1376,20 +1376,20 @@ namespace RFID.Service.Interface.USB
         private static HidDeviceCapabilities GetDeviceCapabilities(SafeHandles.SafeFileHandle hidHandle, ref byte reportId)
         {
             NativeMethods.HIDP_CAPS capabilities = new NativeMethods.HIDP_CAPS();
-            IntPtr piData = new IntPtr();
+            IntPtr preparsedData = new IntPtr();
             int valueCapsLength = 0;
             // If the preparsed data cannot be fetched, capabilities stay zeroed and the report ID
             // keeps its default.
-            if (NativeMethods.HidD_GetPreparsedData(hidHandle, ref piData))
+            if (NativeMethods.HidD_GetPreparsedData(hidHandle, ref preparsedData))
             {
-                NativeMethods.HidP_GetCaps(piData, ref capabilities);
+                NativeMethods.HidP_GetCaps(preparsedData, ref capabilities);
                 valueCapsLength = capabilities.NumberInputValueCaps;
-                NativeMethods.HIDP_VALUE_CAPS[] bytes = new NativeMethods.HIDP_VALUE_CAPS[valueCapsLength];
-                NativeMethods.HidP_GetValueCaps(NativeMethods.HIDP_REPORT_TYPE.HIDP_INPUT, bytes, ref valueCapsLength, piData);
-                if (bytes.Length > 0)
-                    reportId = bytes[0].ReportID;
+                NativeMethods.HIDP_VALUE_CAPS[] valueCaps = new NativeMethods.HIDP_VALUE_CAPS[valueCapsLength];
+                NativeMethods.HidP_GetValueCaps(NativeMethods.HIDP_REPORT_TYPE.HIDP_INPUT, valueCaps, ref valueCapsLength, preparsedData);
+                if (valueCaps.Length > 0)
+                    reportId = valueCaps[0].ReportID;
                 // Preparsed data is freed here, after both queries have used it.
-                NativeMethods.HidD_FreePreparsedData(piData);
+                NativeMethods.HidD_FreePreparsedData(preparsedData);
             }
             return new HidDeviceCapabilities(capabilities);
         }
