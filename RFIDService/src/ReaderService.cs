@@ -1269,11 +1269,11 @@ namespace RFID.Service.Interface.USB
 
         public event USBDataHandler USBDataReceiveEvent;
 
-        private void USBDataReceive(ReadStatus b, string s)
+        private void USBDataReceive(ReadStatus status, string data)
         {
             if (USBDataReceiveEvent != null)
             {
-                USBDataReceiveArgument e = new USBDataReceiveArgument(b, s);
+                USBDataReceiveArgument e = new USBDataReceiveArgument(status, data);
                 USBDataReceiveEvent(this, e);
             }
         }
@@ -1287,10 +1287,10 @@ namespace RFID.Service.Interface.USB
         {
             private readonly ReadStatus _status;
             private readonly string _data;
-            public USBDataReceiveArgument(ReadStatus b, string s)
+            public USBDataReceiveArgument(ReadStatus status, string data)
             {
-                this._status = b;
-                this._data = s;
+                this._status = status;
+                this._data = data;
             }
 
             public int Length
