@@ -19,7 +19,7 @@ namespace RFID.Service.Interface.NET
 		private readonly string NetIP = null;
 		private readonly string NetPort = null;
 
-		public INET(string _ip, string _port)
+		public INET(string ip, string port)
 		{
 			try
 			{
@@ -27,11 +27,11 @@ namespace RFID.Service.Interface.NET
 				if (ClientSocket == null)
 				{
 					ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-					ClientSocket.Connect(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_ip), Int32.Parse(_port)));
+					ClientSocket.Connect(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(ip), Int32.Parse(port)));
 					if (ClientSocket.Connected)
 					{
-						NetIP = _ip;
-						NetPort = _port;
+						NetIP = ip;
+						NetPort = port;
 						ClientSocketThread = new Thread(new ThreadStart(DoNetReceiveWork))
 						{
 							IsBackground = true
@@ -67,18 +67,18 @@ namespace RFID.Service.Interface.NET
 			return !IsNetReceiveEnd && !(ClientSocket.Poll(1000, SelectMode.SelectRead) && (ClientSocket.Available == 0));
 		}
 
-		public void Send(byte[] sb, Module.CommandType t = Module.CommandType.Normal)
+		public void Send(byte[] data, Module.CommandType t = Module.CommandType.Normal)
 		{
 			if (!IsConnected())
 				throw new Exception("SocketException: Destination socket is not connected.");
 			try
 			{
 				CommandType = t;
-				if (sb != null)
+				if (data != null)
 				{
 					// Cleared before sending so Receive cannot pick up an older reply.
 					NetReceive = "";
-					ClientSocket.Send(sb);
+					ClientSocket.Send(data);
 				}
 				else
 				{
@@ -248,11 +248,11 @@ namespace RFID.Service.Interface.NET
 			private readonly bool isError;
 			private readonly ReadStatus status;
 			private readonly string data;
-			public DataReceiveArgument(bool b, ReadStatus rs, string s)
+			public DataReceiveArgument(bool isError, ReadStatus status, string data)
 			{
-				isError = b;
-				status = rs;
-				data = s;
+				this.isError = isError;
+				this.status = status;
+				this.data = data;
 			}
 
 			public int Length
@@ -279,11 +279,11 @@ namespace RFID.Service.Interface.NET
 		public event NetTCPDataHandler NetTCPDataReceiveEvent;
 		public delegate void NetTCPDataHandler(object sender, DataReceiveArgument e);
 
-		private void NetTCPDataReceive(bool b, ReadStatus status, string s)
+		private void NetTCPDataReceive(bool isError, ReadStatus status, string data)
 		{
 			if (NetTCPDataReceiveEvent != null)
 			{
-				var e = new DataReceiveArgument(b, status, s);
+				var e = new DataReceiveArgument(isError, status, data);
 				NetTCPDataReceiveEvent(this, e);
 			}
 		}
