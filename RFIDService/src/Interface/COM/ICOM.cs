@@ -248,9 +248,9 @@ namespace RFID.Service.Interface.COM
 		/// </summary>
 		public event RawDataHandler RawDataReceiveEvent;
 
-		private void CombineDataReceive(ReadStatus status, string s)
+		private void CombineDataReceive(ReadStatus status, string data)
 		{
-			CombineDataReceiveEvent?.Invoke(this, new CombineDataReceiveArgument(status, s));
+			CombineDataReceiveEvent?.Invoke(this, new CombineDataReceiveArgument(status, data));
 		}
 
 		private void RawDataReceive(byte[] data, int size)
