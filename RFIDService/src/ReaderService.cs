@@ -1516,7 +1516,7 @@ namespace RFID.Service.Interface.USB
         }
 
         private readonly StringBuilder _SubRaw = new StringBuilder(256);
-        private byte _SubRawOld = 0;
+        private byte _PreviousByte = 0;
 
         /// <summary>
         /// Collects non-zero bytes across reports and emits a line each time a "\r\n" pair
@@ -1525,7 +1525,7 @@ namespace RFID.Service.Interface.USB
         /// </summary>
         private void DoCombine(byte[] data, int idx, int len)
         {
-            string _SubString;
+            string line;
             // The loop stops at index len, not idx + len, so with idx 1 and len buffer.Length - 1
             // the last byte of the buffer is not read.
             for (int i = idx; i < len; i++)
@@ -1538,19 +1538,19 @@ namespace RFID.Service.Interface.USB
                     {
                         // A line is complete only when '\n' directly follows '\r'; a lone '\n'
                         // stays in the buffer and the line keeps growing.
-                        if (_SubRawOld == ('\r'))
+                        if (_PreviousByte == ('\r'))
                         {
-                            _SubString = _SubRaw.ToString();
-                            USBDataReceive(ReadStatus.Success, _SubString);
+                            line = _SubRaw.ToString();
+                            USBDataReceive(ReadStatus.Success, line);
                             // Published last so Receive sees only a finished line, never a partial
                             // one.
-                            ReceiveData = _SubString;
+                            ReceiveData = line;
                             _SubRaw.Clear();
                         }
                     }
                     // Tracks the previous non-zero byte even across report boundaries, so a "\r"
                     // at the end of one report still pairs with a "\n" at the start of the next.
-                    _SubRawOld = data[i];
+                    _PreviousByte = data[i];
                 }
             }
         }
