@@ -166,21 +166,21 @@ namespace RFID.Service
             if (Convert.ToInt32(paramLength, 16) < 1 || Convert.ToInt32(paramLength, 16) > 32)
                 throw new IndexOutOfRangeException("Length value over range: 1 ~ 0x20");
 
-            var ___dlen = paramData.Length;
-            var ___slen = Convert.ToInt32(paramLength, 16);
+            var dataLength = paramData.Length;
+            var wordLength = Convert.ToInt32(paramLength, 16);
 
             // Length counts 16-bit words, so data must be exactly 4 hex digits per word. Example:
             // length "2" needs 8 data characters.
-            if (___slen * 4 != ___dlen)
+            if (wordLength * 4 != dataLength)
             {
-                if (___slen * 4 > ___dlen)
+                if (wordLength * 4 > dataLength)
                     throw new IndexOutOfRangeException(string.Format(
                         "Length and data field is not match, data field must be fill {0} char.",
-                        (___slen * 4 - ___dlen)));
+                        (wordLength * 4 - dataLength)));
                 else
                     throw new IndexOutOfRangeException(string.Format(
                         "Length and data field is not match, data field must be remove {0} char.",
-                        (___dlen - ___slen * 4)));
+                        (dataLength - wordLength * 4)));
             }
             return Command_((byte)'W')
                 .Bank_(paramBank)
@@ -372,18 +372,18 @@ namespace RFID.Service
                 (Convert.ToInt32(length, 16) < 1 || Convert.ToInt32(length, 16) > 96))
                 throw new IndexOutOfRangeException("Length value over range: 1 ~ 0x60 or empty");
 
-            var ___dlen = data.Length;
-            var ___slen = Convert.ToInt32(length, 16);
+            var dataLength = data.Length;
+            var bitLength = Convert.ToInt32(length, 16);
             // Length here is in bits and each data hex digit holds 4 bits, so the last digit may
             // be only partly used. Example: 3 data characters allow lengths 9..12 (0x09..0x0C).
-            var ___max = ___dlen * 4;
-            var ___min = ___dlen * 4 - 3;
+            var maxBitLength = dataLength * 4;
+            var minBitLength = dataLength * 4 - 3;
 
-            if (___slen < ___min || ___slen > ___max)
+            if (bitLength < minBitLength || bitLength > maxBitLength)
             {
                 throw new IndexOutOfRangeException(
                     string.Format("Bit length and data field isn't match, data={0}, the length value range is: 0x{1} ~ 0x{2}",
-                    data, ___min.ToString("X2"), ___max.ToString("X2")));
+                    data, minBitLength.ToString("X2"), maxBitLength.ToString("X2")));
             }
 
             return Command_((byte)'T')
@@ -448,22 +448,22 @@ namespace RFID.Service
         /// <returns></returns>
         public byte[] SetRegulation(Module.Regulation value)
         {
-            var ___type = value.GetType();
-            var ___pInfo = ___type.GetField(value.ToString());
+            var type = value.GetType();
+            var field = type.GetField(value.ToString());
 
             // Returns null when the value has no named enum field, for example a cast integer that
             // is not defined.
-            if (___pInfo == null) return null;
+            if (field == null) return null;
 
-            var ___attrs = ___pInfo.GetCustomAttributes(
+            var attributes = field.GetCustomAttributes(
                 typeof(System.ComponentModel.DescriptionAttribute), true);
 
-            if (___attrs != null && ___attrs.Length != 0)
+            if (attributes != null && attributes.Length != 0)
             {
                 // The bytes sent come from the Description attribute text, not the enum's name or
                 // number; a member with no description returns null.
                 return Command_("N5,").Data_(
-                    ((System.ComponentModel.DescriptionAttribute)___attrs[0]).Description)
+                    ((System.ComponentModel.DescriptionAttribute)attributes[0]).Description)
                         .Commit();
             }
             return null;
@@ -586,12 +586,12 @@ namespace RFID.Service
 
             // The length byte counts the header and length bytes plus the payload bytes. Example:
             // 10 hex chars of payload give (10 + 2) / 2 = 6.
-            var ___len = Convert.ToByte((DataBuilder.Length + 2) / 2);  // (2 Header + 1 Length + datalength) / 2
-            DataBuilder.Insert(0, Format.MakesUpZero(Format.ByteToHexString(___len), 2));
+            var length = Convert.ToByte((DataBuilder.Length + 2) / 2);  // (2 Header + 1 Length + datalength) / 2
+            DataBuilder.Insert(0, Format.MakesUpZero(Format.ByteToHexString(length), 2));
             // The CRC8 covers the length byte and the payload but not the "AA" header, which is
             // inserted only after it.
-            var ___check = Format.CRC8(Format.HexStringToBytes(DataBuilder.ToString()));
-            DataBuilder.Append(Format.MakesUpZero(Format.ByteToHexString(___check), 2));
+            var checksum = Format.CRC8(Format.HexStringToBytes(DataBuilder.ToString()));
+            DataBuilder.Append(Format.MakesUpZero(Format.ByteToHexString(checksum), 2));
             // The header goes in last so it stays outside both the length count and the checksum.
             DataBuilder.Insert(0, "AA");
 
@@ -605,11 +605,11 @@ namespace RFID.Service
         {
             DataBuilder.Append(data);
 
-            var ___len = Convert.ToByte((DataBuilder.Length + 2) / 2);  // (2 Header + 1 Length + datalength) / 2
-            DataBuilder.Insert(0, Format.MakesUpZero(Format.ByteToHexString(___len), 2));
+            var length = Convert.ToByte((DataBuilder.Length + 2) / 2);  // (2 Header + 1 Length + datalength) / 2
+            DataBuilder.Insert(0, Format.MakesUpZero(Format.ByteToHexString(length), 2));
             // The same variable is reused to hold the CRC8 of the length byte and the data.
-            ___len = Format.CRC8(Format.HexStringToBytes(DataBuilder.ToString()));
-            DataBuilder.Append(Format.MakesUpZero(Format.ByteToHexString(___len), 2));
+            length = Format.CRC8(Format.HexStringToBytes(DataBuilder.ToString()));
+            DataBuilder.Append(Format.MakesUpZero(Format.ByteToHexString(length), 2));
             DataBuilder.Insert(0, "AA");
 
             string Res = DataBuilder.ToString();
@@ -625,18 +625,18 @@ namespace RFID.Service
         /// <returns></returns>
         public byte[] SetBaudRate(Module.BaudRate br)
         {
-            var ___type = br.GetType();
-            var ___pInfo = ___type.GetField(br.ToString());
+            var type = br.GetType();
+            var field = type.GetField(br.ToString());
 
-            if (___pInfo == null) return null;
+            if (field == null) return null;
 
-            var ___attrs = ___pInfo.GetCustomAttributes(
+            var attributes = field.GetCustomAttributes(
                 typeof(System.ComponentModel.DescriptionAttribute), true);
 
-            if (___attrs != null && ___attrs.Length != 0)
+            if (attributes != null && attributes.Length != 0)
             {
                 return Command_("NA,").Data_(
-                    ((System.ComponentModel.DescriptionAttribute)___attrs[0]).Description)
+                    ((System.ComponentModel.DescriptionAttribute)attributes[0]).Description)
                         .Commit();
             }
             return null;
@@ -1111,10 +1111,10 @@ namespace RFID.Service.Interface.USB
                 {
                     // The send report is sized to the device's output report length taken from its
                     // capabilities at construction.
-                    this.HidSendReport = new HidReport((int)this.DeviceCapabilities.OutputReportByteLength);
+                    this.HidSendReport = new HidReport(this.DeviceCapabilities.OutputReportByteLength);
                     // One byte larger than the input report length so the read buffer always has
                     // room for the report ID plus the full payload.
-                    this.HidReceiveReport = HidReport.CreateBuffer((int)this.DeviceCapabilities.InputReportByteLength + 1);
+                    this.HidReceiveReport = HidReport.CreateBuffer(this.DeviceCapabilities.InputReportByteLength + 1);
 
                     // Drops a stream left over from an earlier open so the new stream wraps the
                     // current handle.
@@ -1129,7 +1129,7 @@ namespace RFID.Service.Interface.USB
                         // Opened asynchronously to match the overlapped handle above; ReadAsync in
                         // the receive thread relies on this.
                         HidStream = new FileStream(Handle, FileAccess.ReadWrite,
-                            (int)DeviceCapabilities.InputReportByteLength, true);
+                            DeviceCapabilities.InputReportByteLength, true);
                         if (HidStream == null)
                         {
                             IsOpen = false;
@@ -1138,7 +1138,7 @@ namespace RFID.Service.Interface.USB
                     // The receive thread starts only after the stream exists, because it reads
                     // from HidStream right away.
                     IsReceiveThreadEnable = true;
-                    USBReceiveThread = new Thread(new ThreadStart(DoUSBReveiceWork)) { IsBackground = true };
+                    USBReceiveThread = new Thread(new ThreadStart(DoUSBReceiveWork)) { IsBackground = true };
                     USBReceiveThread.Start();
                 }
             }
@@ -1191,7 +1191,7 @@ namespace RFID.Service.Interface.USB
                 IsReceiveThreadEnable = true;
                 if (USBReceiveThread == null || !USBReceiveThread.IsAlive)
                 {
-                    USBReceiveThread = new Thread(new ThreadStart(DoUSBReveiceWork)) { IsBackground = true };
+                    USBReceiveThread = new Thread(new ThreadStart(DoUSBReceiveWork)) { IsBackground = true };
                     USBReceiveThread.Start();
                 }
             }
@@ -1208,7 +1208,7 @@ namespace RFID.Service.Interface.USB
                 ReceiveData = string.Empty;
                 // Payload buffer is one byte shorter than the output report because the report ID
                 // takes the first byte of each report.
-                byte[] tmpdata = HidReport.CreateBuffer((int)(this.DeviceCapabilities.OutputReportByteLength - 1));
+                byte[] tmpdata = HidReport.CreateBuffer(this.DeviceCapabilities.OutputReportByteLength - 1);
                 Array.Copy(data, start, tmpdata, 0, Math.Min(data.Length - start, tmpdata.Length));
                 HidSendReport.Data = tmpdata;
                 WriteData(HidSendReport.GetBytes());
@@ -1269,11 +1269,11 @@ namespace RFID.Service.Interface.USB
 
         public event USBDataHandler USBDataReceiveEvent;
 
-        private void USBDataReceive(ReadStatus b, string s)
+        private void USBDataReceive(ReadStatus status, string data)
         {
             if (USBDataReceiveEvent != null)
             {
-                USBDataReceiveArgument e = new USBDataReceiveArgument(b, s);
+                USBDataReceiveArgument e = new USBDataReceiveArgument(status, data);
                 USBDataReceiveEvent(this, e);
             }
         }
@@ -1287,10 +1287,10 @@ namespace RFID.Service.Interface.USB
         {
             private readonly ReadStatus _status;
             private readonly string _data;
-            public USBDataReceiveArgument(ReadStatus b, string s)
+            public USBDataReceiveArgument(ReadStatus status, string data)
             {
-                this._status = b;
-                this._data = s;
+                this._status = status;
+                this._data = data;
             }
 
             public int Length
@@ -1376,20 +1376,20 @@ namespace RFID.Service.Interface.USB
         private static HidDeviceCapabilities GetDeviceCapabilities(SafeHandles.SafeFileHandle hidHandle, ref byte reportId)
         {
             NativeMethods.HIDP_CAPS capabilities = new NativeMethods.HIDP_CAPS();
-            IntPtr piData = new IntPtr();
+            IntPtr preparsedData = new IntPtr();
             int valueCapsLength = 0;
             // If the preparsed data cannot be fetched, capabilities stay zeroed and the report ID
             // keeps its default.
-            if (NativeMethods.HidD_GetPreparsedData(hidHandle, ref piData))
+            if (NativeMethods.HidD_GetPreparsedData(hidHandle, ref preparsedData))
             {
-                NativeMethods.HidP_GetCaps(piData, ref capabilities);
+                NativeMethods.HidP_GetCaps(preparsedData, ref capabilities);
                 valueCapsLength = capabilities.NumberInputValueCaps;
-                NativeMethods.HIDP_VALUE_CAPS[] bytes = new NativeMethods.HIDP_VALUE_CAPS[valueCapsLength];
-                NativeMethods.HidP_GetValueCaps(NativeMethods.HIDP_REPORT_TYPE.HIDP_INPUT, bytes, ref valueCapsLength, piData);
-                if (bytes.Length > 0)
-                    reportId = bytes[0].ReportID;
+                NativeMethods.HIDP_VALUE_CAPS[] valueCaps = new NativeMethods.HIDP_VALUE_CAPS[valueCapsLength];
+                NativeMethods.HidP_GetValueCaps(NativeMethods.HIDP_REPORT_TYPE.HIDP_INPUT, valueCaps, ref valueCapsLength, preparsedData);
+                if (valueCaps.Length > 0)
+                    reportId = valueCaps[0].ReportID;
                 // Preparsed data is freed here, after both queries have used it.
-                NativeMethods.HidD_FreePreparsedData(piData);
+                NativeMethods.HidD_FreePreparsedData(preparsedData);
             }
             return new HidDeviceCapabilities(capabilities);
         }
@@ -1419,7 +1419,7 @@ namespace RFID.Service.Interface.USB
 
             try
             {
-                HidStream.Write(tempdata, 0, (int)DeviceCapabilities.OutputReportByteLength);
+                HidStream.Write(tempdata, 0, DeviceCapabilities.OutputReportByteLength);
                 Thread.Sleep(1);
             }
             catch (Exception)
@@ -1435,7 +1435,7 @@ namespace RFID.Service.Interface.USB
         /// <summary>
         /// 接收USB裝置資料Threading
         /// </summary>
-        private void DoUSBReveiceWork()
+        private void DoUSBReceiveWork()
         {
             // Reads go into the same buffer every pass; DoCombine copies out bytes before the next
             // read overwrites them.
@@ -1516,7 +1516,7 @@ namespace RFID.Service.Interface.USB
         }
 
         private readonly StringBuilder _SubRaw = new StringBuilder(256);
-        private byte _SubRawOld = 0;
+        private byte _PreviousByte = 0;
 
         /// <summary>
         /// Collects non-zero bytes across reports and emits a line each time a "\r\n" pair
@@ -1525,7 +1525,7 @@ namespace RFID.Service.Interface.USB
         /// </summary>
         private void DoCombine(byte[] data, int idx, int len)
         {
-            string _SubString;
+            string line;
             // The loop stops at index len, not idx + len, so with idx 1 and len buffer.Length - 1
             // the last byte of the buffer is not read.
             for (int i = idx; i < len; i++)
@@ -1538,19 +1538,19 @@ namespace RFID.Service.Interface.USB
                     {
                         // A line is complete only when '\n' directly follows '\r'; a lone '\n'
                         // stays in the buffer and the line keeps growing.
-                        if (_SubRawOld == ('\r'))
+                        if (_PreviousByte == ('\r'))
                         {
-                            _SubString = _SubRaw.ToString();
-                            USBDataReceive(ReadStatus.Success, _SubString);
+                            line = _SubRaw.ToString();
+                            USBDataReceive(ReadStatus.Success, line);
                             // Published last so Receive sees only a finished line, never a partial
                             // one.
-                            ReceiveData = _SubString;
+                            ReceiveData = line;
                             _SubRaw.Clear();
                         }
                     }
                     // Tracks the previous non-zero byte even across report boundaries, so a "\r"
                     // at the end of one report still pairs with a "\n" at the start of the next.
-                    _SubRawOld = data[i];
+                    _PreviousByte = data[i];
                 }
             }
         }
