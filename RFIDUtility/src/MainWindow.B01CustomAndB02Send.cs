@@ -811,10 +811,10 @@ namespace RFID.Utility
                         }
                     }
 
-                // The scan variant comes from DoFakeProcess, which sets which U/UR command each
+                // The scan variant comes from DoScanProcess, which sets which U/UR command each
                 // loop pass repeats. Any other value sends nothing, and the loop spins on to the
                 // next Select.
-                switch (DoFakeProcess)
+                switch (DoScanProcess)
                 {
                     case CommandStates.B02_UR_SLOTQ:
                         isSent = DoB02SendWork(ReaderService.Command_UR(this.VM.B02GroupUSlotQComboBox.Tag, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR_SLOTQ);

@@ -116,7 +116,7 @@ namespace RFID.Utility
                 // The same controls as for a repeated U run are locked, with the U button in
                 // place of the Q button, which stays the Stop button.
                 this.LockB02RepeatRun(GroupStatus.GB02BTN_U);
-                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? CommandStates.B02_QR : CommandStates.B02_Q;
+                this.DoScanProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? CommandStates.B02_QR : CommandStates.B02_Q;
                 this.IsB02ThreadRunCtrl = true;
                 ThreadStart work = isSelect
                     ? (isAccess ? new ThreadStart(this.DoB02PreSelectAccessQRWork) : this.DoB02PreSelectQRWork)
@@ -137,7 +137,7 @@ namespace RFID.Utility
             {
                 if (!this.B02PreSetCheck(isSelect, isAccess)) return;
                 this.IsRunning = true;
-                this.DoFakeProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? CommandStates.B02_QR : CommandStates.B02_Q;
+                this.DoScanProcess = this.VM.B02GroupReadCtrlCheckBoxIsChecked ? CommandStates.B02_QR : CommandStates.B02_Q;
                 ThreadStart work = isSelect
                     ? (isAccess ? new ThreadStart(this.DoB02SinglePreSelectAccessQRWork) : this.DoB02SinglePreSelectQRWork)
                     : (isAccess ? new ThreadStart(this.DoB02SinglePreAccessQRWork) : this.DoB02SingleQRWork);

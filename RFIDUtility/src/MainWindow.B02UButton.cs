@@ -147,20 +147,20 @@ namespace RFID.Utility
 								{
 									if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 									{
-										this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
+										this.DoScanProcess = CommandStates.B02_UR_SLOTQ;
 									}
 									else
 									{
-										this.DoFakeProcess = CommandStates.B02_UR;
+										this.DoScanProcess = CommandStates.B02_UR;
 									}
 								}
 								else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 								{
-									this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
+									this.DoScanProcess = CommandStates.B02_U_SLOTQ;
 								}
 								else
 								{
-									this.DoFakeProcess = CommandStates.B02_U;
+									this.DoScanProcess = CommandStates.B02_U;
 								}
 								// The worker runs only while this flag is true. It is set before
 								// Start so the loop does not exit at once. The stop branch clears
@@ -183,20 +183,20 @@ namespace RFID.Utility
 								{
 									if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 									{
-										this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
+										this.DoScanProcess = CommandStates.B02_UR_SLOTQ;
 									}
 									else
 									{
-										this.DoFakeProcess = CommandStates.B02_UR;
+										this.DoScanProcess = CommandStates.B02_UR;
 									}
 								}
 								else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 								{
-									this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
+									this.DoScanProcess = CommandStates.B02_U_SLOTQ;
 								}
 								else
 								{
-									this.DoFakeProcess = CommandStates.B02_U;
+									this.DoScanProcess = CommandStates.B02_U;
 								}
 								this.IsB02ThreadRunCtrl = true;
 								this.SettingThread = new Thread(new ThreadStart(this.DoB02PreSelectURWork))
@@ -223,20 +223,20 @@ namespace RFID.Utility
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
+								this.DoScanProcess = CommandStates.B02_UR_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = CommandStates.B02_UR;
+								this.DoScanProcess = CommandStates.B02_UR;
 							}
 						}
 						else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 						{
-							this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
+							this.DoScanProcess = CommandStates.B02_U_SLOTQ;
 						}
 						else
 						{
-							this.DoFakeProcess = CommandStates.B02_U;
+							this.DoScanProcess = CommandStates.B02_U;
 						}
 						this.IsB02ThreadRunCtrl = true;
 						this.SettingThread = new Thread(new ThreadStart(this.DoB02PreAccessURWork))
@@ -254,20 +254,20 @@ namespace RFID.Utility
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
+								this.DoScanProcess = CommandStates.B02_UR_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = CommandStates.B02_UR;
+								this.DoScanProcess = CommandStates.B02_UR;
 							}
 						}
 						else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 						{
-							this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
+							this.DoScanProcess = CommandStates.B02_U_SLOTQ;
 						}
 						else
 						{
-							this.DoFakeProcess = CommandStates.B02_U;
+							this.DoScanProcess = CommandStates.B02_U;
 						}
 						this.IsB02ThreadRunCtrl = true;
 						this.SettingThread = new Thread(new ThreadStart(this.DoB02URWork))
@@ -312,20 +312,20 @@ namespace RFID.Utility
 								{
 									if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 									{
-										this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
+										this.DoScanProcess = CommandStates.B02_UR_SLOTQ;
 									}
 									else
 									{
-										this.DoFakeProcess = CommandStates.B02_UR;
+										this.DoScanProcess = CommandStates.B02_UR;
 									}
 								}
 								else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 								{
-									this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
+									this.DoScanProcess = CommandStates.B02_U_SLOTQ;
 								}
 								else
 								{
-									this.DoFakeProcess = CommandStates.B02_U;
+									this.DoScanProcess = CommandStates.B02_U;
 								}
 								this.SettingThread = new Thread(new ThreadStart(this.DoB02SinglePreSelectAccessURWork))
 								{
@@ -338,20 +338,20 @@ namespace RFID.Utility
 							{
 								if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 								{
-									this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
+									this.DoScanProcess = CommandStates.B02_UR_SLOTQ;
 								}
 								else
 								{
-									this.DoFakeProcess = CommandStates.B02_UR;
+									this.DoScanProcess = CommandStates.B02_UR;
 								}
 							}
 							else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
+								this.DoScanProcess = CommandStates.B02_U_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = CommandStates.B02_U;
+								this.DoScanProcess = CommandStates.B02_U;
 							}
 							this.SettingThread = new Thread(new ThreadStart(this.DoB02SinglePreSelectURWork))
 							{
@@ -376,20 +376,20 @@ namespace RFID.Utility
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
+								this.DoScanProcess = CommandStates.B02_UR_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = CommandStates.B02_UR;
+								this.DoScanProcess = CommandStates.B02_UR;
 							}
 						}
 						else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 						{
-							this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
+							this.DoScanProcess = CommandStates.B02_U_SLOTQ;
 						}
 						else
 						{
-							this.DoFakeProcess = CommandStates.B02_U;
+							this.DoScanProcess = CommandStates.B02_U;
 						}
 						this.SettingThread = new Thread(new ThreadStart(this.DoB02SinglePreAccessURWork))
 						{
@@ -404,20 +404,20 @@ namespace RFID.Utility
 						{
 							if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 							{
-								this.DoFakeProcess = CommandStates.B02_UR_SLOTQ;
+								this.DoScanProcess = CommandStates.B02_UR_SLOTQ;
 							}
 							else
 							{
-								this.DoFakeProcess = CommandStates.B02_UR;
+								this.DoScanProcess = CommandStates.B02_UR;
 							}
 						}
 						else if (this.VM.B02GroupUSlotQCheckBoxIsChecked)
 						{
-							this.DoFakeProcess = CommandStates.B02_U_SLOTQ;
+							this.DoScanProcess = CommandStates.B02_U_SLOTQ;
 						}
 						else
 						{
-							this.DoFakeProcess = CommandStates.B02_U;
+							this.DoScanProcess = CommandStates.B02_U;
 						}
 						this.SettingThread = new Thread(new ThreadStart(this.DoB02SingleURWork))
 						{
@@ -448,7 +448,7 @@ namespace RFID.Utility
 		{
 			int delay = 0;
 			bool isSent = false;
-			switch (this.DoFakeProcess)
+			switch (this.DoScanProcess)
 			{
 			case CommandStates.B02_QR:
 				isSent = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);
@@ -513,7 +513,7 @@ namespace RFID.Utility
 			}
 			// This is reached when Access got its reply in time, and also when the Access send
 			// returned false. In that case the inventory is still attempted.
-			switch (this.DoFakeProcess)
+			switch (this.DoScanProcess)
 			{
 			case CommandStates.B02_QR:
 				isSent = this.DoB02SendWork(this.ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);

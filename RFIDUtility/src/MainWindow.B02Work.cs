@@ -44,10 +44,10 @@ namespace RFID.Utility
                     return;
                 }
 
-                // DoFakeProcess picks the read variant. The SLOTQ cases pass the slot Q combo
+                // DoScanProcess picks the read variant. The SLOTQ cases pass the slot Q combo
                 // value. The plain cases pass null to Command_UR or call Command_U with no
                 // argument.
-                switch (DoFakeProcess)
+                switch (DoScanProcess)
                 {
                     case CommandStates.B02_UR_SLOTQ:
                         // The command is rebuilt from the current view-model values on every pass.
@@ -146,7 +146,7 @@ namespace RFID.Utility
                 }
 
                 // This read goes out whether or not the P command was sent.
-                switch (DoFakeProcess)
+                switch (DoScanProcess)
                 {
                     case CommandStates.B02_UR_SLOTQ:
                         OperationState = DoB02SendWork(ReaderService.Command_UR(this.VM.B02GroupUSlotQComboBox.Tag, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR_SLOTQ);
@@ -206,7 +206,7 @@ namespace RFID.Utility
             bool OperationState = false;
             while (IsB02ThreadRunCtrl)
             {
-                switch (DoFakeProcess)
+                switch (DoScanProcess)
                 {
                     case CommandStates.B02_UR_SLOTQ:
                         OperationState = DoB02SendWork(ReaderService.Command_UR(this.VM.B02GroupUSlotQComboBox.Tag, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR_SLOTQ);
@@ -298,7 +298,7 @@ namespace RFID.Utility
                 }
             }
 
-            switch (DoFakeProcess)
+            switch (DoScanProcess)
             {
                 case CommandStates.B02_UR_SLOTQ:
                     OperationState = DoB02SendWork(ReaderService.Command_UR(this.VM.B02GroupUSlotQComboBox.Tag, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR_SLOTQ);
@@ -366,7 +366,7 @@ namespace RFID.Utility
                 return;
             }
 
-            switch (DoFakeProcess)
+            switch (DoScanProcess)
             {
                 case CommandStates.B02_UR_SLOTQ:
                     OperationState = DoB02SendWork(ReaderService.Command_UR(this.VM.B02GroupUSlotQComboBox.Tag, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR_SLOTQ);
@@ -447,7 +447,7 @@ namespace RFID.Utility
                 }
             }
 
-            switch (DoFakeProcess)
+            switch (DoScanProcess)
             {
                 case CommandStates.B02_UR_SLOTQ:
                     OperationState = DoB02SendWork(ReaderService.Command_UR(this.VM.B02GroupUSlotQComboBox.Tag, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR_SLOTQ);
@@ -507,7 +507,7 @@ namespace RFID.Utility
             int delay = 0;
             bool OperationState = false;
 
-            switch (DoFakeProcess)
+            switch (DoScanProcess)
             {
                 case CommandStates.B02_UR_SLOTQ:
                     OperationState = DoB02SendWork(ReaderService.Command_UR(this.VM.B02GroupUSlotQComboBox.Tag, this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_UR_SLOTQ);
@@ -606,7 +606,7 @@ namespace RFID.Utility
 
                 // Only B02_QR and B02_Q are handled. Any U state sends nothing and skips the wait,
                 // so the loop goes straight to the next select.
-                switch (DoFakeProcess)
+                switch (DoScanProcess)
                 {
                     case CommandStates.B02_QR:
                         OperationState = DoB02SendWork(ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);
@@ -667,7 +667,7 @@ namespace RFID.Utility
                     return;
                 }
 
-                switch (DoFakeProcess)
+                switch (DoScanProcess)
                 {
                     case CommandStates.B02_QR:
                         OperationState = DoB02SendWork(ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);
@@ -738,7 +738,7 @@ namespace RFID.Utility
                     }
                 }
 
-                switch (DoFakeProcess)
+                switch (DoScanProcess)
                 {
                     case CommandStates.B02_QR:
                         OperationState = DoB02SendWork(ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);
@@ -786,7 +786,7 @@ namespace RFID.Utility
             bool OperationState = false;
             while (IsB02ThreadRunCtrl)
             {
-                switch (DoFakeProcess)
+                switch (DoScanProcess)
                 {
                     case CommandStates.B02_QR:
                         OperationState = DoB02SendWork(ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);
@@ -860,7 +860,7 @@ namespace RFID.Utility
                 }
             }
 
-            switch (DoFakeProcess)
+            switch (DoScanProcess)
             {
                 case CommandStates.B02_QR:
                     OperationState = DoB02SendWork(ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);
@@ -912,7 +912,7 @@ namespace RFID.Utility
                 return;
             }
 
-            switch (DoFakeProcess)
+            switch (DoScanProcess)
             {
                 case CommandStates.B02_QR:
                     OperationState = DoB02SendWork(ReaderService.Command_QR(this.VM.B02GroupPreSetReadMemBank.Tag, this.VM.B02GroupPreSetReadAddress, this.VM.B02GroupPreSetReadLength), CommandStates.B02_QR);

@@ -36,9 +36,9 @@ namespace RFID.Utility
         private CommandStates DoProcess;
 
         /// <summary>
-        ///     B01 / B02 / B03
+        ///     B02 inventory variant a run repeats (U / UR / Q / QR, with or without slot Q)
         /// </summary>
-        private CommandStates DoFakeProcess;
+        private CommandStates DoScanProcess;
 
         /// <summary>
         ///     B02 LOOP
